@@ -41,7 +41,11 @@ namespace Tests
             info.EnvironmentVariables["HPCASL_STORE"] = (legacy ? "legacy:" : "") + store;
             using (Process process = Process.Start(info))
             {
-                process.WaitForExit();
+                if (!process.WaitForExit(60000))
+                {
+                    process.Kill();
+                    throw new TimeoutException("CASLExec did not end");
+                }
                 return process.ExitCode & 0xFF;
             }
         }

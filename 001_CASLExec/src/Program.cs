@@ -405,6 +405,7 @@ namespace CASLExec
                 // is swallowed and nothing is recorded.
                 RegistryKey CASLExec = Registry.LocalMachine.CreateSubKey(@"Software\"+set64BitPath()+@"MellaDor\CASLExec");
                 CASLExec.SetValue("Invalid", wsdDate);
+                CASLExec.Close();
             }
             catch
             {
