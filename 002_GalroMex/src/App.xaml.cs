@@ -380,7 +380,7 @@ namespace GalroMex
                 // This assumes loadApplicationResources has stored a ConfigHelper under
                 // "ConfigHelper"; if that entry is missing, the cast gives null and the next call
                 // throws into the Failed branch.
-                HPSFConfigReader.ConfigHelper configHelper = (HPSFConfigReader.ConfigHelper)Application.Current.Properties["ConfigHelper"];
+                GARRIRAConfigReader.ConfigHelper configHelper = (GARRIRAConfigReader.ConfigHelper)Application.Current.Properties["ConfigHelper"];
                 Configurator.Troubleshoot troubleshootControl = configHelper.getTroubleshootProperties();
                 Configurator.Troubleshoot.Resource resource = troubleshootControl.getResource(strRes);
 

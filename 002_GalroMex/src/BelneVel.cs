@@ -16,15 +16,15 @@ using System.Security.Principal;
 using System.ComponentModel;
 using System.Xml;
 using System.IO;
-using HPSFConfigReader;
+using GARRIRAConfigReader;
 using Configurator;
-using IXVEVO.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary;
 using System.Globalization;
 using GalroMex.Pages;
 using GalroMex.DialogWindows;
 using GalroMex.Pages.Assist;
 using GalroMex.Pages.Learn;
-using IXVEVO.ActiveSupportLibrary.Scheduler;
+using HP.ActiveSupportLibrary.Scheduler;
 
 namespace GalroMex
 {
@@ -40,7 +40,7 @@ namespace GalroMex
         private bool _isInternetConnected = false;
         private double _MainScrollerHeight;
         private BackgroundWorker bgNet;
-        private IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary api = new IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary();
+        private HP.ActiveSupportLibrary.ActiveSupportLibrary api = new HP.ActiveSupportLibrary.ActiveSupportLibrary();
         private csSettings SFSettings = new csSettings();
         public static readonly DependencyProperty HasHeightPropertyChangedProperty =
             DependencyProperty.Register("HasHeightPropertyChanged", typeof(bool), typeof(BelneVel));

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 using GalroMex.Data;
 
 namespace GalroMex.Controls
@@ -22,7 +22,7 @@ namespace GalroMex.Controls
         private bool bIsGetAssist = false;
         internal bool bHasActions = false;
 
-        private IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary api = new IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary();
+        private HP.ActiveSupportLibrary.ActiveSupportLibrary api = new HP.ActiveSupportLibrary.ActiveSupportLibrary();
 
         private System.Windows.Controls.StackPanel spParent;
 

@@ -34,7 +34,7 @@ namespace GalroMex.Controls
             bHasResources = false;
             try
             {
-                HPSFConfigReader.ConfigHelper ch = (HPSFConfigReader.ConfigHelper)Application.Current.Properties["ConfigHelper"];
+                GARRIRAConfigReader.ConfigHelper ch = (GARRIRAConfigReader.ConfigHelper)Application.Current.Properties["ConfigHelper"];
                 string asllang = SFSettings.getAslLanguage();
                 Configurator.Troubleshoot cRes = ch.getTroubleshootProperties();
                 for (int i = 0; i < cRes.Resources.Length; ++i)
@@ -190,7 +190,7 @@ namespace GalroMex.Controls
                 SFSession.ResourceLaunch = getLaunchPoint();
                 // Start time of the resource, taken before launching it.
                 SFSession.ResourceDurationTime = System.DateTime.Now;
-                HPSFConfigReader.ConfigHelper ch = (HPSFConfigReader.ConfigHelper)Application.Current.Properties["ConfigHelper"];
+                GARRIRAConfigReader.ConfigHelper ch = (GARRIRAConfigReader.ConfigHelper)Application.Current.Properties["ConfigHelper"];
                 Configurator.Troubleshoot cRes = ch.getTroubleshootProperties();
                 // Looked up again by name so type, path and custom settings come from the current
                 // configuration.

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using GalroMex.Data;
 using HP.ActiveSupportLibrary.Issues;
-using HP.ActiveSupportLibrary.Issues.FixableIssues;
 
 namespace GalroMex.DialogWindows
 {
@@ -14,7 +13,7 @@ namespace GalroMex.DialogWindows
     {
         #region PublicVariables
         csSettings SFSettings = new csSettings();
-        GARRIRASession SFSession;
+        HPSFSession SFSession;
         String _strGuid;
         bool bIsFromHistory = false;
         #endregion
@@ -157,10 +156,10 @@ namespace GalroMex.DialogWindows
         {
             try
             {
-                if (System.Windows.Application.Current.Properties["GARRIRA_Session"] != null)
-                    SFSession = (GARRIRASession)System.Windows.Application.Current.Properties["GARRIRA_Session"];
+                if (System.Windows.Application.Current.Properties["HPSF_Session"] != null)
+                    SFSession = (HPSFSession)System.Windows.Application.Current.Properties["HPSF_Session"];
                 else
-                    SFSession = new GARRIRASession(GARRIRASession.LaunchPoint.SIL_P_Component);
+                    SFSession = new HPSFSession(HPSFSession.LaunchPoint.SIL_P_Component);
                 dsActiveCheckRes ds = (dsActiveCheckRes)System.Windows.Application.Current.Properties["ds"];
 
                 // Single quotes are doubled so the GUID cannot break the DataTable filter string.
@@ -170,11 +169,11 @@ namespace GalroMex.DialogWindows
 
                 SFSession.ActionGuid = sGuid;
                 if (severity == "Critical")
-                    SFSession.ActionImportance = GARRIRASession.ActionImportanceEnum.Critical;
+                    SFSession.ActionImportance = HPSFSession.ActionImportanceEnum.Critical;
                 else if (severity == "Recommended")
-                    SFSession.ActionImportance = GARRIRASession.ActionImportanceEnum.Recommended;
+                    SFSession.ActionImportance = HPSFSession.ActionImportanceEnum.Recommended;
                 else
-                    SFSession.ActionImportance = GARRIRASession.ActionImportanceEnum.Info;
+                    SFSession.ActionImportance = HPSFSession.ActionImportanceEnum.Info;
 
                 SFSession.ActionName = (String)drs[0]["Symptom"];
 
@@ -190,32 +189,32 @@ namespace GalroMex.DialogWindows
                 SFSession.ActionSoftPaq = (String)drs[0]["SWSoftPaq"];
                 if ((string)drs[0]["AutoSolution"] == "HPU")
                 {
-                    SFSession.ActionSource = GARRIRASession.ActionSourceEnum.HPU;
-                    SFSession.ActionType = GARRIRASession.ActionTypeEnum.Update;
+                    SFSession.ActionSource = HPSFSession.ActionSourceEnum.HPU;
+                    SFSession.ActionType = HPSFSession.ActionTypeEnum.Update;
                 }
                 else if (string.IsNullOrEmpty((string)drs[0]["AutoSolution"]))
                 {
-                    SFSession.ActionSource = GARRIRASession.ActionSourceEnum.Manual;
-                    SFSession.ActionType = GARRIRASession.ActionTypeEnum.InformationOnly;
+                    SFSession.ActionSource = HPSFSession.ActionSourceEnum.Manual;
+                    SFSession.ActionType = HPSFSession.ActionTypeEnum.InformationOnly;
                 }
                 else
                 {
-                    SFSession.ActionSource = GARRIRASession.ActionSourceEnum.Manual;
+                    SFSession.ActionSource = HPSFSession.ActionSourceEnum.Manual;
                     // "RecommendedInfo" never sets ActionImportance above, so it is logged as Info
                     // while its type becomes Advisory.
                     if (severity == "RecommendedInfo")
-                        SFSession.ActionType = GARRIRASession.ActionTypeEnum.Advisory;
+                        SFSession.ActionType = HPSFSession.ActionTypeEnum.Advisory;
                     else if ((string)drs[0]["AP_InfoUrl"] == "_UPDATE_")
-                        SFSession.ActionType = GARRIRASession.ActionTypeEnum.Update;
+                        SFSession.ActionType = HPSFSession.ActionTypeEnum.Update;
                     else
-                        SFSession.ActionType = GARRIRASession.ActionTypeEnum.UpdateOrSetting;
+                        SFSession.ActionType = HPSFSession.ActionTypeEnum.UpdateOrSetting;
                 }
 
-                SFSession.ActionStatus = GARRIRASession.ActionStatusEnum.Ignored;
+                SFSession.ActionStatus = HPSFSession.ActionStatusEnum.Ignored;
                 SFSession.addActionInfo();
                 // The session is stored back so that one created here persists for later actions.
                 if (SFSession != null)
-                    System.Windows.Application.Current.Properties["GARRIRA_Session"] = SFSession;
+                    System.Windows.Application.Current.Properties["HPSF_Session"] = SFSession;
             }
             catch
             {

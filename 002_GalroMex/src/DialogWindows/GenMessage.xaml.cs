@@ -2,9 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 using System.Windows.Controls.Primitives;
-using IXVEVO.ActiveSupportLibrary.Issues.FixableIssues;
 
 
 namespace GalroMex.DialogWindows

@@ -119,7 +119,7 @@ namespace GalroMex.DialogWindows
 
                 brdMain.LayoutTransform = transform;
                 //Name of the Application
-                txtAppName.Text = (string)Application.Current.Properties["GARRIRA_AppName"];
+                txtAppName.Text = (string)Application.Current.Properties["HPSF_AppName"];
                 //Show window
                 Show();
             }
@@ -130,7 +130,7 @@ namespace GalroMex.DialogWindows
         /// <returns></returns>
         private bool isRebootRequired()
         {
-            return (new IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary()).isWindowsUpdateRebootPending();
+            return (new HP.ActiveSupportLibrary.ActiveSupportLibrary()).isWindowsUpdateRebootPending();
         }
         //Timer, check if updater is running.
         private void timUpdater_Elapsed(object sender, ElapsedEventArgs e)

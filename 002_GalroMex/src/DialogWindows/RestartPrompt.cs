@@ -13,8 +13,8 @@ using System.Printing;
 using System.ComponentModel;
 using Microsoft.Win32;
 
-using IXVEVO.ActiveSupportLibrary;
-using IXVEVO.ActiveSupportLibrary.Scheduler;
+using HP.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary.Scheduler;
 using GalroMex.Classes;
 
 namespace GalroMex.DialogWindows
@@ -49,8 +49,8 @@ namespace GalroMex.DialogWindows
                 this.btnStart.LayoutTransform = new RotateTransform(180);
             }
 
-            this.lblAppName.Content = (string)Application.Current.Properties["GARRIRA_AppName"];
-            this.Title = (string)Application.Current.Properties["GARRIRA_AppName"];
+            this.lblAppName.Content = (string)Application.Current.Properties["HPSF_AppName"];
+            this.Title = (string)Application.Current.Properties["HPSF_AppName"];
 
             string msg = SFSettings.getResourceTranslationXML("MESS_RESTART2");
             // Replaces the whole <DNT>…</DNT> span with the minute count; e.g. "in <DNT>x</DNT>

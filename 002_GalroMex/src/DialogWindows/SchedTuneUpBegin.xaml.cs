@@ -34,8 +34,8 @@ namespace GalroMex.DialogWindows
             }
 
 
-            lblAppName.Content = (string)Application.Current.Properties["GARRIRA_AppName"];
-            this.Title = (string)Application.Current.Properties["GARRIRA_AppName"];
+            lblAppName.Content = (string)Application.Current.Properties["HPSF_AppName"];
+            this.Title = (string)Application.Current.Properties["HPSF_AppName"];
 
 
             string strTitle = SFSettings.getResourceTranslationXML("MESS_TUNE_Beg2");

@@ -4,9 +4,8 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using IXVEVO.ActiveSupportLibrary;
-using IXVEVO.ActiveSupportLibrary.Issues;
-using IXVEVO.ActiveSupportLibrary.Issues.FixableIssues;
+using HP.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary.Issues;
 using GalroMex.Data;
 
 
@@ -19,7 +18,7 @@ namespace GalroMex.DialogWindows
     public partial class SolutionScriptRepair : Window
     {
         private csSettings SFSettings = new csSettings();
-        private IXVEVO.ActiveSupportLibrary.Issues.HPSFSession SFSession;
+        private HP.ActiveSupportLibrary.Issues.HPSFSession SFSession;
 
         private string strGuid = "";
         private BackgroundWorker bgWorker;

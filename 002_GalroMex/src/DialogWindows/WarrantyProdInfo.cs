@@ -8,9 +8,9 @@ using System.Windows.Threading;
 using System.Xml.XPath;
 using System.Management;
 using Configurator;
-using IXVEVO.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary;
 using GalroMex.Classes;
-using IXVEVO.ActiveSupportLibrary.Scheduler;
+using HP.ActiveSupportLibrary.Scheduler;
 using GARRIRAConfigReader;
 
 namespace GalroMex.DialogWindows

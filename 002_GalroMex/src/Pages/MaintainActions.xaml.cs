@@ -23,7 +23,7 @@ namespace GalroMex.Pages
         private bool isUpdating = false;
         private delegate void SetTextCallback();
 
-        private HP.ActiveSupportLibrary.Issues.GARRIRASession SFSession;
+        private HP.ActiveSupportLibrary.Issues.HPSFSession SFSession;
 
         public MaintainActions()
         {
@@ -223,15 +223,15 @@ namespace GalroMex.Pages
                 SFSession.ActionGuid = (string)dr["Guid"];
                 if (severity == "Critical")
                 {
-                    SFSession.ActionImportance = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionImportanceEnum.CRITICAL;
+                    SFSession.ActionImportance = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionImportanceEnum.CRITICAL;
                 }
                 else if (severity == "Recommended")
                 {
-                    SFSession.ActionImportance = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionImportanceEnum.IMPORTANT;
+                    SFSession.ActionImportance = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionImportanceEnum.IMPORTANT;
                 }
                 else
                 {
-                    SFSession.ActionImportance = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionImportanceEnum.TIP;
+                    SFSession.ActionImportance = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionImportanceEnum.TIP;
                 }
                 SFSession.ActionName = (string)dr["Symptom"];
                 SFSession.ActionResult = HP.ActiveSupportLibrary.Issues.FixableIssues.IssueResult.ERROR_SUCCESS;
@@ -240,44 +240,44 @@ namespace GalroMex.Pages
                 // and any other value is a repair whose type follows severity and the info URL.
                 if ((string)dr["AutoSolution"] == "HPU" )
                 {
-                    SFSession.ActionSource = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionSourceEnum.UPDATE;
-                    SFSession.ActionType = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionTypeEnum.UPDATE;
+                    SFSession.ActionSource = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionSourceEnum.UPDATE;
+                    SFSession.ActionType = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionTypeEnum.UPDATE;
                 }
                 else if (string.IsNullOrEmpty((string)dr["AutoSolution"]))
                 {
-                    SFSession.ActionSource = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionSourceEnum.REPAIR;
-                    SFSession.ActionType = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionTypeEnum.IGNORE;
+                    SFSession.ActionSource = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionSourceEnum.REPAIR;
+                    SFSession.ActionType = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionTypeEnum.IGNORE;
                 }
                 else
                 {
-                    SFSession.ActionSource = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionSourceEnum.REPAIR;
+                    SFSession.ActionSource = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionSourceEnum.REPAIR;
                     if (severity == "RecommendedInfo")
                     {
-                        SFSession.ActionType = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionTypeEnum.TIP;
+                        SFSession.ActionType = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionTypeEnum.TIP;
                     }
                     else if ((string)dr["AP_InfoUrl"] == "_UPDATE_")
                     {
-                        SFSession.ActionType = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionTypeEnum.UPDATE;
+                        SFSession.ActionType = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionTypeEnum.UPDATE;
                     }
                     else
                     {
-                        SFSession.ActionType = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionTypeEnum.HELP;
+                        SFSession.ActionType = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionTypeEnum.HELP;
                     }
                 }
                 
                 if (bOnlyDetected)
                 {
-                    SFSession.ActionStatus = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionStatusEnum.DETECT;
+                    SFSession.ActionStatus = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionStatusEnum.DETECT;
                 }
                 else
                 {
-                    SFSession.ActionStatus = HP.ActiveSupportLibrary.Issues.GARRIRASession.ActionStatusEnum.ACTION;
+                    SFSession.ActionStatus = HP.ActiveSupportLibrary.Issues.HPSFSession.ActionStatusEnum.ACTION;
                 }
 
                 SFSession.addActionInfo();
                 // Stored back so later pages reuse this session instead of starting a new one.
                 if (SFSession != null)
-                    Application.Current.Properties["GARRIRA_Session"] = SFSession;
+                    Application.Current.Properties["HPSF_Session"] = SFSession;
 
             }
             catch
@@ -355,13 +355,13 @@ namespace GalroMex.Pages
 
                 // Reuses the session kept in the application properties, or starts one marked as
                 // launched from the desktop.
-                if (Application.Current.Properties["GARRIRA_Session"] != null)
+                if (Application.Current.Properties["HPSF_Session"] != null)
                 {
-                    SFSession = (HP.ActiveSupportLibrary.Issues.GARRIRASession)Application.Current.Properties["GARRIRA_Session"];
+                    SFSession = (HP.ActiveSupportLibrary.Issues.HPSFSession)Application.Current.Properties["HPSF_Session"];
                 }
                 else
                 {
-                    SFSession = new HP.ActiveSupportLibrary.Issues.GARRIRASession(HP.ActiveSupportLibrary.Issues.GARRIRASession.LaunchPoint.DESKTOP);
+                    SFSession = new HP.ActiveSupportLibrary.Issues.HPSFSession(HP.ActiveSupportLibrary.Issues.HPSFSession.LaunchPoint.DESKTOP);
                 }
                         
                 btnActions.IsChecked = true;

@@ -26,9 +26,9 @@ using System.Net.Cache;
 
 using System.Xml.XPath;
 
-using GARRIRA.Utilities;
-using IXVEVO.ActiveSupportLibrary.Issues;
-using IXVEVO.ActiveSupportLibrary.Scheduler;
+using HP.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Scheduler;
 
 using Configurator;
 using GARRIRAConfigReader;
@@ -60,7 +60,7 @@ namespace GalroMex.Pages
         private GARRIRAConfigReader.ConfigHelper configHelper;
         private int iCurrentTaskIndex;
 
-        private GARRIRASession SFSession;
+        private HPSFSession SFSession;
 
         private delegate void SetTextCallback(int iStep, bool bResult);
         private delegate void SetTextCallbackCreateTuneUp(String sCurStep);
@@ -143,8 +143,8 @@ namespace GalroMex.Pages
 
             SetTextCallback dUpdateSteps = new SetTextCallback(updateStepsUI);
             // The two steps are always marked true here. Scan results do not change them.
-            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, dUpdateSteps, (int)MaintainTuneUp.Step.SystemAnalysis, true);
-            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, dUpdateSteps, (int)MaintainTuneUp.Step.ReportResults, true);
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, dUpdateSteps, (int)MaintainTuneup.Step.SystemAnalysis, true);
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, dUpdateSteps, (int)MaintainTuneup.Step.ReportResults, true);
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace GalroMex.Pages
 
             // The next page picks the session up from application properties, as Page_Loaded does
             // here.
-            System.Windows.Application.Current.Properties["GARRIRA_Session"] = SFSession;
+            System.Windows.Application.Current.Properties["HPSF_Session"] = SFSession;
             if ((string)System.Windows.Application.Current.Properties["ScheduledTask"] == "Tuneup")
             {
                 NavigationService.Navigate(new MaintainAnalyzing());
@@ -326,13 +326,13 @@ namespace GalroMex.Pages
         {
             try
             {
-                if (System.Windows.Application.Current.Properties["GARRIRA_Session"] != null)
+                if (System.Windows.Application.Current.Properties["HPSF_Session"] != null)
                 {
-                    SFSession = (GARRIRASession)System.Windows.Application.Current.Properties["GARRIRA_Session"];
+                    SFSession = (HPSFSession)System.Windows.Application.Current.Properties["HPSF_Session"];
                 }
                 else
                 {
-                    SFSession = new GARRIRASession(GARRIRASession.LaunchPoint.Unknown);
+                    SFSession = new HPSFSession(HPSFSession.LaunchPoint.Unknown);
                 }
 
 
@@ -519,7 +519,7 @@ namespace GalroMex.Pages
 
             switch (iStep)
             {
-                case (int)MaintainTuneUp.Step.SystemAnalysis:
+                case (int)MaintainTuneup.Step.SystemAnalysis:
                     imgAnalyzing.IsEnabled = false;
                     imgReport.Visibility = System.Windows.Visibility.Visible;
                     imgReport.IsEnabled = true;
@@ -536,7 +536,7 @@ namespace GalroMex.Pages
                     }
                     break;
 
-                case (int)MaintainTuneUp.Step.ReportResults:
+                case (int)MaintainTuneup.Step.ReportResults:
                     imgReport.IsEnabled = false;
 
                     if (!bResult)
@@ -633,7 +633,7 @@ namespace GalroMex.Pages
                     imgRelated.IsEnabled = false;
 
                     //Create Resource issues row
-                    SFSession.ResourceLaunch = GARRIRASession.ResourceLaunchEnum.CommandLine;
+                    SFSession.ResourceLaunch = HPSFSession.ResourceLaunchEnum.CommandLine;
                     SFSession.ResourceName = sResultType;
 
                     GARRIRAConfigReader.ConfigHelper configHelper = (GARRIRAConfigReader.ConfigHelper)System.Windows.Application.Current.Properties["ConfigHelper"];
@@ -645,13 +645,13 @@ namespace GalroMex.Pages
 
                     if (bResult)
                     {
-                        SFSession.ResourceResult = GARRIRASession.ResourceResultEnum.Pass;
+                        SFSession.ResourceResult = HPSFSession.ResourceResultEnum.Pass;
                         imgRelated.Source = bmpPassed;
                         lblRelated.Content = lblRelated.Content + " - " + HCSettings.getResourceTranslation("COMMON_Pass");
                     }
                     else
                     {
-                        SFSession.ResourceResult = GARRIRASession.ResourceResultEnum.Fail;
+                        SFSession.ResourceResult = HPSFSession.ResourceResultEnum.Fail;
                         imgRelated.Source = bmpUnPassed;
                         lblRelated.Content = lblRelated.Content + " - " + HCSettings.getResourceTranslation("COMMON_Fail");
                     }

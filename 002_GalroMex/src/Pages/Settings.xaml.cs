@@ -6,10 +6,10 @@ using System.Windows.Media;
 using System.Windows.Navigation;
 using System.Diagnostics;
 using Configurator;
-using HPSFConfigReader;
-using IXVEVO.ActiveSupportLibrary.Scheduler;
+using GARRIRAConfigReader;
+using HP.ActiveSupportLibrary.Scheduler;
 using SplashLib;
-using IXVEVO.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary;
 
 namespace GalroMex.Pages
 {

@@ -7,10 +7,9 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml;
 
-using IXVEVO.ActiveSupportLibrary;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary.Issues;
 using GalroMex.Data;
-using GalroMex.Objects;
 using System.Windows.Interop;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;

@@ -4,13 +4,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 using System.ComponentModel;
 using System.Timers;
 using GARRIRAConfigReader;
 using System.Windows.Media.Imaging;
-using IXVEVO.ActiveSupportLibrary;
-using IXVEVO.ActiveSupportLibrary.Constants;
+using HP.ActiveSupportLibrary;
 
 namespace GalroMex.Pages
 {
@@ -19,17 +18,17 @@ namespace GalroMex.Pages
 	/// </summary>
 	public partial class MaintainAnalyzing : Page
 	{
-		IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary api = new IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary();
+		HP.ActiveSupportLibrary.ActiveSupportLibrary api = new HP.ActiveSupportLibrary.ActiveSupportLibrary();
         BackgroundWorker bgHPU, bgScan;
         csSettings HCSettings = new csSettings();
-        IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession.AnalysisTypeEnum _analysisType;
+        HP.ActiveSupportLibrary.Issues.HPSFSession.AnalysisTypeEnum _analysisType;
         DateTime dateStart;
 
         BitmapImage biFail, biOk, biRec;
         System.Timers.Timer timComplete;
         System.Timers.Timer acProgTimer;
         bool bHpuRan, bHasDownloaded, bHasGathered, bHasAnalyzed, bInternetOk, bHasStarted;
-        IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession SFSession;
+        HP.ActiveSupportLibrary.Issues.HPSFSession SFSession;
 
         DialogWindows.RestartPrompt rp;
 
@@ -62,13 +61,13 @@ namespace GalroMex.Pages
         {
             // A session left by an earlier page is reused so this analysis is added to the same
             // record. Otherwise a new one is started with LaunchPoint.Other.
-            if (Application.Current.Properties["GARRIRA_Session"] != null)
+            if (Application.Current.Properties["HPSF_Session"] != null)
             {
-                SFSession = (IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession)Application.Current.Properties["GARRIRA_Session"];
+                SFSession = (HP.ActiveSupportLibrary.Issues.HPSFSession)Application.Current.Properties["HPSF_Session"];
             }
             else
             {
-                SFSession = new IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession(GARRIRASession.LaunchPoint.Other);
+                SFSession = new HP.ActiveSupportLibrary.Issues.HPSFSession(HPSFSession.LaunchPoint.Other);
             }
 
             SFSession.AnalysisType = _analysisType;
@@ -138,13 +137,13 @@ namespace GalroMex.Pages
                 bInternetOk = HCSettings.isInternetConnected();
                 ts = DateTime.Now - dateStart;
 
-                if (Application.Current.Properties["GARRIRA_Session"] != null)
+                if (Application.Current.Properties["HPSF_Session"] != null)
                 {
-                    SFSession = (IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession)Application.Current.Properties["GARRIRA_Session"];
+                    SFSession = (HP.ActiveSupportLibrary.Issues.HPSFSession)Application.Current.Properties["HPSF_Session"];
                 }
                 else
                 {
-                    SFSession = new IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession(GARRIRASession.LaunchPoint.Other);
+                    SFSession = new HP.ActiveSupportLibrary.Issues.HPSFSession(HPSFSession.LaunchPoint.Other);
                 }
 
                 SFSession.AnalysisType = _analysisType;
@@ -200,7 +199,7 @@ namespace GalroMex.Pages
             SFSession.addAnalysisInfo();
 
             // Save the session information
-            Application.Current.Properties["GARRIRA_Session"] = SFSession;
+            Application.Current.Properties["HPSF_Session"] = SFSession;
 
             // Step 5 is always reported as passed here. Any phase the timer missed is filled in as
             // failed by updateStepsUI.
@@ -433,18 +432,18 @@ namespace GalroMex.Pages
         // Event PageLoad, when the page is open
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            _analysisType = IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession.AnalysisTypeEnum.ManualScan;
+            _analysisType = HP.ActiveSupportLibrary.Issues.HPSFSession.AnalysisTypeEnum.ManualScan;
 
             // Any scheduled task other than "Tuneup" is recorded as AnalysisSchedule.
             if (!String.IsNullOrEmpty((string)Application.Current.Properties["ScheduledTask"]))
             {
                 if ((string)Application.Current.Properties["ScheduledTask"] == "Tuneup")
                 {
-                    _analysisType = IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession.AnalysisTypeEnum.TuneupScan;
+                    _analysisType = HP.ActiveSupportLibrary.Issues.HPSFSession.AnalysisTypeEnum.TuneupScan;
                 }
                 else // default
                 {
-                    _analysisType = IXVEVO.ActiveSupportLibrary.Issues.GARRIRASession.AnalysisTypeEnum.AnalysisSchedule;
+                    _analysisType = HP.ActiveSupportLibrary.Issues.HPSFSession.AnalysisTypeEnum.AnalysisSchedule;
                 }
             }
 

@@ -57,7 +57,7 @@ namespace GalroMex.Classes.General
                     bHasStartedUpdating = false;
                     Scheduler sh = new Scheduler();
 
-                    HPSFConfigReader.ConfigHelper config = ((HPSFConfigReader.ConfigHelper)System.Windows.Application.Current.Properties["ConfigHelper"]);
+                    GARRIRAConfigReader.ConfigHelper config = ((GARRIRAConfigReader.ConfigHelper)System.Windows.Application.Current.Properties["ConfigHelper"]);
                     String wait = "";
                     
                     if(!isHpu)

@@ -10,7 +10,7 @@ using System.Windows.Data;
 using System.Diagnostics;     
 using System.Management;          
 
-using IXVEVO.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary;
 
 using GalroMex.Classes;
 using GalroMex.Classes.SystemInfo;

@@ -15,7 +15,7 @@ namespace GalroMex.Controls.TaskbarNotify
         bool reallyCloseWindow = false;
 
 
-        GARRIRATaskbarNotifier taskbarNotifier;
+        HPSFTaskbarNotifier taskbarNotifier;
 
         /// <summary>
         /// Constructing the window shows the pop-up at once; the notifier is created only for the
@@ -27,14 +27,14 @@ namespace GalroMex.Controls.TaskbarNotify
             switch (bm)
             {
                 case BaloonMessages.ChatMessageReceived:
-                    taskbarNotifier = new GARRIRATaskbarNotifier();
+                    taskbarNotifier = new HPSFTaskbarNotifier();
                     taskbarNotifier.Show();
                     // The msg argument is never used; the notice text is fixed.
                     taskbarNotifier.NotifyContent.Add(new NotifyObject("New message received from Northwind Chat", "Northwind Total Care Assistant", "/Resources/Shared/PeopletalkingColor.png"));
                     taskbarNotifier.Notify();
                     break;
                 case BaloonMessages.HealthAnalysisComplete:
-                    taskbarNotifier = new GARRIRATaskbarNotifier();
+                    taskbarNotifier = new HPSFTaskbarNotifier();
                     taskbarNotifier.Show();
                     taskbarNotifier.NotifyContent.Add(new NotifyObject("Northwind Support Framwork Tune-Up has completed. There are important action needed.", "Northwind Total Care Assistant", "/Resources/Images/Important.png"));
                     taskbarNotifier.Notify();
@@ -53,7 +53,7 @@ namespace GalroMex.Controls.TaskbarNotify
 
         }
 
-        public GARRIRATaskbarNotifier TaskbarNotifier
+        public HPSFTaskbarNotifier TaskbarNotifier
         {
             get { return taskbarNotifier; }
         }

@@ -12,8 +12,6 @@ using GalroMex.Data;
 using HP.ActiveSupportLibrary.Issues;
 using GalroMex.Classes;
 using HP.ActiveSupportLibrary;
-using HPSF_Utilities;
-using HPSF_Utilities_Settings;
 
 namespace GalroMex.Pages.Assist
 /// <summary>
@@ -69,7 +67,7 @@ namespace GalroMex.Pages.Assist
         {
             // Marks that an analysis was run. btnCancel_Click resets this to 0.
             SFSession.AssistAnalysis = 1;
-            HPSFConfigReader.ConfigHelper config = new HPSFConfigReader.ConfigHelper(true);
+            GARRIRAConfigReader.ConfigHelper config = new GARRIRAConfigReader.ConfigHelper(true);
             string scanType = config.getMaintainProperties().AnalysisSection.GAScanType;
             string scanFreq = config.getMaintainProperties().AnalysisSection.GAScanFreq;
 

@@ -5,13 +5,7 @@ using HP.ActiveSupportLibrary.Issues;
 using GalroMex;
 using GalroMex.Controls;
 using GalroMex.DialogWindows;
-using GalroMex.Pages.DialogInformation;
 using GalroMex.Pages.Assist;
-using GalroMex.Pages.Dashboard;
-using GalroMex.Pages.Diagnose;
-using GalroMex.Pages.Dialogs;
-using GalroMex.Pages.Interactions;
-using GalroMex.Pages.Settings;
 using GalroMex.Classes;
 
 namespace GalroMex.Pages.Assist
@@ -28,7 +22,7 @@ namespace GalroMex.Pages.Assist
         private bool bIsFromPrevious;
         private chatWrapper.RemoteAssistOption remOption;
         private string strPreviousCaseID;
-        private HP.ActiveSupportLibrary.Issues.GARRIRASession SFSession;
+        private HP.ActiveSupportLibrary.Issues.HPSFSession SFSession;
         private ucChatControl ucChat;
         private RegistrationInfo regInfo;
 
@@ -162,16 +156,16 @@ namespace GalroMex.Pages.Assist
         private void addExitSession()
         {
             //Add Exit Session Data, if a session exists
-            if (Application.Current.Properties["GARRIRA_Session"] != null)
+            if (Application.Current.Properties["HPSF_Session"] != null)
             {
-                SFSession = (HP.ActiveSupportLibrary.Issues.GARRIRASession)Application.Current.Properties["GARRIRA_Session"];
+                SFSession = (HP.ActiveSupportLibrary.Issues.HPSFSession)Application.Current.Properties["HPSF_Session"];
                 // 0 marks an abnormal exit; every call resets the value to 0.
                 SFSession.AssistSurvey = 0; //default = Exited Abnormally; 1 = exited norm
                 TimeSpan ts = DateTime.Now - SFSession.AssistDurationTime;
                 SFSession.AssistDuration = ts.Days.ToString() + "." + ts.Hours.ToString() + "." + ts.Minutes.ToString() + "." + ts.Seconds.ToString();
                 // Writes the updated session back under the same key so later readers get the new
                 // duration.
-                Application.Current.Properties["GARRIRA_Session"] = SFSession;
+                Application.Current.Properties["HPSF_Session"] = SFSession;
 
                 // The feedback dialog is modal and blocks until closed. Back sets the flag to
                 // "false" first, so leaving by Back never prompts.

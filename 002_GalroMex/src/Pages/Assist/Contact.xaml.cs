@@ -6,17 +6,16 @@ using System.Windows.Navigation;
 using GalroMex.Classes;
 using System.ComponentModel;
 using System.Diagnostics;
-using HPSFConfigReader;
+using GARRIRAConfigReader;
 using Configurator;
 using System.Management;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 using System.Xml.Serialization;
 using System.IO;
 using System.Text;
 using System.Xml;
-using GalroMex.HPSALibrary ;
 
-using IXVEVO.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary;
 using GalroMex.DialogWindows;
 using GalroMex;
 
@@ -300,7 +299,7 @@ namespace GalroMex.Pages.Assist
                 else
                 {
                     cbxLocation.SelectedIndex = iSelectCountry;
-                    IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary ASL = new ActiveSupportLibrary();
+                    HP.ActiveSupportLibrary.ActiveSupportLibrary ASL = new ActiveSupportLibrary();
                     // The chosen country is passed on to ActiveSupportLibrary only when one was
                     // found.
                     ASL.setHPSFCountry(countryIso);
@@ -695,7 +694,7 @@ namespace GalroMex.Pages.Assist
                     regInfo.saveRegInfo();
                     Application.Current.Properties["SaveRegistrationInfo"] = false;
 
-                    IXVEVO.ActiveSupportLibrary.ActiveSupportLibrary ASL = new ActiveSupportLibrary();
+                    HP.ActiveSupportLibrary.ActiveSupportLibrary ASL = new ActiveSupportLibrary();
                     ASL.setHPSFCountry(countryIso);
                     txtSelectCountry.Visibility = System.Windows.Visibility.Collapsed;
                     brdContacts.Visibility = System.Windows.Visibility.Visible;

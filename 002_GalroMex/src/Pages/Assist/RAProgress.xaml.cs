@@ -10,7 +10,7 @@ using System.Timers;
 using System.Xml;
 using System.Net;
 using Configurator;
-using HPSFConfigReader;
+using GARRIRAConfigReader;
 
 namespace GalroMex.Pages.Assist
 {

@@ -42,7 +42,7 @@ namespace GalroMex.Pages.Assist
         private RemoteAssistVoiceConsumer.ClientServices ClientServicesVoiceCons;
 
         private GalroMex.Classes.RegistrationInfo regInfo;
-        private GARRIRASession SFSession;
+        private HPSFSession SFSession;
         private csSettings SFSettings = new csSettings();
         private bool isConsumerQueue;
 
@@ -75,7 +75,7 @@ namespace GalroMex.Pages.Assist
         {
             // The session is written back even if loading never finished, so changes made by
             // doLoading are kept for the next page.
-            Application.Current.Properties["GARRIRA_Session"] = SFSession;
+            Application.Current.Properties["HPSF_Session"] = SFSession;
             try
             {
                 BelneVel parentWin = (BelneVel)System.Windows.Application.Current.MainWindow;
@@ -140,13 +140,13 @@ namespace GalroMex.Pages.Assist
         {
             // The session is reused from application properties when present. Unloaded stores it
             // back, so the assist timing and new-request flags carry over to later pages.
-            if (System.Windows.Application.Current.Properties["GARRIRA_Session"] != null)
+            if (System.Windows.Application.Current.Properties["HPSF_Session"] != null)
             {
-                SFSession = ((GARRIRASession)System.Windows.Application.Current.Properties["GARRIRA_Session"]);
+                SFSession = ((HPSFSession)System.Windows.Application.Current.Properties["HPSF_Session"]);
             }
             else
             {
-                SFSession = new GARRIRASession(GARRIRASession.LaunchPoint.NotSet);
+                SFSession = new HPSFSession(HPSFSession.LaunchPoint.NotSet);
             }
             SFSession.AssistDurationTime = DateTime.Now;
             // This defaults to a new request. hyp_Click sets it to 0 when an existing case is

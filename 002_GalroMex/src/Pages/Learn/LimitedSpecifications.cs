@@ -14,8 +14,8 @@ using System.Printing;
 using System.Timers;
 
 using Configurator;
-using IXVEVO.ActiveSupportLibrary;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary;
+using HP.ActiveSupportLibrary.Issues;
 using GARRIRAConfigReader;
 using GalroMex.Classes;
 namespace GalroMex.Pages.Learn

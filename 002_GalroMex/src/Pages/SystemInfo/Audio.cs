@@ -22,9 +22,9 @@ public partial class Audio : DockPanel
         // Loaded can fire again when the page re-enters the visual tree. Clearing first keeps the
         // panels from holding duplicate controls.
         spHealth.Children.Clear();
-        spHealth.Children.Add(new Controls.ucCategoryHealth(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.Audio));
+        spHealth.Children.Add(new Controls.ucCategoryHealth(HP.ActiveSupportLibrary.Issues.SupportCategories.Audio));
         spResources.Children.Clear();
-        spResources.Children.Add(new Controls.ucCategoryResource(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.Audio));
+        spResources.Children.Add(new Controls.ucCategoryResource(HP.ActiveSupportLibrary.Issues.SupportCategories.Audio));
     }
 
     private void getAudioInfo()

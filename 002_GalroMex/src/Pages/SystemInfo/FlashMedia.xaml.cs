@@ -4,7 +4,7 @@ using System.Windows.Data;
 using System.Xml;
 using GalroMex.Controls;
 using GalroMex.DialogWindows;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 
 namespace GalroMex.Pages.SystemInfo
 {
@@ -45,10 +45,10 @@ namespace GalroMex.Pages.SystemInfo
         {
                 //Health Panel
                 spHealth.Children.Clear();
-                spHealth.Children.Add(new ucCategoryHealth(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.FlashMediaReader));
+                spHealth.Children.Add(new ucCategoryHealth(HP.ActiveSupportLibrary.Issues.SupportCategories.FlashMediaReader));
                 //Resources Panel
                 spResources.Children.Clear();
-                spResources.Children.Add(new ucCategoryResource(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.FlashMediaReader));
+                spResources.Children.Add(new ucCategoryResource(HP.ActiveSupportLibrary.Issues.SupportCategories.FlashMediaReader));
             
         }
     }

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using GalroMex.Controls;
 using GalroMex.DialogWindows;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 using System.Windows.Threading;
 using System.Timers;
 
@@ -29,10 +29,10 @@ namespace GalroMex.Pages.SystemInfo
         {
             //Health Panel
             spHealth.Children.Clear();
-            spHealth.Children.Add(new ucCategoryHealth(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.Power));
+            spHealth.Children.Add(new ucCategoryHealth(HP.ActiveSupportLibrary.Issues.SupportCategories.Power));
             //Resources Panel
             spResources.Children.Clear();
-            spResources.Children.Add(new ucCategoryResource(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.Power));
+            spResources.Children.Add(new ucCategoryResource(HP.ActiveSupportLibrary.Issues.SupportCategories.Power));
 
 
 

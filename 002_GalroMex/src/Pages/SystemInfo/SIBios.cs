@@ -1,13 +1,9 @@
 using System;
-using GalroMex.Controls.Headers.SystemInfo;
 using System.Windows.Controls;
 using System.Windows;
 using System.Xml;
-using GalroMex.Structs;
 using System.Windows.Data;
-using GalroMex.Controls.Headers;
 using GalroMex.Controls;
-using GalroMex.Utilities;
 using System.Management;
 using GalroMex.DialogWindows;
 using HP.ActiveSupportLibrary;

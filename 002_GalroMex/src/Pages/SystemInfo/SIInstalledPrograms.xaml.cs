@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using GalroMex.Controls;
 using GalroMex.DialogWindows;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 using System.Management;
 using System.Diagnostics.Eventing.Reader;
 using System.Xml;
@@ -80,10 +80,10 @@ namespace GalroMex.Pages.SystemInfo
 			
             //Health Panel
             spHealth.Children.Clear();
-            spHealth.Children.Add(new ucCategoryHealth(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.Software));
+            spHealth.Children.Add(new ucCategoryHealth(HP.ActiveSupportLibrary.Issues.SupportCategories.Software));
 			//Resources Panel
             spResources.Children.Clear();
-            spResources.Children.Add(new ucCategoryResource(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.Software));
+            spResources.Children.Add(new ucCategoryResource(HP.ActiveSupportLibrary.Issues.SupportCategories.Software));
             // BIOS Date has some funny characters. Clean them up.
             try
             {

@@ -7,7 +7,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using GalroMex.Controls;
 using GalroMex.DialogWindows;
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 using System.Xml;
 
 namespace GalroMex.Pages.SystemInfo
@@ -31,10 +31,10 @@ namespace GalroMex.Pages.SystemInfo
             loadMouseInfo();
             //Health Panel
             spHealth.Children.Clear();
-            spHealth.Children.Add(new ucCategoryHealth(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.Keyboard));
+            spHealth.Children.Add(new ucCategoryHealth(HP.ActiveSupportLibrary.Issues.SupportCategories.Keyboard));
             //Resources Panel
             spResources.Children.Clear();
-            spResources.Children.Add(new ucCategoryResource(IXVEVO.ActiveSupportLibrary.Issues.SupportCategories.Keyboard));
+            spResources.Children.Add(new ucCategoryResource(HP.ActiveSupportLibrary.Issues.SupportCategories.Keyboard));
         }
         /// <summary>
         /// Assigns data to the XML data providers

@@ -6,12 +6,7 @@ using System.Windows.Data;
 using System.Xml;
 using Configurator;
 using HP.ActiveSupportLibrary;
-using HP.ActiveSupportLibrary.Data;
-using HP.ActiveSupportLibrary.Foundation;
-using HP.ActiveSupportLibrary.Data.Predefined;
 using GalroMex.Controls;
-using HP.ActiveSupportLibrary.Utils;
-using GalroMex.Utils;
 
 namespace GalroMex.Pages.SystemInfo
 {

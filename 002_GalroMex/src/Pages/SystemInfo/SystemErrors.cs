@@ -1,4 +1,4 @@
-using IXVEVO.ActiveSupportLibrary.Issues;
+using HP.ActiveSupportLibrary.Issues;
 using GalroMex.Controls;
 using System.Runtime.CompilerServices;
 using System.Windows;

@@ -1,14 +1,8 @@
 using GalroMex.Controls;
 using System.Windows;
 using System.Windows.Controls;
-using GalroMex.Data.dsResourceTypes;
 using HP.ActiveSupportLibrary;
-using GalroMex.Controls.Headers.SystemInfo;
-using GalroMex.Structs;
-using GalroMex.Utilities;
-using GalroMex.Controls.Headers;
 using System.Management;
-using GalroMex.Controls.SubControls;
 
 namespace GalroMex.Pages.SystemInfo
 {

@@ -1,0 +1,11 @@
+using System;
+
+namespace GalroMex.Classes.SystemInfo
+{
+    /// <summary>
+    /// An installed program.
+    /// </summary>
+    public class SoftwareItem
+    {
+    }
+}

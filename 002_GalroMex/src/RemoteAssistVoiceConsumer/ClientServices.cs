@@ -1,0 +1,11 @@
+using System;
+
+namespace GalroMex.RemoteAssistVoiceConsumer
+{
+    /// <summary>
+    /// Client of the remote assistance voice service.
+    /// </summary>
+    public partial class ClientServices : System.Web.Services.Protocols.SoapHttpClientProtocol
+    {
+    }
+}

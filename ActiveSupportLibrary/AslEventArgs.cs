@@ -1,0 +1,11 @@
+using System;
+
+namespace HP.ActiveSupportLibrary
+{
+    /// <summary>
+    /// Data of a change that the support library reports.
+    /// </summary>
+    public class AslEventArgs : EventArgs
+    {
+    }
+}

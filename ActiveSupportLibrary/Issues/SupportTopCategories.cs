@@ -1,0 +1,9 @@
+namespace HP.ActiveSupportLibrary.Issues
+{
+    /// <summary>
+    /// Top-level groups of the troubleshooting area.
+    /// </summary>
+    public enum SupportTopCategories
+    {
+    }
+}
