@@ -1,4 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Management;
+using Microsoft.Win32;
 
 namespace HP.ActiveSupportLibrary
 {
@@ -7,5 +11,347 @@ namespace HP.ActiveSupportLibrary
     /// </summary>
     public class ActiveSupportLibrary : Scheduler.Scheduler
     {
+        private const string EventSource = "HP Support Framework";
+        private const string ProgressKey = @"Software\MellaDor\HPActiveSupport\HPSF\Progress";
+        private const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+        private const string RebootRequiredKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\RebootRequired";
+
+        /// <summary>
+        /// Raised when the status of the issues or their actions changes.
+        /// </summary>
+        public event ASLApplication_StatusChange ASLChangeEvent;
+
+        /// <summary>
+        /// A library that does not watch the status of the issues.
+        /// </summary>
+        public ActiveSupportLibrary()
+        {
+        }
+
+        /// <summary>
+        /// A library that watches the status of the issues and raises ASLChangeEvent when it changes.
+        /// </summary>
+        public ActiveSupportLibrary(bool watchStatus)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Writes the exception to the Application event log.
+        /// </summary>
+        public void writeExceptionToEventViewer(Exception ex)
+        {
+            EventLog.WriteEntry(EventSource, ex.ToString(), EventLogEntryType.Error);
+        }
+
+        /// <summary>
+        /// Starts the help updater installed beside the assistant.
+        /// </summary>
+        public void runHPHelpUpdater()
+        {
+            string updater = AppDomain.CurrentDomain.BaseDirectory + "HPHelpUpdater.exe";
+            if (File.Exists(updater))
+            {
+                Process.Start(updater);
+            }
+        }
+
+        /// <summary>
+        /// Publishes the issue being worked on, its step ("1" download, "2" install) and the download
+        /// percentage under the HPSF Progress key of the registry.
+        /// </summary>
+        public void setActionProgress(string issueGuid, string step, string downloadPercent)
+        {
+            using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+            using (RegistryKey progress = hklm.CreateSubKey(ProgressKey))
+            {
+                progress.SetValue("Action", issueGuid);
+                progress.SetValue("Step", step);
+                progress.SetValue("DownloadPercent", downloadPercent);
+            }
+        }
+
+        /// <summary>
+        /// Opens the Uninstall key of the 64-bit registry view.
+        /// </summary>
+        public RegistryKey GetApplicationsOn64()
+        {
+            return RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(UninstallKey);
+        }
+
+        /// <summary>
+        /// Tells whether Windows Update waits for a restart.
+        /// </summary>
+        public bool isWindowsUpdateRebootPending()
+        {
+            using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+            using (RegistryKey rebootRequired = hklm.OpenSubKey(RebootRequiredKey))
+            {
+                return rebootRequired != null;
+            }
+        }
+
+        /// <summary>
+        /// Creates a System Restore point; false when Windows did not create it.
+        /// </summary>
+        public bool createRestorePoint(string description)
+        {
+            try
+            {
+                using (ManagementClass systemRestore = new ManagementClass(@"\\.\root\default", "SystemRestore", null))
+                {
+                    ManagementBaseObject args = systemRestore.GetMethodParameters("CreateRestorePoint");
+                    args["Description"] = description;
+                    args["RestorePointType"] = 0; // APPLICATION_INSTALL
+                    args["EventType"] = 100; // BEGIN_SYSTEM_CHANGE
+                    ManagementBaseObject result = systemRestore.InvokeMethod("CreateRestorePoint", args, null);
+                    return Convert.ToUInt32(result["ReturnValue"]) == 0;
+                }
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Stores the country (ISO 3166 two-letter code) of the user.
+        /// </summary>
+        public void setHPSFCountry(string countryIso)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stores whether usage data may be sent.
+        /// </summary>
+        public void setHCSendData(bool sendData)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stores the health analysis frequency ("Daily", a number of days, or "Never").
+        /// </summary>
+        public void setHCFrequency(string frequency)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stores the index of the time range of the health analysis.
+        /// </summary>
+        public void setHCTime(string timeIndex)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stores the auto-install choice ("0" never, "1" choose, "2" auto, "3" auto and recommended).
+        /// </summary>
+        public void setSFAutoInstall(string autoInstall)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stores the tune-up schedule: frequency, time range index and day.
+        /// </summary>
+        public void setSFTuneUpSchedule(string frequency, string timeIndex, string day)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stores now as the time of the last tune-up.
+        /// </summary>
+        public void setTuneUpLastRun()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Collects the system inventory into SystemInfoSI.xml.
+        /// </summary>
+        public void loadSystemInformation()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Tells whether the system inventory has still to be collected.
+        /// </summary>
+        public bool isSystemInfoScanNeeded()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Tells whether the system inventory is being collected.
+        /// </summary>
+        public bool isSystemInfoRunning()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Identity of this computer from the system inventory.
+        /// </summary>
+        public HPSystemInformation getSystemInformation()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Runs the health check scan in the language given.
+        /// </summary>
+        public void runHealthCheckScan(string language)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Runs the health check scan in the language given, with its final scan at once.
+        /// </summary>
+        public void runHealthCheckScan(string language, bool finalScanNow)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Tells whether the health check scan is running.
+        /// </summary>
+        public bool isHCRunning()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stops the health check scan.
+        /// </summary>
+        public void stopHCScan()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Date of the last health check scan.
+        /// </summary>
+        public DateTime getHCScanDate()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Gets the update packages that apply to this computer.
+        /// </summary>
+        public void getHPUPackages(bool isAdmin)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stops getting the update packages.
+        /// </summary>
+        public void stopHPUGetPackages()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Scans again for one issue.
+        /// </summary>
+        public void runHealthCheckSingleScan(string issueGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Runs the solution of one issue in the mode given; true when it ran.
+        /// </summary>
+        public bool runHealthCheckSolution(string issueGuid, string mode, bool interactive)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Records that the fix of the issue failed.
+        /// </summary>
+        public void saveFailedIssue(string issueGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Takes the issue out of the issue lists.
+        /// </summary>
+        public void removeIssueFromUI(string issueGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Ignores the issue until the date given (month/day/year).
+        /// </summary>
+        public void saveIgnoredIssue(string issueGuid, string untilDate)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stops ignoring the issue.
+        /// </summary>
+        public void removeIgnoredIssue(string issueGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Adds a solution run to the history log of solutions.
+        /// </summary>
+        public void addHCSolutionToLog(string issueGuid, string date, string runCount, string status, string solutionType, string symptom)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Adds a SoftPaq install to the history log of SoftPaqs.
+        /// </summary>
+        public void logSoftPaqResults(DateTime date, string result, string issueGuid, string softPaq, string title)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Runs the battery test; its results are kept for getBatteryCheckResults.
+        /// </summary>
+        public void runBatteryCheckTest()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Results of the last battery test, one for each battery.
+        /// </summary>
+        public BCResults[] getBatteryCheckResults()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Registers the assistant for remote assistance by an agent.
+        /// </summary>
+        public void regRemAssistance()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Ends the registration for remote assistance.
+        /// </summary>
+        public void unregRemAssistance()
+        {
+            throw new NotImplementedException();
+        }
     }
 }
