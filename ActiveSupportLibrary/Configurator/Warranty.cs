@@ -7,5 +7,7 @@ namespace Configurator
     /// </summary>
     public class Warranty
     {
+        /// <summary>"1" when the warranty button is shown.</summary>
+        public string Button { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 
 namespace GARRIRAConfigReader
 {
@@ -7,5 +8,28 @@ namespace GARRIRAConfigReader
     /// </summary>
     public class ContactHelper
     {
+        /// <summary>
+        /// The contact services of the current country, as Configurator.ServiceProperties.
+        /// </summary>
+        public ArrayList getContactServices()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The warranties of the computer, as Configurator.WarrantyProperties.
+        /// </summary>
+        public ArrayList getWarrantyBoxServices()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Path of the disclaimer text file of a contact service in a country.
+        /// </summary>
+        public string loadDiscFilename(string serviceName, string countryCode)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -92,5 +92,204 @@ namespace HP.ActiveSupportLibrary.Issues
             UpdateOrSetting,
             Solution
         }
+
+        public enum AssistTimeFrameEnum
+        {
+            MoreThanSixMonthsAgo,
+            PastWeekToSixMonths,
+            LastWeek
+        }
+
+        public enum ResourceTypeEnum
+        {
+            NotAvailable
+        }
+
+        private readonly LaunchPoint launchPoint;
+
+        /// <summary>
+        /// Starts a new session launched from the given point.
+        /// </summary>
+        public HPSFSession(LaunchPoint launchPoint)
+        {
+            this.launchPoint = launchPoint;
+        }
+
+        /// <summary>
+        /// Starts a session, taking up the one saved by saveTempSession when loadTempSession is true.
+        /// </summary>
+        public HPSFSession(bool loadTempSession)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>Contact used for assistance: a contact service name, "Phone", "HPRemoteText" or "HPRemoteVoice".</summary>
+        public string AssistContact { get; set; }
+
+        /// <summary>Category of the problem described.</summary>
+        public SupportCategories AssistCategory { get; set; }
+
+        /// <summary>When the problem began.</summary>
+        public AssistTimeFrameEnum AssistTimeFrame { get; set; }
+
+        /// <summary>Country of the assistance request.</summary>
+        public string AssistLocation { get; set; }
+
+        /// <summary>Problem description as typed.</summary>
+        public string AssistProblemText { get; set; }
+
+        /// <summary>Length of the assistance, as days.hours.minutes.seconds.</summary>
+        public string AssistDuration { get; set; }
+
+        /// <summary>Time the assistance began.</summary>
+        public DateTime AssistDurationTime { get; set; }
+
+        /// <summary>1 for a new request, 0 for an existing case.</summary>
+        public int AssistNewRequest { get; set; }
+
+        /// <summary>1 when an analysis ran for the request.</summary>
+        public int AssistAnalysis { get; set; }
+
+        /// <summary>1 when contact information was given.</summary>
+        public int AssistInformation { get; set; }
+
+        /// <summary>1 when the session ended normally and the survey was offered, else 0.</summary>
+        public int AssistSurvey { get; set; }
+
+        /// <summary>Survey id of the assistance.</summary>
+        public string AssistSurveyID { get; set; }
+
+        /// <summary>Case id of the remote assistance.</summary>
+        public string AssistSessionCaseID { get; set; }
+
+        /// <summary>What started the analysis.</summary>
+        public AnalysisTypeEnum AnalysisType { get; set; }
+
+        /// <summary>Seconds spent reaching the server.</summary>
+        public string AnalysisServer { get; set; }
+
+        /// <summary>Seconds spent downloading.</summary>
+        public string AnalysisDownload { get; set; }
+
+        /// <summary>Seconds spent gathering system data.</summary>
+        public string AnalysisGather { get; set; }
+
+        /// <summary>Seconds spent analyzing.</summary>
+        public string AnalysisAnalyze { get; set; }
+
+        /// <summary>Seconds spent reporting.</summary>
+        public string AnalysisReport { get; set; }
+
+        /// <summary>Name of the resource launched.</summary>
+        public string ResourceName { get; set; }
+
+        /// <summary>Where the resource was launched from.</summary>
+        public ResourceLaunchEnum ResourceLaunch { get; set; }
+
+        /// <summary>Kind of the resource.</summary>
+        public ResourceTypeEnum ResourceType { get; set; }
+
+        /// <summary>Type of the resource as the configuration names it.</summary>
+        public string ResourceTypeString { get; set; }
+
+        /// <summary>"1" when the resource has its own UI, else "0".</summary>
+        public string ResourceIsCustomUI { get; set; }
+
+        /// <summary>Outcome of the resource.</summary>
+        public ResourceResultEnum ResourceResult { get; set; }
+
+        /// <summary>Length of the resource's run.</summary>
+        public string ResourceDuration { get; set; }
+
+        /// <summary>Time the resource was launched.</summary>
+        public DateTime ResourceDurationTime { get; set; }
+
+        /// <summary>GUID of the issue acted on.</summary>
+        public string ActionGuid { get; set; }
+
+        /// <summary>Name of the issue acted on.</summary>
+        public string ActionName { get; set; }
+
+        /// <summary>SoftPaq that fixes the issue, if any.</summary>
+        public string ActionSoftPaq { get; set; }
+
+        /// <summary>Importance of the issue.</summary>
+        public ActionImportanceEnum ActionImportance { get; set; }
+
+        /// <summary>Outcome of the action.</summary>
+        public FixableIssues.IssueResult ActionResult { get; set; }
+
+        /// <summary>What found the issue.</summary>
+        public ActionSourceEnum ActionSource { get; set; }
+
+        /// <summary>State of the action.</summary>
+        public ActionStatusEnum ActionStatus { get; set; }
+
+        /// <summary>Kind of the action.</summary>
+        public ActionTypeEnum ActionType { get; set; }
+
+        /// <summary>
+        /// Adds the Assist values to the session.
+        /// </summary>
+        public void addGetAssistInfo()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Adds the Analysis values to the session.
+        /// </summary>
+        public void addAnalysisInfo()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Adds the Resource values to the session.
+        /// </summary>
+        public void addResourceInfo()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Adds the Action values to the session.
+        /// </summary>
+        public void addActionInfo()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Sets the result of the action recorded for the issue.
+        /// </summary>
+        public void updateActionStatus(string issueId, FixableIssues.IssueResult result)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Saves the session so that a restart can take it up.
+        /// </summary>
+        public void saveTempSession()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Deletes the session saved by saveTempSession.
+        /// </summary>
+        public void deleteTempSession()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Saves the session's record and, unless keepOpen, ends the session.
+        /// </summary>
+        public void closeSaveSession(bool keepOpen)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

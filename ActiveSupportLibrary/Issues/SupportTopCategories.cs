@@ -5,5 +5,15 @@ namespace HP.ActiveSupportLibrary.Issues
     /// </summary>
     public enum SupportTopCategories
     {
+        AllParts,
+        Specifications,
+        GraphicSound,
+        ConnectionNetwork,
+        Audio,
+        Registration,
+        PerformanceSoftware,
+        AroundHouse,
+        PowerMechanical,
+        Applications
     }
 }
