@@ -135,31 +135,31 @@ namespace GalroMex.Pages
 			switch (id)
 			{
 				case "btnDrives":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.hdd, SupportCategories.odd, SupportCategories.exmem, SupportCategories.backup_and_recovery }, SupportTopCategories.AllParts));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.HDD, SupportCategories.ODD, SupportCategories.ExtMem, SupportCategories.BackupRecovery }, SupportTopCategories.AllParts));
 					break;
 				case "btnSpecifications":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.specifications }, SupportTopCategories.Specifications));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Specifications }, SupportTopCategories.Specifications));
 					break;
 				case "btnGraphics":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.graphic }, SupportTopCategories.GraphicSound));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Graphic }, SupportTopCategories.GraphicSound));
 					break;
 				case "btnNetwork":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.connection }, SupportTopCategories.ConnectionNetwork));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Connection }, SupportTopCategories.ConnectionNetwork));
 					break;
 				case "btnAudio":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.audio }, SupportTopCategories.Audio));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Audio }, SupportTopCategories.Audio));
 					break;
 				case "btnRegistration":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.non_technical }, SupportTopCategories.Registration));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.NonTechnical }, SupportTopCategories.Registration));
 					break;
 				case "btnPerformance":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.performance, SupportCategories.software, SupportCategories.sys_errors }, SupportTopCategories.PerformanceSoftware));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Performance, SupportCategories.Software, SupportCategories.SysErrors }, SupportTopCategories.PerformanceSoftware));
 					break;
 				case "btnAround":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.io_devices, SupportCategories.printing, SupportCategories.accessories }, SupportTopCategories.AroundHouse));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.IODevices, SupportCategories.Printing, SupportCategories.Accessories }, SupportTopCategories.AroundHouse));
 					break;
 				case "btnPower":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.mechanical, SupportCategories.power, SupportCategories.thermal }, SupportTopCategories.PowerMechanical));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Mechanical, SupportCategories.Power, SupportCategories.Thermal }, SupportTopCategories.PowerMechanical));
 					break;
 			}
 		}
