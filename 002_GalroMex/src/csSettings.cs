@@ -1,4 +1,12 @@
 using System;
+using System.Globalization;
+using System.IO;
+using System.Management;
+using System.Reflection;
+using System.Security.Principal;
+using System.Text;
+using System.Xml;
+using HP.ActiveSupportLibrary.Issues;
 
 namespace GalroMex
 {
@@ -7,5 +15,707 @@ namespace GalroMex
     /// </summary>
     public class csSettings
     {
+        /// <summary>
+        /// State of the hard drive protection accelerometer.
+        /// </summary>
+        public enum AcceloStatus
+        {
+            On,
+            Off,
+            NotInstalled
+        }
+
+        /// <summary>
+        /// Kind of run after which the pending issues are updated.
+        /// </summary>
+        public enum TaskType
+        {
+            HealthAnalysis,
+            Tuneup
+        }
+
+        /// <summary>
+        /// Kind of customer feedback survey.
+        /// </summary>
+        public enum CustomerFeedbackType
+        {
+            Application
+        }
+
+        /// <summary>
+        /// Place from which the customer feedback survey is offered.
+        /// </summary>
+        public enum CustomerFeedbackLaunchPoint
+        {
+            GetAssist
+        }
+
+        #region Paths
+
+        /// <summary>
+        /// Install folder of the assistant, ending with a separator.
+        /// </summary>
+        public string getMainAppPath()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory;
+        }
+
+        /// <summary>
+        /// Folder holding the issue definitions (guid\), ending with a separator.
+        /// </summary>
+        public string getAppPath()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Folder of the system information scan (SystemInfoSI.xml), ending with a separator.
+        /// </summary>
+        public string getLogPath()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Folder from which the system information pages read SystemInfoSI.xml, ending with a separator.
+        /// </summary>
+        public string getSystemInfoAppPath()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Folder of the asset agent's issue results, ending with a separator.
+        /// </summary>
+        public string getAssetAgentPath()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Folder of the diagnostics discovery list (diaglist.xml), ending with a separator.
+        /// </summary>
+        public string getHPDOMPath()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Folder of the product's scripts (Launch.jse), ending with a separator.
+        /// </summary>
+        public string getScriptsDir()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Path of the registration file written at setup.
+        /// </summary>
+        public string getHPSetupRegistrationPath()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The beginning of the registry path to the product's keys: Wow6432Node\ in a 64 bit process, empty in 32 bit.
+        /// </summary>
+        public string set64BitPath()
+        {
+            if (IntPtr.Size == 8)
+            {
+                return @"Wow6432Node\";
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// Path with its environment variables (eg: %ProgramFiles%) expanded.
+        /// </summary>
+        public string getVariableFromPath(string sPath)
+        {
+            return Environment.ExpandEnvironmentVariables(sPath);
+        }
+
+        #endregion
+
+        #region Language and translations
+
+        /// <summary>
+        /// Language the support library scans and reports in.
+        /// </summary>
+        public string AslLanguage
+        {
+            get { throw new NotImplementedException(); }
+            set { throw new NotImplementedException(); }
+        }
+
+        /// <summary>
+        /// Code of the user interface language, also the name of its translation folders.
+        /// </summary>
+        public string getAslLanguage()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the user interface language is written right to left.
+        /// </summary>
+        public bool isBidirectionalLanguage()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Loads the configuration, styles and application resources into the application.
+        /// </summary>
+        public void loadApplicationResources(bool bFull)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Prepares the translation files of the user interface language.
+        /// </summary>
+        public void setTranslationFiles()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Translated text of a key.
+        /// </summary>
+        public string getResourceTranslation(string sKey)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Translated text of a key from the XML translation file, markup kept.
+        /// </summary>
+        public string getResourceTranslationXML(string sKey)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Translated name of a support category.
+        /// </summary>
+        public string getTranslatedCategory(SupportCategories category)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Translated name of a top support category.
+        /// </summary>
+        public string getTranslatedTopCategory(SupportTopCategories category)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Date as text in the user's date format.
+        /// </summary>
+        public string getLocalizedDate(DateTime date)
+        {
+            return date.ToShortDateString();
+        }
+
+        /// <summary>
+        /// Text without the characters that XML does not allow.
+        /// </summary>
+        public string StripIllegalXMLChars(string sText)
+        {
+            StringBuilder sb = new StringBuilder(sText.Length);
+            for (int i = 0; i < sText.Length; i++)
+            {
+                if (XmlConvert.IsXmlChar(sText[i]))
+                {
+                    sb.Append(sText[i]);
+                }
+                else if (i + 1 < sText.Length && XmlConvert.IsXmlSurrogatePair(sText[i + 1], sText[i]))
+                {
+                    sb.Append(sText[i]).Append(sText[i + 1]);
+                    i++;
+                }
+            }
+            return sb.ToString();
+        }
+
+        #endregion
+
+        #region Countries
+
+        /// <summary>
+        /// Two-letter code of the user's country.
+        /// </summary>
+        public string getUserLocation()
+        {
+            return RegionInfo.CurrentRegion.TwoLetterISORegionName;
+        }
+
+        /// <summary>
+        /// Country stored for the assistant.
+        /// </summary>
+        public string getHPSFCountry()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Country of the registration.
+        /// </summary>
+        public string getGARRIRACountry()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Supported countries: one node per country, named by its code, holding its display name.
+        /// </summary>
+        public XmlNodeList getHPSupportedISOs()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Country code that the support request service expects for a country code.
+        /// </summary>
+        public string getSRDashCountry(string sCountryIso)
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+
+        #region Settings
+
+        /// <summary>
+        /// Automatic install of the fixes: "0" never, "1" choose, "2" automatic, "3" automatic and recommended.
+        /// </summary>
+        public string sfAutoInstall
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        /// <summary>
+        /// Frequency of the health analysis: "Daily", "Never" or one of SchedFrequencyOptions.
+        /// </summary>
+        public string hcFrequency
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        /// <summary>
+        /// Time of the health analysis, as the position in the list of time ranges.
+        /// </summary>
+        public string hcRunTime
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        /// <summary>
+        /// True when the user agreed to send data.
+        /// </summary>
+        public bool hcSendData
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        /// <summary>
+        /// Tune-up tasks chosen by the user, names separated by commas.
+        /// </summary>
+        public string TuneupSettingTasks
+        {
+            get { throw new NotImplementedException(); }
+            set { throw new NotImplementedException(); }
+        }
+
+        /// <summary>
+        /// "Yes" once the user saved the tune-up settings.
+        /// </summary>
+        public string TuneupSettingModified
+        {
+            get { throw new NotImplementedException(); }
+            set { throw new NotImplementedException(); }
+        }
+
+        /// <summary>
+        /// True when the assistant has its icon on the desktop.
+        /// </summary>
+        public bool GenSettingDesktop
+        {
+            get { throw new NotImplementedException(); }
+            set { throw new NotImplementedException(); }
+        }
+
+        /// <summary>
+        /// Values stored for the every-week choices of the analysis frequency, Sunday first.
+        /// </summary>
+        public string[] SchedFrequencyOptions()
+        {
+            return new string[] { "SUN", "MON", "TUE", "WED", "THU", "FRI", "SAT" };
+        }
+
+        /// <summary>
+        /// Stored answer to sending data, empty when the user never answered.
+        /// </summary>
+        public string getSendData(bool bOption)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the assistant's flag was reset, so the send-data question is asked again.
+        /// </summary>
+        public bool isHPSFFlagReset()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Tune-up frequency: "0" never, "1" monthly, "2" every N days, "3" every N weeks.
+        /// </summary>
+        public string getTuneUpFrequency()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Day of the tune-up, "1" to "28".
+        /// </summary>
+        public string getTuneUpDay()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Time of the tune-up, as the position in the list of time ranges.
+        /// </summary>
+        public string getTuneUpTime()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the user agreed to the warranty check.
+        /// </summary>
+        public bool isWarrantyOptinSet()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stores the user's answer to the warranty check.
+        /// </summary>
+        public void setWarrantyOptin(bool bOptin)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Stores the user's answer to sending data for remote assistance.
+        /// </summary>
+        public void setGetAssistOptin(bool bOptin)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True in test mode.
+        /// </summary>
+        public bool isTestMode()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when remote chat uses the test service.
+        /// </summary>
+        public bool isRaChatTestMode()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when remote phone assistance uses the test service.
+        /// </summary>
+        public bool isRaPhoneTestMode()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Address of the test chat service.
+        /// </summary>
+        public string getRaChatTestServer()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Address of the test phone service.
+        /// </summary>
+        public string getRaPhoneTestServer()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Host that the SoftPaqs are downloaded from.
+        /// </summary>
+        public string getSPFtp()
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+
+        #region Analysis and issues
+
+        /// <summary>
+        /// Time of the last health analysis.
+        /// </summary>
+        public DateTime getLastRunVal()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Date of the last health analysis as text.
+        /// </summary>
+        public string getLastScan()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Step reached by the running health analysis.
+        /// </summary>
+        public string getScanStatus()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Updates the pending issues after a run.
+        /// </summary>
+        public void UpdatePendingIssues(TaskType type)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the last scan detected the issue.
+        /// </summary>
+        public bool isIssueDetected(string sGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when a fix of the issue failed.
+        /// </summary>
+        public bool isFailedIssue(string sGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the issue waits for a restart or a later run.
+        /// </summary>
+        public bool isPendingIssue(string sGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the user ignores or postponed the issue.
+        /// </summary>
+        public bool isIgnoredIssue(string sGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Ignores the issue until the date (M/D/YYYY).
+        /// </summary>
+        public void saveIgnoredIssue(string sGuid, string sDate)
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+
+        #region System
+
+        /// <summary>
+        /// Version of the assistant.
+        /// </summary>
+        public string getAppVersion()
+        {
+            return Assembly.GetExecutingAssembly().GetName().Version.ToString();
+        }
+
+        /// <summary>
+        /// Version of the operating system.
+        /// </summary>
+        public string getOSVersionString()
+        {
+            return Environment.OSVersion.Version.ToString();
+        }
+
+        /// <summary>
+        /// True on a 64 bit operating system.
+        /// </summary>
+        public bool is64BitSystem()
+        {
+            return Environment.Is64BitOperatingSystem;
+        }
+
+        /// <summary>
+        /// True when the current user is an administrator.
+        /// </summary>
+        public bool IsAccountAdmin()
+        {
+            WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            return principal.IsInRole(WindowsBuiltInRole.Administrator);
+        }
+
+        /// <summary>
+        /// True when the computer is not a portable one (so it has no battery).
+        /// </summary>
+        public bool isDesktopProduct()
+        {
+            // SMBIOS chassis types of portable computers
+            int[] portable = new int[] { 8, 9, 10, 11, 14, 30, 31, 32 };
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT ChassisTypes FROM Win32_SystemEnclosure"))
+            {
+                foreach (ManagementObject enclosure in searcher.Get())
+                {
+                    foreach (ushort type in (ushort[])enclosure["ChassisTypes"])
+                    {
+                        if (Array.IndexOf(portable, (int)type) >= 0)
+                        {
+                            return false;
+                        }
+                    }
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Product line of the computer.
+        /// </summary>
+        public string getProductLine()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Warranty start date that CASLExec read from the firmware, as text; empty when there is none.
+        /// </summary>
+        public string getWarrantyStartDate()
+        {
+            string sFile = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MellaDor\HP Support Framework\Warranty\HPCASL.dat";
+            if (!File.Exists(sFile))
+            {
+                return "";
+            }
+            string sDate = File.ReadAllText(sFile).Trim();
+            DateTime date;
+            if (DateTime.TryParseExact(sDate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+            {
+                return getLocalizedDate(date);
+            }
+            return sDate;
+        }
+
+        /// <summary>
+        /// State of the hard drive protection accelerometer.
+        /// </summary>
+        public AcceloStatus AccelerometerStatus()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the support library's service runs.
+        /// </summary>
+        public bool isServiceStarted()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Starts the support library's service.
+        /// </summary>
+        public void startASLService()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the computer can reach the internet.
+        /// </summary>
+        public bool isInternetConnected()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the update tool (HPU) is installed.
+        /// </summary>
+        public bool isHPUInstalled()
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+
+        #region Launching
+
+        /// <summary>
+        /// Runs a resource's program and tells how it ended.
+        /// </summary>
+        public HPSFSession.ResourceResultEnum launchResource(string sPath, string sArguments)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// True when the solution brings its own user interface.
+        /// </summary>
+        public bool isSolutionWithCustomUI(string sSolution)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Runs a solution that brings its own user interface.
+        /// </summary>
+        public void launchCustomSolution(string sSolution, string sMode, bool bWait)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Opens the customer feedback survey.
+        /// </summary>
+        public void loadHPCustomerFeedback(CustomerFeedbackType type, CustomerFeedbackLaunchPoint launchPoint, string sArguments)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Shows the information collected about the sessions.
+        /// </summary>
+        public void loadSessionDisplay()
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
     }
 }

@@ -1,11 +1,21 @@
 using System;
+using System.IO;
 
 namespace GalroMex
 {
     /// <summary>
-    /// Scheduled tasks that the maintenance pages start.
+    /// Checks that the maintenance pages run before they apply fixes.
     /// </summary>
     public class csTasks
     {
+        /// <summary>
+        /// Disk space check before the updates: true when the system drive has no less than
+        /// 15 percent of its space free.
+        /// </summary>
+        public Boolean hasless15DiskSpace()
+        {
+            DriveInfo drive = new DriveInfo(Path.GetPathRoot(Environment.SystemDirectory));
+            return drive.AvailableFreeSpace * 100 >= drive.TotalSize * 15;
+        }
     }
 }
