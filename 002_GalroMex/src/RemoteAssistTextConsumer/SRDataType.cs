@@ -1,0 +1,26 @@
+namespace GalroMex.RemoteAssistTextConsumer {
+    using System;
+    using System.Xml.Serialization;
+    
+    /// <remarks/>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.hp.com/hpiswebservices")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.3074")]
+    public enum SRDataType {
+        
+        /// <remarks/>
+        assetAgent = 0,
+        
+        /// <remarks/>
+        diagDiscovery = 1,
+        
+        /// <remarks/>
+        diagResults = 2,
+        
+        /// <remarks/>
+        activecheck = 3,
+        
+        /// <remarks/>
+        activeFix = 4,
+    }
+}
