@@ -3,9 +3,16 @@ using System;
 namespace GalroMex.Classes.SystemInfo
 {
     /// <summary>
-    /// An installed program.
+    /// An installed program of the vendor.
     /// </summary>
-    public class HPSoftwareItem
+    public class HPSoftwareItem : SoftwareItem
     {
+        /// <summary>
+        /// Stores the program's name, publisher and version.
+        /// </summary>
+        public HPSoftwareItem(string displayName, string publisher, string appVersion)
+            : base(displayName, publisher, appVersion)
+        {
+        }
     }
 }
