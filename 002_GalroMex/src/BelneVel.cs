@@ -558,7 +558,7 @@ namespace GalroMex
                         cfMainFrame.Navigate(new MaintainActions());
                         break;
                     case "Troubleshoot":
-                        cfMainFrame.Navigate(new Troubleshoot());
+                        cfMainFrame.Navigate(new Pages.Troubleshoot());
                         break;
                     case "Learn":
                         cfMainFrame.Navigate(new LearnMain());

@@ -253,7 +253,7 @@ namespace GalroMex.Pages
             //get task name
             configHelper = (GARRIRAConfigReader.ConfigHelper)System.Windows.Application.Current.Properties["ConfigHelper"];
             tuneUp = configHelper.getMaintainProperties();
-            Troubleshoot ts = configHelper.getTroubleshootProperties();
+            Configurator.Troubleshoot ts = configHelper.getTroubleshootProperties();
             // sCurStep has to name a troubleshoot resource. Otherwise the lookup result is used
             // without a check.
             String sTaskName = configHelper.getLocalization(ts.getResource(sCurStep).Title, HCSettings.getAslLanguage());

@@ -17,6 +17,15 @@ namespace GalroMex.Pages
         csSettings SFSettings = new csSettings();
         internal static int ResultAction;
 
+        /// <summary>
+        /// The two fixed rows of the tune-up progress page.
+        /// </summary>
+        public enum Step
+        {
+            SystemAnalysis,
+            ReportResults
+        }
+
         public MaintainTuneup()
         {
             InitializeComponent();

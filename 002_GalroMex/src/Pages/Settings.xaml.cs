@@ -387,7 +387,7 @@ namespace GalroMex.Pages
 
             ConfigHelper ch = (ConfigHelper)(Application.Current.Properties["ConfigHelper"]);
             Maintain TMconfig = ch.getMaintainProperties();
-            Troubleshoot TRconfig = ch.getTroubleshootProperties();
+            Configurator.Troubleshoot TRconfig = ch.getTroubleshootProperties();
 
             //create checkbox for each task in maintains
             foreach (Maintain.Tuneup.Resources.Resource resource in TMconfig.TuneupSection.ResourcesSection.ResourceList)
@@ -396,7 +396,7 @@ namespace GalroMex.Pages
 
 				// A checkbox is shown only for tune-up resources that also exist in the
 				// troubleshoot config, because its title and description come from there.
-				Troubleshoot.Resource resourceTrObj = TRconfig.getResource(resource.Name);
+				Configurator.Troubleshoot.Resource resourceTrObj = TRconfig.getResource(resource.Name);
                 if (resourceTrObj != null)
                 {
                     string sTitle = ch.getLocalization(resourceTrObj.Title, SFSettings.getAslLanguage());

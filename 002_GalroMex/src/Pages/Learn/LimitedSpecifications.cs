@@ -71,12 +71,12 @@ namespace GalroMex.Pages.Learn
             try
             {
                 ConfigHelper confHelper = ((ConfigHelper)Application.Current.Properties["ConfigHelper"]);
-                Troubleshoot trbProps = confHelper.getTroubleshootProperties();
+                Configurator.Troubleshoot trbProps = confHelper.getTroubleshootProperties();
                 Configurator.Learn lrnProps = confHelper.getLearnProperties();
                 string sTag = lrnProps.MoreInfo;
                 // A null resource means no launcher is configured for the tag, so the
                 // troubleshooting category page is shown instead.
-                Troubleshoot.Resource trbRes = trbProps.getResource(sTag);
+                Configurator.Troubleshoot.Resource trbRes = trbProps.getResource(sTag);
                 if (trbRes != null)
                 {
                     string sAppPath = trbRes.Path;
