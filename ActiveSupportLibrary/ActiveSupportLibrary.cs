@@ -9,7 +9,7 @@ namespace HP.ActiveSupportLibrary
     /// <summary>
     /// Front door of the support library: the system services that the assistant asks for.
     /// </summary>
-    public class ActiveSupportLibrary : Scheduler.Scheduler
+    public class ActiveSupportLibrary : Scheduler.Scheduler, Issues.IssueTasks
     {
         private const string EventSource = "HP Support Framework";
         private const string ProgressKey = @"Software\MellaDor\HPActiveSupport\HPSF\Progress";

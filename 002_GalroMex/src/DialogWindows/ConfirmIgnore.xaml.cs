@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using GalroMex.Data;
 using HP.ActiveSupportLibrary.Issues;
+using static HP.ActiveSupportLibrary.Issues.FixableIssues;
 
 namespace GalroMex.DialogWindows
 {

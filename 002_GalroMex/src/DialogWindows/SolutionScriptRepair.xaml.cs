@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using HP.ActiveSupportLibrary;
 using HP.ActiveSupportLibrary.Issues;
+using static HP.ActiveSupportLibrary.Issues.FixableIssues;
 using GalroMex.Data;
 
 
