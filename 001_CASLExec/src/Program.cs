@@ -25,7 +25,7 @@ namespace CASLExec
         // [STAThread] is needed on the main method because isCaslCompatible() launches IE in a separate thread as 
         // required by IE, but hpCaslDiagnostics can only be called in the main thread which can only have STA ApartmentState.
         [STAThread]
-        static void Main(string[] args)
+        static int Main(string[] args)
         {
             if (args.Length > 0)
             {
@@ -49,7 +49,7 @@ namespace CASLExec
                 }
             }
 
-            Environment.Exit(exitCode);
+            return exitCode;
         }
 
         /// <summary>
@@ -405,7 +405,6 @@ namespace CASLExec
                 // is swallowed and nothing is recorded.
                 RegistryKey CASLExec = Registry.LocalMachine.CreateSubKey(@"Software\"+set64BitPath()+@"MellaDor\CASLExec");
                 CASLExec.SetValue("Invalid", wsdDate);
-                CASLExec.Close();
             }
             catch
             {
