@@ -6,7 +6,8 @@ namespace GalroMex
 {
     /// <summary>
     /// Client plumbing shared by the remote assistance services (text and voice; test, consumer
-    /// and commercial): one SOAP contract, each at its own address.
+    /// and commercial): one SOAP contract, each at its own address and with its own copies of the
+    /// exchanged types.
     /// </summary>
     [WebServiceBinding(Name = "ClientServicesSoap", Namespace = RemoteAssistClientServices.ServiceNamespace)]
     public abstract class RemoteAssistClientServices : SoapHttpClientProtocol
@@ -15,5 +16,46 @@ namespace GalroMex
         /// XML namespace of the services and of the types they exchange.
         /// </summary>
         public const string ServiceNamespace = "http://www.hp.com/hpiswebservices";
+    }
+
+    /// <summary>
+    /// The calls of the remote assistance services, typed with the exchanged types of one service.
+    /// </summary>
+    public abstract class RemoteAssistClientServices<TSRData, TResultSubmitSR, TSRForUniqueIDResult> : RemoteAssistClientServices
+    {
+        /// <summary>
+        /// Opens a service request; the result holds its id or an error code.
+        /// </summary>
+        [SoapDocumentMethod(ServiceNamespace + "/SubmitSR", RequestNamespace = ServiceNamespace, ResponseNamespace = ServiceNamespace)]
+        public TResultSubmitSR SubmitSR(string firstName, string lastName, string uniqueID, string phone, string altPhone,
+            string email, string country, string language, string computerModel, string serialNumber, string productNumber,
+            string category, string problemDescription, string reserved1, string reserved2, TSRData[] data,
+            string productLine, bool reservedFlag)
+        {
+            object[] results = Invoke("SubmitSR", new object[] { firstName, lastName, uniqueID, phone, altPhone,
+                email, country, language, computerModel, serialNumber, productNumber,
+                category, problemDescription, reserved1, reserved2, data,
+                productLine, reservedFlag });
+            return (TResultSubmitSR)results[0];
+        }
+
+        /// <summary>
+        /// Service requests still open for the system.
+        /// </summary>
+        [SoapDocumentMethod(ServiceNamespace + "/GetOpenSRsForUniqueID", RequestNamespace = ServiceNamespace, ResponseNamespace = ServiceNamespace)]
+        public TSRForUniqueIDResult[] GetOpenSRsForUniqueID(string uniqueID)
+        {
+            object[] results = Invoke("GetOpenSRsForUniqueID", new object[] { uniqueID });
+            return (TSRForUniqueIDResult[])results[0];
+        }
+
+        /// <summary>
+        /// Withdraws an open service request of the system.
+        /// </summary>
+        [SoapDocumentMethod(ServiceNamespace + "/WithdrawSR", RequestNamespace = ServiceNamespace, ResponseNamespace = ServiceNamespace)]
+        public void WithdrawSR(string caseID, string uniqueID)
+        {
+            Invoke("WithdrawSR", new object[] { caseID, uniqueID });
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.CodeDom.Compiler;
-using System.Web.Services.Protocols;
 using System.Xml.Serialization;
 
 namespace GalroMex.RemoteAssistVoiceTest
@@ -8,7 +7,7 @@ namespace GalroMex.RemoteAssistVoiceTest
     /// <summary>
     /// Client of the remote assistance voice service.
     /// </summary>
-    public partial class ClientServices : RemoteAssistClientServices
+    public partial class ClientServices : RemoteAssistClientServices<SRData, ResultSubmitSR, SRForUniqueIDResult>
     {
         /// <summary>
         /// Client on the test server of the settings.
@@ -16,41 +15,6 @@ namespace GalroMex.RemoteAssistVoiceTest
         public ClientServices()
         {
             Url = new csSettings().getRaPhoneTestServer();
-        }
-
-        /// <summary>
-        /// Opens a service request; the result holds its id or an error code.
-        /// </summary>
-        [SoapDocumentMethod(ServiceNamespace + "/SubmitSR", RequestNamespace = ServiceNamespace, ResponseNamespace = ServiceNamespace)]
-        public ResultSubmitSR SubmitSR(string firstName, string lastName, string uniqueID, string phone, string altPhone,
-            string email, string country, string language, string computerModel, string serialNumber, string productNumber,
-            string category, string problemDescription, string reserved1, string reserved2, SRData[] data,
-            string productLine, bool reservedFlag)
-        {
-            object[] results = Invoke("SubmitSR", new object[] { firstName, lastName, uniqueID, phone, altPhone,
-                email, country, language, computerModel, serialNumber, productNumber,
-                category, problemDescription, reserved1, reserved2, data,
-                productLine, reservedFlag });
-            return (ResultSubmitSR)results[0];
-        }
-
-        /// <summary>
-        /// Service requests still open for the system.
-        /// </summary>
-        [SoapDocumentMethod(ServiceNamespace + "/GetOpenSRsForUniqueID", RequestNamespace = ServiceNamespace, ResponseNamespace = ServiceNamespace)]
-        public SRForUniqueIDResult[] GetOpenSRsForUniqueID(string uniqueID)
-        {
-            object[] results = Invoke("GetOpenSRsForUniqueID", new object[] { uniqueID });
-            return (SRForUniqueIDResult[])results[0];
-        }
-
-        /// <summary>
-        /// Withdraws an open service request of the system.
-        /// </summary>
-        [SoapDocumentMethod(ServiceNamespace + "/WithdrawSR", RequestNamespace = ServiceNamespace, ResponseNamespace = ServiceNamespace)]
-        public void WithdrawSR(string caseID, string uniqueID)
-        {
-            Invoke("WithdrawSR", new object[] { caseID, uniqueID });
         }
     }
 
