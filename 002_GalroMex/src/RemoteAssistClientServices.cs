@@ -1,6 +1,7 @@
 using System;
 using System.Web.Services;
 using System.Web.Services.Protocols;
+using System.Xml.Serialization;
 
 namespace GalroMex
 {
@@ -57,5 +58,66 @@ namespace GalroMex
         {
             Invoke("WithdrawSR", new object[] { caseID, uniqueID });
         }
+    }
+
+    /// <summary>
+    /// One block of data sent with a service request.
+    /// </summary>
+    [XmlType(Namespace = RemoteAssistClientServices.ServiceNamespace)]
+    public abstract class RemoteAssistSRData<TSRDataType>
+    {
+        /// <summary>
+        /// Kind of data.
+        /// </summary>
+        public TSRDataType type { get; set; }
+
+        /// <summary>
+        /// The data, as text.
+        /// </summary>
+        public string data { get; set; }
+    }
+
+    /// <summary>
+    /// Answer to SubmitSR: an empty error and the request id, or an error code.
+    /// </summary>
+    [XmlType(Namespace = RemoteAssistClientServices.ServiceNamespace)]
+    public abstract class RemoteAssistResultSubmitSR
+    {
+        /// <summary>
+        /// Error code, empty on success.
+        /// </summary>
+        public string error { get; set; }
+
+        /// <summary>
+        /// Id of the new service request.
+        /// </summary>
+        public string SRid { get; set; }
+    }
+
+    /// <summary>
+    /// An open service request of the system.
+    /// </summary>
+    [XmlType(Namespace = RemoteAssistClientServices.ServiceNamespace)]
+    public abstract class RemoteAssistSRForUniqueIDResult
+    {
+        /// <summary>
+        /// Id of the request.
+        /// </summary>
+        public string CaseID { get; set; }
+
+        /// <summary>
+        /// "category:description" of the problem.
+        /// </summary>
+        public string ProblemDesc { get; set; }
+
+        /// <summary>
+        /// When the request was opened.
+        /// </summary>
+        public DateTime created { get; set; }
+
+        /// <summary>
+        /// Status of the request ("New" until an agent takes it).
+        /// </summary>
+        public string statusName { get; set; }
     }
 }

@@ -17,17 +17,8 @@ namespace GalroMex.RemoteAssistVoiceCommercial
     [Serializable]
     [GeneratedCode("System.Xml", "2.0.50727.3074")]
     [XmlType(Namespace = RemoteAssistClientServices.ServiceNamespace)]
-    public partial class SRData
+    public partial class SRData : RemoteAssistSRData<SRDataType>
     {
-        /// <summary>
-        /// Kind of data.
-        /// </summary>
-        public SRDataType type { get; set; }
-
-        /// <summary>
-        /// The data, as text.
-        /// </summary>
-        public string data { get; set; }
     }
 
     /// <summary>
@@ -36,17 +27,8 @@ namespace GalroMex.RemoteAssistVoiceCommercial
     [Serializable]
     [GeneratedCode("System.Xml", "2.0.50727.3074")]
     [XmlType(Namespace = RemoteAssistClientServices.ServiceNamespace)]
-    public partial class ResultSubmitSR
+    public partial class ResultSubmitSR : RemoteAssistResultSubmitSR
     {
-        /// <summary>
-        /// Error code, empty on success.
-        /// </summary>
-        public string error { get; set; }
-
-        /// <summary>
-        /// Id of the new service request.
-        /// </summary>
-        public string SRid { get; set; }
     }
 
     /// <summary>
@@ -55,26 +37,7 @@ namespace GalroMex.RemoteAssistVoiceCommercial
     [Serializable]
     [GeneratedCode("System.Xml", "2.0.50727.3074")]
     [XmlType(Namespace = RemoteAssistClientServices.ServiceNamespace)]
-    public partial class SRForUniqueIDResult
+    public partial class SRForUniqueIDResult : RemoteAssistSRForUniqueIDResult
     {
-        /// <summary>
-        /// Id of the request.
-        /// </summary>
-        public string CaseID { get; set; }
-
-        /// <summary>
-        /// "category:description" of the problem.
-        /// </summary>
-        public string ProblemDesc { get; set; }
-
-        /// <summary>
-        /// When the request was opened.
-        /// </summary>
-        public DateTime created { get; set; }
-
-        /// <summary>
-        /// Status of the request ("New" until an agent takes it).
-        /// </summary>
-        public string statusName { get; set; }
     }
 }
