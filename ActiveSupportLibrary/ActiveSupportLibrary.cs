@@ -12,9 +12,39 @@ namespace HP.ActiveSupportLibrary
     public class ActiveSupportLibrary : Scheduler.Scheduler, Issues.IssueTasks
     {
         private const string EventSource = "HP Support Framework";
-        private const string ProgressKey = @"Software\MellaDor\HPActiveSupport\HPSF\Progress";
+        private const string ProgressKey = SettingsKey + @"\Progress";
         private const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
         private const string RebootRequiredKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\RebootRequired";
+
+        /// <summary>
+        /// Key of the assistant's settings under HKLM, in the 32-bit view.
+        /// </summary>
+        public const string SettingsKey = @"Software\MellaDor\HPActiveSupport\HPSF";
+
+        /// <summary>
+        /// Key under HKLM, in the 32-bit view, where the tune-up reports its tasks.
+        /// </summary>
+        public const string TuneUpKey = @"Software\MellaDor\HPActiveSupport\GARRIRA\Tune-up";
+
+        /// <summary>
+        /// Folder of the data that the library writes for the assistant, ending with a separator.
+        /// </summary>
+        public static readonly string DataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ExampleVendor\Support Framework\";
+
+        /// <summary>
+        /// Folder of the system information scan (SystemInfoSI.xml), ending with a separator.
+        /// </summary>
+        public static readonly string LogPath = DataPath + @"SystemInfo\";
+
+        /// <summary>
+        /// Folder of the health check's issue results, ending with a separator.
+        /// </summary>
+        public static readonly string AssetAgentPath = DataPath + @"ActiveCheck\";
+
+        /// <summary>
+        /// Folder of the issue definitions that ship with the assistant (guid\), ending with a separator.
+        /// </summary>
+        public static readonly string AppPath = AppDomain.CurrentDomain.BaseDirectory;
 
         /// <summary>
         /// Raised when the status of the issues or their actions changes.
@@ -68,6 +98,44 @@ namespace HP.ActiveSupportLibrary
                 progress.SetValue("Action", issueGuid);
                 progress.SetValue("Step", step);
                 progress.SetValue("DownloadPercent", downloadPercent);
+            }
+        }
+
+        /// <summary>
+        /// Value of a setting under HKLM (32-bit view), or the default when it is absent.
+        /// </summary>
+        public static string readSetting(string key, string name, string defaultValue)
+        {
+            try
+            {
+                using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey settings = hklm.OpenSubKey(key))
+                {
+                    object value = settings == null ? null : settings.GetValue(name);
+                    return value == null ? defaultValue : value.ToString();
+                }
+            }
+            catch (Exception)
+            {
+                return defaultValue;
+            }
+        }
+
+        /// <summary>
+        /// Stores a setting under HKLM (32-bit view) as text; a user who may not write there keeps the old value.
+        /// </summary>
+        public static void writeSetting(string key, string name, string value)
+        {
+            try
+            {
+                using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey settings = hklm.CreateSubKey(key))
+                {
+                    settings.SetValue(name, value ?? "");
+                }
+            }
+            catch (Exception)
+            {
             }
         }
 

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Security.Principal;
 using System.Text;
 using System.Xml;
+using HP.ActiveSupportLibrary;
 using HP.ActiveSupportLibrary.Issues;
 
 namespace GalroMex
@@ -65,7 +66,7 @@ namespace GalroMex
         /// </summary>
         public string getAppPath()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.AppPath;
         }
 
         /// <summary>
@@ -73,7 +74,7 @@ namespace GalroMex
         /// </summary>
         public string getLogPath()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.LogPath;
         }
 
         /// <summary>
@@ -81,7 +82,7 @@ namespace GalroMex
         /// </summary>
         public string getSystemInfoAppPath()
         {
-            throw new NotImplementedException();
+            return getLogPath();
         }
 
         /// <summary>
@@ -89,7 +90,7 @@ namespace GalroMex
         /// </summary>
         public string getAssetAgentPath()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.AssetAgentPath;
         }
 
         /// <summary>
