@@ -16,6 +16,9 @@ namespace GalroMex
     /// </summary>
     public class csSettings
     {
+        private static readonly object transLock = new object();
+        private static XmlDocument transDoc;
+
         /// <summary>
         /// State of the hard drive protection accelerometer.
         /// </summary>
@@ -155,7 +158,64 @@ namespace GalroMex
         /// </summary>
         public string getAslLanguage()
         {
-            throw new NotImplementedException();
+            string sLang = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+            XmlNode root = getTranslationDocument().DocumentElement;
+            if (root != null && root[sLang] != null)
+            {
+                return sLang;
+            }
+            return "en";
+        }
+
+        /// <summary>
+        /// The translation file of the user interface (GARRIRA_LOCALIZE/language/KEY), loaded once.
+        /// </summary>
+        public XmlDocument getTranslationDocument()
+        {
+            lock (transLock)
+            {
+                if (transDoc == null)
+                {
+                    XmlDocument doc = new XmlDocument();
+                    try
+                    {
+                        doc.Load(getMainAppPath() + @"Properties\Trans\GARRIRA_Trans.xml");
+                    }
+                    catch (Exception)
+                    {
+                        doc = new XmlDocument();
+                    }
+                    transDoc = doc;
+                }
+                return transDoc;
+            }
+        }
+
+        /// <summary>
+        /// Node of a key in the user interface language, else in English; null when neither has it.
+        /// </summary>
+        private XmlNode getTranslationNode(string sKey)
+        {
+            XmlNode root = getTranslationDocument().DocumentElement;
+            if (root == null)
+            {
+                return null;
+            }
+            foreach (string sLang in new string[] { getAslLanguage(), "en" })
+            {
+                XmlNode lang = root[sLang];
+                if (lang != null)
+                {
+                    foreach (XmlNode node in lang.ChildNodes)
+                    {
+                        if (node.Name == sKey)
+                        {
+                            return node;
+                        }
+                    }
+                }
+            }
+            return null;
         }
 
         /// <summary>
@@ -187,7 +247,8 @@ namespace GalroMex
         /// </summary>
         public string getResourceTranslation(string sKey)
         {
-            throw new NotImplementedException();
+            XmlNode node = getTranslationNode(sKey);
+            return node == null ? sKey : node.InnerText;
         }
 
         /// <summary>
@@ -195,7 +256,8 @@ namespace GalroMex
         /// </summary>
         public string getResourceTranslationXML(string sKey)
         {
-            throw new NotImplementedException();
+            XmlNode node = getTranslationNode(sKey);
+            return node == null ? sKey : node.InnerXml;
         }
 
         /// <summary>
