@@ -187,7 +187,7 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void setHPSFCountry(string countryIso)
         {
-            throw new NotImplementedException();
+            writeSetting(SettingsKey, "Country", countryIso);
         }
 
         /// <summary>
@@ -195,15 +195,16 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void setHCSendData(bool sendData)
         {
-            throw new NotImplementedException();
+            writeSetting(SettingsKey, "hcSendData", sendData ? "Yes" : "No");
+            writeSetting(SettingsKey, "FlagReset", "");
         }
 
         /// <summary>
-        /// Stores the health analysis frequency ("Daily", a number of days, or "Never").
+        /// Stores the health analysis frequency ("Daily", "Never", or a day of the week "SUN" to "SAT").
         /// </summary>
         public void setHCFrequency(string frequency)
         {
-            throw new NotImplementedException();
+            writeSetting(SettingsKey, "hcFrequency", frequency);
         }
 
         /// <summary>
@@ -211,7 +212,7 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void setHCTime(string timeIndex)
         {
-            throw new NotImplementedException();
+            writeSetting(SettingsKey, "hcRunTime", timeIndex);
         }
 
         /// <summary>
@@ -219,7 +220,7 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void setSFAutoInstall(string autoInstall)
         {
-            throw new NotImplementedException();
+            writeSetting(SettingsKey, "sfAutoInstall", autoInstall);
         }
 
         /// <summary>
@@ -227,7 +228,9 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void setSFTuneUpSchedule(string frequency, string timeIndex, string day)
         {
-            throw new NotImplementedException();
+            writeSetting(SettingsKey, "TuneUpFrequency", frequency);
+            writeSetting(SettingsKey, "TuneUpTime", timeIndex);
+            writeSetting(SettingsKey, "TuneUpDay", day);
         }
 
         /// <summary>
@@ -235,7 +238,7 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void setTuneUpLastRun()
         {
-            throw new NotImplementedException();
+            writeSetting(SettingsKey, "TuneUpLastRun", DateTime.Now.ToString("s"));
         }
 
         /// <summary>

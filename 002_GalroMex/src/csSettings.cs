@@ -322,7 +322,7 @@ namespace GalroMex
         /// </summary>
         public string getHPSFCountry()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "Country", "");
         }
 
         /// <summary>
@@ -358,7 +358,7 @@ namespace GalroMex
         /// </summary>
         public string sfAutoInstall
         {
-            get { throw new NotImplementedException(); }
+            get { return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "sfAutoInstall", ""); }
         }
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace GalroMex
         /// </summary>
         public string hcFrequency
         {
-            get { throw new NotImplementedException(); }
+            get { return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "hcFrequency", "Daily"); }
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace GalroMex
         /// </summary>
         public string hcRunTime
         {
-            get { throw new NotImplementedException(); }
+            get { return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "hcRunTime", "0"); }
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace GalroMex
         /// </summary>
         public bool hcSendData
         {
-            get { throw new NotImplementedException(); }
+            get { return getSendData(true) == "Yes"; }
         }
 
         /// <summary>
@@ -390,8 +390,8 @@ namespace GalroMex
         /// </summary>
         public string TuneupSettingTasks
         {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
+            get { return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.TuneUpKey, "Optin", ""); }
+            set { ActiveSupportLibrary.writeSetting(ActiveSupportLibrary.TuneUpKey, "Optin", value); }
         }
 
         /// <summary>
@@ -399,8 +399,8 @@ namespace GalroMex
         /// </summary>
         public string TuneupSettingModified
         {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
+            get { return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TuneupModified", ""); }
+            set { ActiveSupportLibrary.writeSetting(ActiveSupportLibrary.SettingsKey, "TuneupModified", value); }
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace GalroMex
         /// </summary>
         public string getSendData(bool bOption)
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "hcSendData", "");
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ namespace GalroMex
         /// </summary>
         public bool isHPSFFlagReset()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "FlagReset", "") == "1";
         }
 
         /// <summary>
@@ -441,7 +441,7 @@ namespace GalroMex
         /// </summary>
         public string getTuneUpFrequency()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TuneUpFrequency", "0");
         }
 
         /// <summary>
@@ -449,7 +449,7 @@ namespace GalroMex
         /// </summary>
         public string getTuneUpDay()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TuneUpDay", "1");
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace GalroMex
         /// </summary>
         public string getTuneUpTime()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TuneUpTime", "0");
         }
 
         /// <summary>
@@ -465,7 +465,7 @@ namespace GalroMex
         /// </summary>
         public bool isWarrantyOptinSet()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "WarrantyOptin", "") == "Yes";
         }
 
         /// <summary>
@@ -473,7 +473,7 @@ namespace GalroMex
         /// </summary>
         public void setWarrantyOptin(bool bOptin)
         {
-            throw new NotImplementedException();
+            ActiveSupportLibrary.writeSetting(ActiveSupportLibrary.SettingsKey, "WarrantyOptin", bOptin ? "Yes" : "No");
         }
 
         /// <summary>
@@ -481,7 +481,7 @@ namespace GalroMex
         /// </summary>
         public void setGetAssistOptin(bool bOptin)
         {
-            throw new NotImplementedException();
+            ActiveSupportLibrary.writeSetting(ActiveSupportLibrary.SettingsKey, "GetAssistOptin", bOptin ? "Yes" : "No");
         }
 
         /// <summary>
@@ -489,7 +489,7 @@ namespace GalroMex
         /// </summary>
         public bool isTestMode()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TestMode", "") == "1";
         }
 
         /// <summary>
@@ -497,7 +497,7 @@ namespace GalroMex
         /// </summary>
         public bool isRaChatTestMode()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "RAChatTestMode", "") == "1";
         }
 
         /// <summary>
@@ -505,7 +505,7 @@ namespace GalroMex
         /// </summary>
         public bool isRaPhoneTestMode()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "RAPhoneTestMode", "") == "1";
         }
 
         /// <summary>
@@ -513,7 +513,7 @@ namespace GalroMex
         /// </summary>
         public string getRaChatTestServer()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "RAChatTestServer", "");
         }
 
         /// <summary>
@@ -521,7 +521,7 @@ namespace GalroMex
         /// </summary>
         public string getRaPhoneTestServer()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "RAPhoneTestServer", "");
         }
 
         /// <summary>
@@ -529,7 +529,7 @@ namespace GalroMex
         /// </summary>
         public string getSPFtp()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "SPFtp", "ftp.vendor.example");
         }
 
         #endregion
