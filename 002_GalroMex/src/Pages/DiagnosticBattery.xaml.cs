@@ -320,9 +320,7 @@ namespace GalroMex.Pages
                         lblHealthBat1Value.Content = Properties.Trans.Battery.batResource.strHealthValueInvalid;
                         lblBat1Message.Text = Properties.Trans.Battery.batResource.strRerun;
                     }
-                    
-
-                    if (bcResults[0].TestResult == "7")
+                    else if (bcResults[0].TestResult == "7")
                     {
                         imgBat1.Source = getImage("hp_asl_battery_check_green.png");
                         lblHealthBat1Value.Content = Properties.Trans.Battery.batResource.strHealthValueGood;
