@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Management;
+using System.Xml;
 using Microsoft.Win32;
 
 namespace HP.ActiveSupportLibrary
@@ -242,19 +244,103 @@ namespace HP.ActiveSupportLibrary
         }
 
         /// <summary>
-        /// Collects the system inventory into SystemInfoSI.xml.
+        /// WMI classes of the system inventory, each followed by the properties that the assistant reads from it.
+        /// </summary>
+        private static readonly string[][] SystemInfoClasses = new string[][]
+        {
+            new string[] { "Win32_ComputerSystem", "Model", "SystemFamily", "SystemSKUNumber", "TotalPhysicalMemory" },
+            new string[] { "Win32_ComputerSystemProduct", "IdentifyingNumber", "Name" },
+            new string[] { "Win32_Processor", "MaxClockSpeed", "Name" },
+            new string[] { "Win32_CacheMemory", "InstalledSize", "Purpose" },
+            new string[] { "Win32_PhysicalMemory" },
+            new string[] { "Win32_PhysicalMemoryArray" },
+            new string[] { "Win32_BaseBoard", "Product" },
+            new string[] { "Win32_BIOS", "ReleaseDate" },
+            new string[] { "Win32_OperatingSystem" },
+            new string[] { "Win32_DiskDrive", "Model" },
+            new string[] { "HP_DiskDrive" },
+            new string[] { "Win32_LogicalDisk", "DeviceID", "FreeSpace", "Size" },
+            new string[] { "Win32_RemDiskDrive" },
+            new string[] { "Win32_RemLogicalDisk" },
+            new string[] { "Win32_CDROMDrive", "Name" },
+            new string[] { "Win32_POTSModem" },
+            new string[] { "Win32_Keyboard", "Description" },
+            new string[] { "Win32_SystemDriver", "Description" },
+            new string[] { "HP_SystemDriver", "DriverType", "Manufacturer", "Version" },
+            new string[] { "HP_Configuration" }
+        };
+
+        private const string SystemInfoFile = "SystemInfoSI.xml";
+        private static readonly object systemInfoLock = new object();
+        private static volatile bool systemInfoRunning;
+
+        /// <summary>
+        /// Collects the system inventory into SystemInfoSI.xml: under the root HPAsset-Lite, one element for each
+        /// instance of each WMI class, holding one element for each property read. A class that this computer
+        /// does not have is left out.
         /// </summary>
         public void loadSystemInformation()
         {
-            throw new NotImplementedException();
+            lock (systemInfoLock)
+            {
+                systemInfoRunning = true;
+                try
+                {
+                    XmlDocument inventory = new XmlDocument();
+                    inventory.AppendChild(inventory.CreateXmlDeclaration("1.0", "UTF-8", null));
+                    XmlElement root = (XmlElement)inventory.AppendChild(inventory.CreateElement("HPAsset-Lite"));
+                    foreach (string[] wmiClass in SystemInfoClasses)
+                    {
+                        try
+                        {
+                            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM " + wmiClass[0]))
+                            {
+                                foreach (ManagementBaseObject instance in searcher.Get())
+                                {
+                                    XmlElement item = inventory.CreateElement(wmiClass[0]);
+                                    foreach (PropertyData property in instance.Properties)
+                                    {
+                                        if (Array.IndexOf(wmiClass, property.Name, 1) > 0)
+                                        {
+                                            item.AppendChild(inventory.CreateElement(property.Name)).InnerText = Convert.ToString(property.Value);
+                                        }
+                                    }
+                                    root.AppendChild(item);
+                                }
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            // this computer does not have the class
+                        }
+                    }
+                    Directory.CreateDirectory(LogPath);
+                    inventory.Save(LogPath + SystemInfoFile);
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    systemInfoRunning = false;
+                }
+            }
         }
 
         /// <summary>
-        /// Tells whether the system inventory has still to be collected.
+        /// Tells whether the system inventory has still to be collected: SystemInfoSI.xml is missing or unreadable.
         /// </summary>
         public bool isSystemInfoScanNeeded()
         {
-            throw new NotImplementedException();
+            try
+            {
+                loadInventory();
+                return false;
+            }
+            catch (Exception)
+            {
+                return true;
+            }
         }
 
         /// <summary>
@@ -262,15 +348,46 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public bool isSystemInfoRunning()
         {
-            throw new NotImplementedException();
+            return systemInfoRunning;
         }
 
         /// <summary>
-        /// Identity of this computer from the system inventory.
+        /// Identity of this computer from the system inventory; a value the inventory does not hold is empty.
         /// </summary>
         public HPSystemInformation getSystemInformation()
         {
-            throw new NotImplementedException();
+            XmlDocument inventory;
+            try
+            {
+                inventory = loadInventory();
+            }
+            catch (Exception)
+            {
+                inventory = new XmlDocument();
+            }
+            HPSystemInformation info = new HPSystemInformation();
+            info.ProductName = getInventoryValue(inventory, "Win32_ComputerSystemProduct/Name");
+            info.ProductNumber = getInventoryValue(inventory, "Win32_ComputerSystem/SystemSKUNumber");
+            info.SerialNumber = getInventoryValue(inventory, "Win32_ComputerSystemProduct/IdentifyingNumber");
+            info.PsgProductFamily = getInventoryValue(inventory, "Win32_ComputerSystem/SystemFamily");
+            info.ComputerModel = getInventoryValue(inventory, "Win32_ComputerSystem/Model");
+            return info;
+        }
+
+        private static XmlDocument loadInventory()
+        {
+            XmlDocument inventory = new XmlDocument();
+            using (FileStream file = File.OpenRead(LogPath + SystemInfoFile))
+            {
+                inventory.Load(file);
+            }
+            return inventory;
+        }
+
+        private static string getInventoryValue(XmlDocument inventory, string path)
+        {
+            XmlNode value = inventory.SelectSingleNode("HPAsset-Lite/" + path);
+            return value == null ? "" : value.InnerText.Trim();
         }
 
         /// <summary>
@@ -393,20 +510,61 @@ namespace HP.ActiveSupportLibrary
             throw new NotImplementedException();
         }
 
+        private static BCResults[] batteryResults = new BCResults[0];
+
         /// <summary>
-        /// Runs the battery test; its results are kept for getBatteryCheckResults.
+        /// Runs the battery test from the battery data of Windows (root\WMI): a battery that keeps 80% of its
+        /// design capacity or more is good ("7"), 50% or more weak ("101"), less to be replaced ("102"); one
+        /// that gives no capacity is unfinished ("5"). Its results are kept for getBatteryCheckResults; a
+        /// computer without a battery has none.
         /// </summary>
         public void runBatteryCheckTest()
         {
-            throw new NotImplementedException();
+            List<BCResults> results = new List<BCResults>();
+            try
+            {
+                Dictionary<string, double> fullCharged = new Dictionary<string, double>();
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\WMI", "SELECT InstanceName, FullChargedCapacity FROM BatteryFullChargedCapacity"))
+                {
+                    foreach (ManagementBaseObject capacity in searcher.Get())
+                    {
+                        fullCharged[(string)capacity["InstanceName"]] = Convert.ToDouble(capacity["FullChargedCapacity"]);
+                    }
+                }
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\WMI", "SELECT InstanceName, DesignedCapacity, SerialNumber FROM BatteryStaticData"))
+                {
+                    foreach (ManagementBaseObject battery in searcher.Get())
+                    {
+                        double designed = Convert.ToDouble(battery["DesignedCapacity"]);
+                        double full;
+                        BCResults result = new BCResults();
+                        result.TestResult = "5";
+                        if (designed > 0 && fullCharged.TryGetValue((string)battery["InstanceName"], out full))
+                        {
+                            result.TestResult = full >= designed * 0.8 ? "7" : (full >= designed * 0.5 ? "101" : "102");
+                        }
+                        result.WarrantyID = Convert.ToString(battery["SerialNumber"]).Trim();
+                        results.Add(result);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // Windows has no battery data on a computer without a battery
+            }
+            foreach (BCResults result in results)
+            {
+                result.BatterySupportedCount = results.Count.ToString();
+            }
+            batteryResults = results.ToArray();
         }
 
         /// <summary>
-        /// Results of the last battery test, one for each battery.
+        /// Results of the last battery test, one for each battery; empty when there is no battery.
         /// </summary>
         public BCResults[] getBatteryCheckResults()
         {
-            throw new NotImplementedException();
+            return batteryResults;
         }
 
         /// <summary>

@@ -669,11 +669,11 @@ namespace GalroMex
         }
 
         /// <summary>
-        /// Product line of the computer.
+        /// Product line (family) of the computer from the system inventory; empty when it is unknown.
         /// </summary>
         public string getProductLine()
         {
-            throw new NotImplementedException();
+            return new ActiveSupportLibrary().getSystemInformation().PsgProductFamily;
         }
 
         /// <summary>
@@ -696,11 +696,25 @@ namespace GalroMex
         }
 
         /// <summary>
-        /// State of the hard drive protection accelerometer.
+        /// State of the hard drive protection accelerometer: its driver's service is running (On), installed
+        /// and not running (Off), or absent.
         /// </summary>
         public AcceloStatus AccelerometerStatus()
         {
-            throw new NotImplementedException();
+            try
+            {
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT State FROM Win32_SystemDriver WHERE Name = 'Accelerometer'"))
+                {
+                    foreach (ManagementObject driver in searcher.Get())
+                    {
+                        return "Running".Equals(driver["State"]) ? AcceloStatus.On : AcceloStatus.Off;
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return AcceloStatus.NotInstalled;
         }
 
         /// <summary>
