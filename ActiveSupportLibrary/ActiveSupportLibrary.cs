@@ -410,19 +410,29 @@ namespace HP.ActiveSupportLibrary
         }
 
         /// <summary>
-        /// Registers the assistant for remote assistance by an agent.
+        /// Registers the assistant for remote assistance by an agent: the mark RemoteAssistance="1" under the
+        /// settings key of the current user.
         /// </summary>
         public void regRemAssistance()
         {
-            throw new NotImplementedException();
+            using (RegistryKey settings = Registry.CurrentUser.CreateSubKey(SettingsKey))
+            {
+                settings.SetValue("RemoteAssistance", "1");
+            }
         }
 
         /// <summary>
-        /// Ends the registration for remote assistance.
+        /// Ends the registration for remote assistance; nothing to do when the assistant is not registered.
         /// </summary>
         public void unregRemAssistance()
         {
-            throw new NotImplementedException();
+            using (RegistryKey settings = Registry.CurrentUser.OpenSubKey(SettingsKey, true))
+            {
+                if (settings != null)
+                {
+                    settings.DeleteValue("RemoteAssistance", false);
+                }
+            }
         }
     }
 }

@@ -509,19 +509,19 @@ namespace GalroMex
         }
 
         /// <summary>
-        /// Address of the test chat service.
+        /// Address of the test chat service; by default the support-request stand-in on this machine.
         /// </summary>
         public string getRaChatTestServer()
         {
-            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "RAChatTestServer", "");
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "RAChatTestServer", "http://localhost:8731/RemoteAssist/TextTest/ClientServices.asmx");
         }
 
         /// <summary>
-        /// Address of the test phone service.
+        /// Address of the test phone service; by default the support-request stand-in on this machine.
         /// </summary>
         public string getRaPhoneTestServer()
         {
-            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "RAPhoneTestServer", "");
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "RAPhoneTestServer", "http://localhost:8731/RemoteAssist/VoiceTest/ClientServices.asmx");
         }
 
         /// <summary>

@@ -29,6 +29,11 @@ namespace GalroMex.Classes
         private string _AgentPhone;
 
         private csSettings SFSettings = new csSettings();
+
+        /// <summary>
+        /// The registration file, encrypted by HPSF_Utils.exe: written here, read by Sessions, tested by WarrantyProdInfo.
+        /// </summary>
+        internal static readonly string RegFile = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MellaDor\HP Support Framework\Reg\RegistrationInfo.xml";
         #endregion
 
         #region constructors
@@ -106,11 +111,11 @@ namespace GalroMex.Classes
             try
             {
                 string tempFile = System.Environment.GetEnvironmentVariable("temp") + @"\RegistrationInfo.xml";
-                string regFile = Environment.GetEnvironmentVariable("localappdata") + @"\Hewlett-Calmelix\HP Support Framework\Reg\RegistrationInfo.xml";
+                string regFile = RegFile;
 
-                if (!Directory.Exists(Environment.GetEnvironmentVariable("localappdata") + @"\Hewlett-Calmelix\HP Support Framework\Reg"))
+                if (!Directory.Exists(Path.GetDirectoryName(regFile)))
                 {
-                    Directory.CreateDirectory(Environment.GetEnvironmentVariable("localappdata") + @"\Hewlett-Calmelix\HP Support Framework\Reg");
+                    Directory.CreateDirectory(Path.GetDirectoryName(regFile));
                 }
 
                 // The saved object is the one kept in the application properties, not this
@@ -137,7 +142,7 @@ namespace GalroMex.Classes
                 if (File.Exists(tempFile))
                 {
                     System.Diagnostics.Process p = new System.Diagnostics.Process();
-                    p.StartInfo.FileName = SFSettings.getMainAppPath() + "GARRIRA_Utils.exe";
+                    p.StartInfo.FileName = SFSettings.getMainAppPath() + "HPSF_Utils.exe";
                     // Both paths are quoted so folders with spaces reach the tool as single
                     // arguments.
                     p.StartInfo.Arguments = "encrypt \"" + tempFile +"\" \"" + regFile + "\"";

@@ -55,7 +55,7 @@ namespace GalroMex.DialogWindows
             this.txtSerialNumber.Text = si.SerialNumber;
 
             // only print country code if GARRIRA is registered.
-            String countryCode = Environment.GetEnvironmentVariable("localappdata") + "\\Velvito-Calmelix\\IXVEVO Support Framework\\Reg\\RegistrationInfo.xml";
+            String countryCode = GalroMex.Classes.RegistrationInfo.RegFile;
             // The registration file only decides which source is used; the registered country is
             // shown upper-cased, the user location as returned.
             if (File.Exists(countryCode))

@@ -158,7 +158,7 @@ namespace GalroMex.Pages.Assist
             // then tried as a fallback.
             bool foundRegInfo = false;
             //Opening xml with registration info that was decrypted in background already
-            string sDecr = Environment.GetEnvironmentVariable("localappdata") + "\\MellaDor\\ZenveTec\\Reg\\RegistrationInfo.xml";
+            string sDecr = GalroMex.Classes.RegistrationInfo.RegFile;
             if (File.Exists(sDecr))
             {
                 foundRegInfo = getGARRIRARegData(sDecr);
@@ -765,7 +765,7 @@ namespace GalroMex.Pages.Assist
 
                 Process p;
                 p = new Process();
-                p.StartInfo.FileName = SFSettings.getMainAppPath() + "GARRIRA_Utils.exe";
+                p.StartInfo.FileName = SFSettings.getMainAppPath() + "HPSF_Utils.exe";
                 // The decrypt helper takes the input and output paths as arguments. It is waited
                 // on synchronously, and success is judged only by whether the output file exists.
                 p.StartInfo.Arguments = "decrypt \"" + sDecr + "\" \"" + sOut + "\"";
@@ -827,7 +827,7 @@ namespace GalroMex.Pages.Assist
 
                 Process p;
                 p = new Process();
-                p.StartInfo.FileName = SFSettings.getMainAppPath() + "GARRIRA_Utils.exe";
+                p.StartInfo.FileName = SFSettings.getMainAppPath() + "HPSF_Utils.exe";
                 p.StartInfo.Arguments = "decrypt \"" + sDecr + "\" \"" + sOut + "\"";
                 p.Start();
                 p.WaitForExit();
