@@ -172,6 +172,8 @@ namespace GalroMex
                         if (e.Args.Length > 1)
                         {
                             string resourceName = e.Args[1];
+                            // No main window scales the pages here, so they are shown unscaled.
+                            Application.Current.Properties["ScaleFactor"] = 1.0;
                             // launchResource calls Shutdown itself in most paths, so no main
                             // window is created for "/R".
                             launchResource(resourceName);
@@ -213,7 +215,7 @@ namespace GalroMex
                 {
                     // A second instance that fails this check hides the splash and ends the
                     // process at once with exit code 0.
-                    if (WpfSingleInstance.Make("GalroMex", this))
+                    if (WpfSingleInstance.Make("HPSF", this))
                     {
                         // This makes all rendering run at 20 frames per second, because some machines were causing crashes
                         Timeline.DesiredFrameRateProperty.OverrideMetadata(
@@ -225,6 +227,7 @@ namespace GalroMex
                         this.Exit += new System.Windows.ExitEventHandler(App_Exit);
 
                         MainWindow = new BelneVel();
+                        MainWindow.Show();
                         
                         // The handler is attached only in main-window mode; the scheduled and
                         // windowless modes have no such handler.
