@@ -96,7 +96,7 @@ namespace GalroMex.DialogWindows
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(SFSettings.getMainAppPath() + "GARRIRA.exe", "/L Maintain");
+                    System.Diagnostics.Process.Start(SFSettings.getMainAppPath() + "HPSF.exe", "/L Maintain");
                 }
                 catch { }
             }

@@ -101,7 +101,7 @@ namespace GalroMex.DialogWindows
         {
             try
             {
-                System.Diagnostics.Process.Start(SFSettings.getMainAppPath() + "GARRIRA.exe", "/L Settings Tuneup");
+                System.Diagnostics.Process.Start(SFSettings.getMainAppPath() + "HPSF.exe", "/L Settings Tuneup");
             }
             catch { }
             this.Close();
@@ -224,7 +224,7 @@ namespace GalroMex.DialogWindows
             try
             {
                 // Launch failures are ignored so the dialog still closes.
-                System.Diagnostics.Process.Start(SFSettings.getMainAppPath() + "GARRIRA.exe", "/L Tuneup");
+                System.Diagnostics.Process.Start(SFSettings.getMainAppPath() + "HPSF.exe", "/L Tuneup");
             }
             catch { }
         }

@@ -654,13 +654,13 @@ namespace GalroMex.Pages
                 // switch and closing this window.
                 if ((string)Application.Current.Properties["ScheduledTask"] == "Tuneup")
                 {
-                    System.Diagnostics.Process.Start(HCSettings.getMainAppPath() + "HPSF.exe", "/PostTuneUp");
+                    System.Diagnostics.Process.Start(HCSettings.getMainAppPath() + "HPSF.exe", "/L PostTuneUp");
                     Application.Current.MainWindow.Close();
                 }
                 else if ((string)Application.Current.Properties["ScheduledTask"] == "Analysis")
                 {
 
-                    System.Diagnostics.Process.Start(HCSettings.getMainAppPath() + "HPSF.exe", "/PostRepair");
+                    System.Diagnostics.Process.Start(HCSettings.getMainAppPath() + "HPSF.exe", "/L PostRepair " + sPrevIssue);
                     Application.Current.MainWindow.Close();
                 }
 
