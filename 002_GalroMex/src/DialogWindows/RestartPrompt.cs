@@ -84,7 +84,9 @@ namespace GalroMex.DialogWindows
             if (this.bDoRestart == true)
             {
                 ActiveSupportLibrary api = new ActiveSupportLibrary();
-                api.createStartUpTask("IXVEVO Assistant Restart", SFSettings.getResourceTranslation("MESS_TUNE_End"), true);
+                api.createStartUpTask("HP Assistant Restart", SFSettings.getResourceTranslation("MESS_TUNE_End"), true);
+                // Keeps the task through App_Exit, which deletes it otherwise.
+                Application.Current.Properties["HP Assistant Restart"] = "True";
             }
             
         }
