@@ -126,12 +126,12 @@ namespace GalroMex.Controls
             // scroll viewer.
             switch (sc)
             {
-                case SupportCategories.Specifications:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.Specifications);
+                case SupportCategories.GenSpecifications:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.GenSpecifications);
                     sv.Content = new GalroMex.Pages.SystemInfo.GenSpecifications();
                     break;
-                case SupportCategories.SysErrors:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.SysErrors);
+                case SupportCategories.SystemErrors:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.SystemErrors);
                     SystemErrors se = new SystemErrors();
                     sv.Content = se;
                     // The page decides in its constructor whether it has anything to show; a
@@ -158,24 +158,24 @@ namespace GalroMex.Controls
                     TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.Audio);
                     sv.Content = new GalroMex.Pages.SystemInfo.Audio();
                     break; 
-                case SupportCategories.HDD:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.HDD);
+                case SupportCategories.HardDiskDrive:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.HardDiskDrive);
                     sv.Content = new GalroMex.Pages.SystemInfo.SIHardDrives();
                     break;
-                case SupportCategories.ODD:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.ODD);
+                case SupportCategories.HardwareOpticalDrives:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.HardwareOpticalDrives);
                     sv.Content = new GalroMex.Pages.SystemInfo.SIOpticalDrives();
                     break;
-                case SupportCategories.ExtMem:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.ExtMem);
+                case SupportCategories.FlashMediaReader:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.FlashMediaReader);
                     sv.Content = new GalroMex.Pages.SystemInfo.FlashMedia();
                     break;
                 case SupportCategories.BackupRecovery:
                     TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.BackupRecovery);
                     sv.Content = new GalroMex.Pages.SystemInfo.BackupRecovery();
                     break;
-                case SupportCategories.Connection:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.Connection);
+                case SupportCategories.Networking:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.Networking);
                     sv.Content = new GalroMex.Pages.SystemInfo.SINetworking();
                     break;
                 case SupportCategories.Accessories:
@@ -187,8 +187,8 @@ namespace GalroMex.Controls
                         ti.Visibility = Visibility.Collapsed;
                     }
                     break;
-                case SupportCategories.IODevices:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.IODevices);
+                case SupportCategories.Keyboard:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.Keyboard);
                     sv.Content = new GalroMex.Pages.SystemInfo.SIKeyboard();
                     break;
                 case SupportCategories.Printing:
@@ -208,8 +208,8 @@ namespace GalroMex.Controls
                         ti.Visibility = Visibility.Collapsed;
                     }
                     break;
-                case SupportCategories.Mechanical:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.Mechanical);
+                case SupportCategories.eMechanical:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.eMechanical);
                     Mechanical mx = new Mechanical();
                     sv.Content = mx;
                     if (!mx.hasSubItems)
@@ -217,9 +217,18 @@ namespace GalroMex.Controls
                         ti.Visibility = Visibility.Collapsed;
                     }
                     break;
-                case SupportCategories.NonTechnical:
-                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.NonTechnical);
+                case SupportCategories.eNonTechRegWarrantyServices:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.eNonTechRegWarrantyServices);
                     sv.Content = new GalroMex.Pages.SystemInfo.NonTechnical();
+                    break;
+                case SupportCategories.MyComputer:
+                    TitleLbl.Content = SFSettings.getTranslatedCategory(SupportCategories.MyComputer);
+                    StackPanel spMyComputer = new StackPanel();
+                    spMyComputer.Children.Add(new SIBios());
+                    spMyComputer.Children.Add(new SIProcessors());
+                    spMyComputer.Children.Add(new SIHotfixes());
+                    spMyComputer.Children.Add(new SIModem());
+                    sv.Content = spMyComputer;
                     break;
 
             }
@@ -287,14 +296,14 @@ namespace GalroMex.Controls
                             return true;
                         }
                         break;
-                    case "Connection":
-                        if (sc.ToString()=="Connection")
+                    case "Networking":
+                        if (sc.ToString()=="Networking")
                         {
                             return true;
                         }
                         break;
-                    case "ExtMem":
-                        if (sc.ToString()=="ExtMem")
+                    case "FlashMediaReader":
+                        if (sc.ToString()=="FlashMediaReader")
                         {
                             return true;
                         }
@@ -305,32 +314,32 @@ namespace GalroMex.Controls
                             return true;
                         }
                         break;
-                    case "HDD":
-                        if (sc.ToString()=="HDD")
+                    case "HardDiskDrive":
+                        if (sc.ToString()=="HardDiskDrive")
                         {
                             return true;
                         }
                         break;
-                    case "IODevices":
-                        if (sc.ToString() == "IODevices")
+                    case "Keyboard":
+                        if (sc.ToString() == "Keyboard")
                         {
                             return true;
                         }
                         break;
-                    case "Mechanical":
-                        if (sc.ToString()=="Mechanical")
+                    case "eMechanical":
+                        if (sc.ToString()=="eMechanical")
                         {
                             return true;
                         }
                         break;
-                    case "NonTechnical":
-                        if (sc.ToString()=="NonTechnical")
+                    case "eNonTechRegWarrantyServices":
+                        if (sc.ToString()=="eNonTechRegWarrantyServices")
                         {
                             return true;
                         }
                         break;
-                    case "ODD":
-                        if (sc.ToString()=="ODD")
+                    case "HardwareOpticalDrives":
+                        if (sc.ToString()=="HardwareOpticalDrives")
                         {
                             return true;
                         }
@@ -359,14 +368,14 @@ namespace GalroMex.Controls
                             return true;
                         }
                         break;
-                    case "Specifications":
-                        if (sc.ToString()=="Specifications")
+                    case "GenSpecifications":
+                        if (sc.ToString()=="GenSpecifications")
                         {
                             return true;
                         }
                         break;
-                    case "SysErrors":
-                        if (sc.ToString()=="SysErrors")
+                    case "SystemErrors":
+                        if (sc.ToString()=="SystemErrors")
                         {
                             return true;
                         }

@@ -135,31 +135,31 @@ namespace GalroMex.Pages
 			switch (id)
 			{
 				case "btnDrives":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.HDD, SupportCategories.ODD, SupportCategories.ExtMem, SupportCategories.BackupRecovery }, SupportTopCategories.AllParts));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.HardDiskDrive, SupportCategories.HardwareOpticalDrives, SupportCategories.FlashMediaReader, SupportCategories.BackupRecovery }, SupportTopCategories.AllParts));
 					break;
 				case "btnSpecifications":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Specifications }, SupportTopCategories.Specifications));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.GenSpecifications }, SupportTopCategories.Specifications));
 					break;
 				case "btnGraphics":
 					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Graphic }, SupportTopCategories.GraphicSound));
 					break;
 				case "btnNetwork":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Connection }, SupportTopCategories.ConnectionNetwork));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Networking }, SupportTopCategories.ConnectionNetwork));
 					break;
 				case "btnAudio":
 					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Audio }, SupportTopCategories.Audio));
 					break;
 				case "btnRegistration":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.NonTechnical }, SupportTopCategories.Registration));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.eNonTechRegWarrantyServices }, SupportTopCategories.Registration));
 					break;
 				case "btnPerformance":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Performance, SupportCategories.Software, SupportCategories.SysErrors }, SupportTopCategories.PerformanceSoftware));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Performance, SupportCategories.Software, SupportCategories.SystemErrors }, SupportTopCategories.PerformanceSoftware));
 					break;
 				case "btnAround":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.IODevices, SupportCategories.Printing, SupportCategories.Accessories }, SupportTopCategories.AroundHouse));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Keyboard, SupportCategories.Printing, SupportCategories.Accessories }, SupportTopCategories.AroundHouse));
 					break;
 				case "btnPower":
-					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.Mechanical, SupportCategories.Power, SupportCategories.Thermal }, SupportTopCategories.PowerMechanical));
+					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.eMechanical, SupportCategories.Power, SupportCategories.Thermal }, SupportTopCategories.PowerMechanical));
 					break;
 			}
 		}
@@ -201,8 +201,8 @@ namespace GalroMex.Pages
 			}
 
 			// Borders are only ever switched on here, so a refresh never hides a highlight that is
-			// already showing. Several categories share one border; for example HDD, ODD, ExtMem
-			// and BackupRecovery all mark the Drives tile.
+			// already showing. Several categories share one border; for example HardDiskDrive,
+			// HardwareOpticalDrives, FlashMediaReader and BackupRecovery all mark the Drives tile.
 			foreach (DataRow rowResults in ds.AC_Results)
 			{
 				switch ((string)rowResults["Category"])
@@ -216,28 +216,28 @@ namespace GalroMex.Pages
 					case "BackupRecovery":
 						brdDrives.Visibility = Visibility.Visible;
 						break;
-					case "Connection":
+					case "Networking":
 						brdNetwork.Visibility = Visibility.Visible;
 						break;
-					case "ExtMem":
+					case "FlashMediaReader":
 						brdDrives.Visibility = Visibility.Visible;
 						break;
 					case "Graphic":
 						brdGraphics.Visibility = Visibility.Visible;
 						break;
-					case "HDD":
+					case "HardDiskDrive":
 						brdDrives.Visibility = Visibility.Visible;
 						break;
-					case "IODevices":
+					case "Keyboard":
 						brdAround.Visibility = Visibility.Visible;
 						break;
-					case "Mechanical":
+					case "eMechanical":
 						brdPower.Visibility = Visibility.Visible;
 						break;
-					case "NonTechnical":
+					case "eNonTechRegWarrantyServices":
 						brdRegistration.Visibility = Visibility.Visible;
 						break;
-					case "ODD":
+					case "HardwareOpticalDrives":
 						brdDrives.Visibility = Visibility.Visible;
 						break;
 					case "Performance":
@@ -252,10 +252,10 @@ namespace GalroMex.Pages
 					case "Software":
 						brdPerformance.Visibility = Visibility.Visible;
 						break;
-					case "Specifications":
+					case "GenSpecifications":
 						brdSpecs.Visibility = Visibility.Visible;
 						break;
-					case "SysErrors":
+					case "SystemErrors":
 						brdPerformance.Visibility = Visibility.Visible;
 						break;
 					case "Thermal":
