@@ -100,5 +100,13 @@ namespace GalroMex.Pages.SystemInfo
             }
         }
         private delegate void setPower();
+
+        /// <summary>
+        /// The battery part opens the battery check in the main frame.
+        /// </summary>
+        private void brdBattery_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            ((BelneVel)Application.Current.MainWindow).cfMainFrame.Navigate(new DiagnosticBattery());
+        }
     }
 }
