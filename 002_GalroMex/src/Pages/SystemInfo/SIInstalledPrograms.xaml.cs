@@ -10,6 +10,7 @@ using System.Management;
 using System.Diagnostics.Eventing.Reader;
 using System.Xml;
 using Microsoft.Win32;
+using GalroMex.Classes.SystemInfo;
 
 namespace GalroMex.Pages.SystemInfo
 {
@@ -24,6 +25,10 @@ namespace GalroMex.Pages.SystemInfo
         {
             InitializeComponent();
             loadDictionary();
+            SoftwareItems software = new SoftwareItems();
+            itmSoftwarehp.ItemsSource = software.HPSoftwareList;
+            itmSoftwarems.ItemsSource = software.MSSoftwareList;
+            itmSoftware.ItemsSource = software.SoftwareList;
         }
         /// <summary>
         /// Assigns data to the XML data providers

@@ -9,6 +9,7 @@ using GalroMex.Controls;
 using GalroMex.DialogWindows;
 using HP.ActiveSupportLibrary.Issues;
 using System.Xml;
+using GalroMex.Classes.SystemInfo;
 
 namespace GalroMex.Pages.SystemInfo
 {
@@ -64,10 +65,9 @@ namespace GalroMex.Pages.SystemInfo
                 String sDevMice = "";
                 bool bAtLeastOne = false;
 
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_PointingDevice");
-                    foreach (ManagementObject share in searcher.Get())
+                    foreach (MouseItem mouse in new MouseItems().MouseList)
                     {
-                        if (share["Name"] != null)
+                        if (mouse.DisplayName != "")
                         {
                             // The newline goes before every name but the first, so there is no
                             // trailing line break.
@@ -75,7 +75,7 @@ namespace GalroMex.Pages.SystemInfo
                             {
                                 sDevMice += "\n";
                             }
-                            sDevMice += share["Name"].ToString();
+                            sDevMice += mouse.DisplayName;
                             bAtLeastOne = true;
                         }
                     }
@@ -85,8 +85,6 @@ namespace GalroMex.Pages.SystemInfo
                         txtMice.Visibility = Visibility.Visible;
                         txtMice.Text = sDevMice;
                     }
-                    // Skipped when the loop throws, so the searcher is then left to the finalizer.
-                    searcher.Dispose();
             }
             catch
             {
