@@ -666,10 +666,12 @@ namespace GalroMex.Pages
                                 // so later pages treat the app as a manual session.
                                 Application.Current.Properties["ScheduledTask"] = "";
                                 Data.dsActiveCheckRes ds = new Data.dsActiveCheckRes();
+                                ds.loadAcData("", false);
                                 // A scheduled analysis with no results rows exits the application
                                 // silently.
                                 if (ds.AC_Results.Rows.Count > 0)
                                 {
+                                    new Controls.TaskbarNotify.BalloonWindow(Controls.TaskbarNotify.BalloonWindow.BaloonMessages.HealthAnalysisComplete, txtAnalyzingDesc.Text);
                                     DialogWindows.SchedTaskCompleted sch = new DialogWindows.SchedTaskCompleted();
                                     sch.Show();
                                 }
@@ -692,6 +694,7 @@ namespace GalroMex.Pages
                         if ((string)Application.Current.Properties["ScheduledTask"] == "Analysis")
                         {
                             // notify user of the analysis
+                            new Controls.TaskbarNotify.BalloonWindow(Controls.TaskbarNotify.BalloonWindow.BaloonMessages.HealthAnalysisComplete, txtAnalyzingDesc.Text);
                             DialogWindows.SchedTaskCompleted sch = new DialogWindows.SchedTaskCompleted();
                             sch.Show();
                             Application.Current.Properties["ScheduledTask"] = "";

@@ -25,6 +25,7 @@ namespace GalroMex.Pages.Assist
         private HP.ActiveSupportLibrary.Issues.HPSFSession SFSession;
         private ucChatControl ucChat;
         private RegistrationInfo regInfo;
+        private GalroMex.Controls.TaskbarNotify.BalloonWindow balloon;
 
         public ChatWindow(chatWrapper.RemoteAssistOption ro, ucChatControl ucChatControl, bool isFromPrevSession)
         {
@@ -57,6 +58,27 @@ namespace GalroMex.Pages.Assist
 
             //get the ucChatControl
             ucChat = ucChatControl;
+            ucChat.wb.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(wb_DocumentCompleted);
+        }
+
+        /// <summary>
+        /// The chat page loads again when a message arrives; while the assistant is in the
+        /// background, the tray icon's notice tells of it.
+        /// </summary>
+        private void wb_DocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs e)
+        {
+            if (Application.Current.MainWindow.IsActive)
+            {
+                return;
+            }
+            if (balloon == null)
+            {
+                balloon = new GalroMex.Controls.TaskbarNotify.BalloonWindow(GalroMex.Controls.TaskbarNotify.BalloonWindow.BaloonMessages.ChatMessageReceived, ucChat.wb.DocumentTitle);
+            }
+            else
+            {
+                balloon.TaskbarNotifier.Notify();
+            }
         }
 
         private void resizeTextBlock()
@@ -121,6 +143,7 @@ namespace GalroMex.Pages.Assist
 
         private void ChatWindow_Unloaded(object sender, RoutedEventArgs e)
         {
+            ucChat.wb.DocumentCompleted -= wb_DocumentCompleted;
             try
             {
                 GalroMex.BelneVel targetMainWindow = (GalroMex.BelneVel)Application.Current.MainWindow;
