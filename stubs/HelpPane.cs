@@ -29,12 +29,11 @@ namespace HelpPane
         }
 
         /// <summary>
-        /// The help viewer takes no search on its command line: it opens at its start page, where
-        /// the search can be made.
+        /// Opens the help viewer's search results for the query.
         /// </summary>
         public void DisplaySearchResults(string searchQuery)
         {
-            start("", searchQuery);
+            DisplayTask("mshelp://windows/?search=" + Uri.EscapeDataString(searchQuery));
         }
 
         private static void start(string arguments, string request)
