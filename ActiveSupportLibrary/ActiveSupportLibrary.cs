@@ -44,7 +44,8 @@ namespace HP.ActiveSupportLibrary
         /// <summary>
         /// Folder of the issue definitions that ship with the assistant (guid\), ending with a separator.
         /// </summary>
-        public static readonly string AppPath = AppDomain.CurrentDomain.BaseDirectory;
+        /// <remarks>The install folder; a test host gives it without its closing separator.</remarks>
+        public static readonly string AppPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
 
         /// <summary>
         /// Raised when the status of the issues or their actions changes.

@@ -61,7 +61,7 @@ namespace GalroMex
         /// </summary>
         public string getMainAppPath()
         {
-            return AppDomain.CurrentDomain.BaseDirectory;
+            return ActiveSupportLibrary.AppPath;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace GalroMex
         /// </summary>
         public string getHPDOMPath()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.DataPath + @"HPDOM\";
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace GalroMex
         /// </summary>
         public string getScriptsDir()
         {
-            throw new NotImplementedException();
+            return getMainAppPath() + @"Scripts\";
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace GalroMex
         /// </summary>
         public string getHPSetupRegistrationPath()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.DataPath + @"Reg\GARRIRA_Registration.xml";
         }
 
         /// <summary>
@@ -144,13 +144,15 @@ namespace GalroMex
 
         #region Language and translations
 
+        private static string aslLanguage;
+
         /// <summary>
-        /// Language the support library scans and reports in.
+        /// Language the support library scans and reports in; the user interface language until it is set.
         /// </summary>
         public string AslLanguage
         {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
+            get { return aslLanguage ?? getAslLanguage(); }
+            set { aslLanguage = value; }
         }
 
         /// <summary>
@@ -192,6 +194,14 @@ namespace GalroMex
         }
 
         /// <summary>
+        /// The string table of the system information pages in the user interface language.
+        /// </summary>
+        public string getSystemInfoItemsPath()
+        {
+            return getMainAppPath() + @"Properties\Trans\SystemInfo\" + getAslLanguage() + @"\SystemInfoItems.xml";
+        }
+
+        /// <summary>
         /// Node of a key in the user interface language, else in English; null when neither has it.
         /// </summary>
         private XmlNode getTranslationNode(string sKey)
@@ -223,23 +233,54 @@ namespace GalroMex
         /// </summary>
         public bool isBidirectionalLanguage()
         {
-            throw new NotImplementedException();
+            return new CultureInfo(getAslLanguage()).TextInfo.IsRightToLeft;
         }
 
         /// <summary>
-        /// Loads the configuration, styles and application resources into the application.
+        /// Loads the configuration and the product name into the application; bFull also loads the
+        /// system information string table and the translations. Also runs on worker threads.
         /// </summary>
         public void loadApplicationResources(bool bFull)
         {
-            throw new NotImplementedException();
+            System.Collections.IDictionary properties = System.Windows.Application.Current.Properties;
+            try
+            {
+                properties["ConfigHelper"] = new GARRIRAConfigReader.ConfigHelper(true);
+            }
+            catch (Exception)
+            {
+            }
+            properties["HPSF_AppName"] = getResourceTranslation("COMMON_AppName");
+            // The main window sets the scale when it loads; the windows of /R and /L need one before.
+            if (properties["ScaleFactor"] == null)
+            {
+                properties["ScaleFactor"] = 1.0;
+            }
+            if (bFull)
+            {
+                try
+                {
+                    XmlDocument items = new XmlDocument();
+                    items.Load(getSystemInfoItemsPath());
+                    properties["SystemInfoItems"] = items;
+                }
+                catch (Exception)
+                {
+                }
+                setTranslationFiles();
+            }
         }
 
         /// <summary>
-        /// Prepares the translation files of the user interface language.
+        /// Gives the translation file to the application's GARRIRA_Trans provider, on the user interface thread.
         /// </summary>
         public void setTranslationFiles()
         {
-            throw new NotImplementedException();
+            XmlDocument doc = getTranslationDocument();
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(delegate
+            {
+                ((System.Windows.Data.XmlDataProvider)System.Windows.Application.Current.Resources["GARRIRA_Trans"]).Document = doc;
+            }));
         }
 
         /// <summary>
@@ -265,7 +306,8 @@ namespace GalroMex
         /// </summary>
         public string getTranslatedCategory(SupportCategories category)
         {
-            throw new NotImplementedException();
+            XmlNode node = getTranslationNode("CAT_" + category);
+            return node == null ? category.ToString() : node.InnerText;
         }
 
         /// <summary>
@@ -273,7 +315,8 @@ namespace GalroMex
         /// </summary>
         public string getTranslatedTopCategory(SupportTopCategories category)
         {
-            throw new NotImplementedException();
+            XmlNode node = getTranslationNode("TOPCAT_" + category);
+            return node == null ? category.ToString() : node.InnerText;
         }
 
         /// <summary>
@@ -330,7 +373,12 @@ namespace GalroMex
         /// </summary>
         public string getGARRIRACountry()
         {
-            throw new NotImplementedException();
+            GalroMex.Classes.RegistrationInfo regInfo = System.Windows.Application.Current.Properties["RegistrationInfo"] as GalroMex.Classes.RegistrationInfo;
+            if (regInfo != null && !string.IsNullOrEmpty(regInfo.CountryISO))
+            {
+                return regInfo.CountryISO;
+            }
+            return getHPSFCountry();
         }
 
         /// <summary>
@@ -338,7 +386,8 @@ namespace GalroMex
         /// </summary>
         public XmlNodeList getHPSupportedISOs()
         {
-            throw new NotImplementedException();
+            XmlNode countries = getTranslationNode("COUNTRIES");
+            return countries == null ? new XmlDocument().ChildNodes : countries.ChildNodes;
         }
 
         /// <summary>
@@ -346,7 +395,7 @@ namespace GalroMex
         /// </summary>
         public string getSRDashCountry(string sCountryIso)
         {
-            throw new NotImplementedException();
+            return sCountryIso == null ? "" : sCountryIso.ToUpperInvariant();
         }
 
         #endregion
@@ -408,8 +457,31 @@ namespace GalroMex
         /// </summary>
         public bool GenSettingDesktop
         {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
+            get { return File.Exists(getDesktopShortcut()); }
+            set
+            {
+                string sLink = getDesktopShortcut();
+                if (value && !File.Exists(sLink))
+                {
+                    // The Windows Script Host's shell writes .lnk files.
+                    object shell = Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"));
+                    object link = shell.GetType().InvokeMember("CreateShortcut", BindingFlags.InvokeMethod, null, shell, new object[] { sLink });
+                    link.GetType().InvokeMember("TargetPath", BindingFlags.SetProperty, null, link, new object[] { Assembly.GetEntryAssembly().Location });
+                    link.GetType().InvokeMember("Save", BindingFlags.InvokeMethod, null, link, null);
+                }
+                else if (!value && File.Exists(sLink))
+                {
+                    File.Delete(sLink);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The assistant's shortcut on the user's desktop.
+        /// </summary>
+        private string getDesktopShortcut()
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + @"\" + getResourceTranslation("COMMON_AppName") + ".lnk";
         }
 
         /// <summary>
@@ -703,20 +775,51 @@ namespace GalroMex
             throw new NotImplementedException();
         }
 
+        private const string ASLServiceName = "HPSupportFramework";
+        private const string InternetProbe = "http://www.msftconnecttest.com/connecttest.txt";
+        private const string HPUDisplayName = "HP Update";
+
         /// <summary>
         /// True when the support library's service runs.
         /// </summary>
         public bool isServiceStarted()
         {
-            throw new NotImplementedException();
+            try
+            {
+                using (System.ServiceProcess.ServiceController service = new System.ServiceProcess.ServiceController(ASLServiceName))
+                {
+                    return service.Status == System.ServiceProcess.ServiceControllerStatus.Running;
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                // the service is not installed
+                return false;
+            }
         }
 
         /// <summary>
-        /// Starts the support library's service.
+        /// Starts the support library's service and waits until it runs; without the service there is nothing to start.
         /// </summary>
         public void startASLService()
         {
-            throw new NotImplementedException();
+            try
+            {
+                using (System.ServiceProcess.ServiceController service = new System.ServiceProcess.ServiceController(ASLServiceName))
+                {
+                    if (service.Status == System.ServiceProcess.ServiceControllerStatus.Stopped)
+                    {
+                        service.Start();
+                    }
+                    service.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+                }
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            catch (System.ServiceProcess.TimeoutException)
+            {
+            }
         }
 
         /// <summary>
@@ -724,7 +827,23 @@ namespace GalroMex
         /// </summary>
         public bool isInternetConnected()
         {
-            throw new NotImplementedException();
+            if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
+            {
+                return false;
+            }
+            try
+            {
+                System.Net.WebRequest probe = System.Net.WebRequest.Create(InternetProbe);
+                probe.Timeout = 5000;
+                using (probe.GetResponse())
+                {
+                    return true;
+                }
+            }
+            catch (System.Net.WebException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -732,7 +851,27 @@ namespace GalroMex
         /// </summary>
         public bool isHPUInstalled()
         {
-            throw new NotImplementedException();
+            foreach (Microsoft.Win32.RegistryView view in new Microsoft.Win32.RegistryView[] { Microsoft.Win32.RegistryView.Registry32, Microsoft.Win32.RegistryView.Registry64 })
+            {
+                using (Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, view))
+                using (Microsoft.Win32.RegistryKey uninstallKey = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall"))
+                {
+                    if (uninstallKey != null)
+                    {
+                        foreach (string sApp in uninstallKey.GetSubKeyNames())
+                        {
+                            using (Microsoft.Win32.RegistryKey app = uninstallKey.OpenSubKey(sApp))
+                            {
+                                if (app != null && HPUDisplayName.Equals(app.GetValue("DisplayName")))
+                                {
+                                    return true;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            return false;
         }
 
         #endregion
@@ -744,7 +883,15 @@ namespace GalroMex
         /// </summary>
         public HPSFSession.ResourceResultEnum launchResource(string sPath, string sArguments)
         {
-            throw new NotImplementedException();
+            try
+            {
+                System.Diagnostics.Process.Start(sPath.Trim('"'), sArguments);
+                return HPSFSession.ResourceResultEnum.Success;
+            }
+            catch (Exception)
+            {
+                return HPSFSession.ResourceResultEnum.LaunchFailed;
+            }
         }
 
         /// <summary>
@@ -752,7 +899,15 @@ namespace GalroMex
         /// </summary>
         public bool isSolutionWithCustomUI(string sSolution)
         {
-            throw new NotImplementedException();
+            // The issue's text file marks a solution with its own user interface: <LOCALIZATION CustomUI="1">
+            string sFile = getAppPath() + @"guid\" + sSolution + ".xml";
+            if (!File.Exists(sFile))
+            {
+                return false;
+            }
+            XmlDocument doc = new XmlDocument();
+            doc.Load(sFile);
+            return doc.DocumentElement.GetAttribute("CustomUI") == "1";
         }
 
         /// <summary>
@@ -760,7 +915,7 @@ namespace GalroMex
         /// </summary>
         public void launchCustomSolution(string sSolution, string sMode, bool bWait)
         {
-            throw new NotImplementedException();
+            new ActiveSupportLibrary().runHealthCheckSolution(sSolution, sMode, bWait);
         }
 
         /// <summary>
@@ -768,7 +923,13 @@ namespace GalroMex
         /// </summary>
         public void loadHPCustomerFeedback(CustomerFeedbackType type, CustomerFeedbackLaunchPoint launchPoint, string sArguments)
         {
-            throw new NotImplementedException();
+            try
+            {
+                System.Diagnostics.Process.Start("http://www.vendor.example/go/feedback?type=" + type + "&launchpoint=" + launchPoint + "&lang=" + getAslLanguage() + sArguments);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>

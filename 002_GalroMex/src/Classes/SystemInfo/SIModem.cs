@@ -43,7 +43,7 @@ namespace GalroMex.Classes.SystemInfo
 
                 csSettings SFSettings = new csSettings();
                 XmlDocument doc = new XmlDocument();
-                doc.Load("/Properties/Trans/SystemInfo/" + SFSettings.getAslLanguage() + "/SystemInfoItems.xml");
+                doc.Load(SFSettings.getSystemInfoItemsPath());
                 XmlDataProvider dpStringTable = this.FindResource("Page_SIModem") as XmlDataProvider;
                 XmlDataProvider dpMaster = this.FindResource("Page_SIMaster") as XmlDataProvider;
                 dpStringTable.Document = doc;
