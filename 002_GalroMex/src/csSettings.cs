@@ -753,7 +753,7 @@ namespace GalroMex
         /// </summary>
         public string getWarrantyStartDate()
         {
-            string sFile = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MellaDor\HP Support Framework\Warranty\HPCASL.dat";
+            string sFile = HP.ActiveSupportLibrary.Warranty.HPWarranty.WarrantyDateFile;
             if (!File.Exists(sFile))
             {
                 return "";

@@ -13,11 +13,6 @@ namespace GARRIRAConfigReader
     public class ContactHelper
     {
         /// <summary>
-        /// File in which CASLExec saves the warranty start date read from the firmware (yyyyMMdd).
-        /// </summary>
-        private static readonly string WarrantyStartFile = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MellaDor\HP Support Framework\Warranty\HPCASL.dat";
-
-        /// <summary>
         /// The contact services of the current country, as Configurator.ServiceProperties.
         /// </summary>
         public ArrayList getContactServices()
@@ -63,8 +58,8 @@ namespace GARRIRAConfigReader
             bool hasStart = false;
             try
             {
-                hasStart = File.Exists(WarrantyStartFile)
-                    && DateTime.TryParseExact(File.ReadAllText(WarrantyStartFile).Trim(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out start);
+                hasStart = File.Exists(HP.ActiveSupportLibrary.Warranty.HPWarranty.WarrantyDateFile)
+                    && DateTime.TryParseExact(File.ReadAllText(HP.ActiveSupportLibrary.Warranty.HPWarranty.WarrantyDateFile).Trim(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out start);
             }
             catch (Exception)
             {

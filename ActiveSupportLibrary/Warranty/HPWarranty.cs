@@ -9,6 +9,11 @@ namespace HP.ActiveSupportLibrary.Warranty
     public class HPWarranty
     {
         /// <summary>
+        /// The file where CASLExec keeps the warranty start date (yyyyMMdd) for the assistant.
+        /// </summary>
+        public static readonly string WarrantyDateFile = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MellaDor\HP Support Framework\Warranty\HPCASL.dat";
+
+        /// <summary>
         /// Write the warranty start date into each of the given files, creating missing folders
         /// </summary>
         /// <param name="date">Warranty start date(eg: 20130321)</param>
