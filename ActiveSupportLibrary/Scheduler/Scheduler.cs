@@ -2,6 +2,10 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Xml.Linq;
+using Microsoft.Win32;
 
 namespace HP.ActiveSupportLibrary.Scheduler
 {
@@ -15,6 +19,8 @@ namespace HP.ActiveSupportLibrary.Scheduler
         private const int LastRunTimeColumn = 5;
         private const int LastResultColumn = 6;
         private const string TaskRunningResult = "267009";
+
+        private static readonly XNamespace TaskNamespace = "http://schemas.microsoft.com/windows/2004/02/mit/task";
 
         /// <summary>
         /// Tells whether the task is registered in the Task Scheduler.
@@ -73,7 +79,17 @@ namespace HP.ActiveSupportLibrary.Scheduler
         /// </summary>
         public void createSPInstallTask(bool isAdmin, string taskName, string description, string itemCount, bool isHpu, string timeout)
         {
-            throw new NotImplementedException();
+            // The installer runs on demand as this user, whose %TEMP% holds the list, for at most
+            // timeout minutes.
+            int minutes;
+            XElement settings = taskSettings();
+            if (int.TryParse(timeout, out minutes))
+            {
+                settings.Add(new XElement(TaskNamespace + "ExecutionTimeLimit", "PT" + minutes + "M"));
+            }
+
+            createTask(taskName, description, null, Environment.UserDomainName + "\\" + Environment.UserName, isAdmin, settings,
+                ActiveSupportLibrary.AppPath + "HPSF_Tasks.exe", "\"" + Environment.GetEnvironmentVariable("temp") + "\\FixableIssues.xml\"");
         }
 
         /// <summary>
@@ -81,7 +97,26 @@ namespace HP.ActiveSupportLibrary.Scheduler
         /// </summary>
         public void createTuneUpTask(string userName, string taskName, string description)
         {
-            throw new NotImplementedException();
+            // The tune-up reports each run afresh in the Tune-up key: only the chosen tasks (Optin) stay.
+            try
+            {
+                using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey tuneUp = hklm.OpenSubKey(ActiveSupportLibrary.TuneUpKey, true))
+                {
+                    foreach (string name in tuneUp.GetValueNames())
+                    {
+                        if (name != "Optin")
+                        {
+                            tuneUp.DeleteValue(name);
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            createTask(taskName, description, null, userName, true, taskSettings(), ActiveSupportLibrary.AppPath + "HPTuneUp.exe", "");
         }
 
         /// <summary>
@@ -89,7 +124,19 @@ namespace HP.ActiveSupportLibrary.Scheduler
         /// </summary>
         public void setAnalysisScheduledTask(string userName, string taskName, string description)
         {
-            throw new NotImplementedException();
+            // "Daily", or a day of the week as SUN to SAT, at the hour of the time range.
+            string frequency = ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "hcFrequency", "Daily");
+            XElement schedule = new XElement(TaskNamespace + "ScheduleByDay", new XElement(TaskNamespace + "DaysInterval", 1));
+            foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+            {
+                if (day.ToString().Substring(0, 3).ToUpperInvariant() == frequency)
+                {
+                    schedule = weeklySchedule("1", day);
+                }
+            }
+
+            createTask(taskName, description, calendarTrigger(ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "hcRunTime", "0"), schedule),
+                userName, false, taskSettings(), assistantPath(), "/L Analysis");
         }
 
         /// <summary>
@@ -97,7 +144,33 @@ namespace HP.ActiveSupportLibrary.Scheduler
         /// </summary>
         public void setupTuneUpScheduledTask(string userName, string taskName, string description)
         {
-            throw new NotImplementedException();
+            // "1" monthly on day D, "2" every D days, "3" every D weeks, at the hour of the time range.
+            string frequency = ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TuneUpFrequency", "0");
+            string day = ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TuneUpDay", "1");
+            XElement schedule;
+            if (frequency == "1")
+            {
+                XElement months = new XElement(TaskNamespace + "Months");
+                foreach (string month in CultureInfo.InvariantCulture.DateTimeFormat.MonthNames)
+                {
+                    if (month.Length > 0)
+                    {
+                        months.Add(new XElement(TaskNamespace + month));
+                    }
+                }
+                schedule = new XElement(TaskNamespace + "ScheduleByMonth", new XElement(TaskNamespace + "DaysOfMonth", new XElement(TaskNamespace + "Day", day)), months);
+            }
+            else if (frequency == "3")
+            {
+                schedule = weeklySchedule(day, DateTime.Today.DayOfWeek);
+            }
+            else
+            {
+                schedule = new XElement(TaskNamespace + "ScheduleByDay", new XElement(TaskNamespace + "DaysInterval", day));
+            }
+
+            createTask(taskName, description, calendarTrigger(ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TuneUpTime", "0"), schedule),
+                userName, false, taskSettings(), assistantPath(), "/L TuneupTimer");
         }
 
         /// <summary>
@@ -105,7 +178,80 @@ namespace HP.ActiveSupportLibrary.Scheduler
         /// </summary>
         public void createStartUpTask(string taskName, string description, bool runElevated)
         {
-            throw new NotImplementedException();
+            string userName = Environment.UserDomainName + "\\" + Environment.UserName;
+            XElement trigger = new XElement(TaskNamespace + "LogonTrigger", new XElement(TaskNamespace + "UserId", userName));
+            createTask(taskName, description, trigger, userName, runElevated, taskSettings(), assistantPath(), "/L PostTuneUp");
+        }
+
+        /// <summary>
+        /// The assistant's own executable, which the scheduled runs start with their /L switch.
+        /// </summary>
+        private static string assistantPath()
+        {
+            return Assembly.GetEntryAssembly().Location;
+        }
+
+        /// <summary>
+        /// Settings of every task: it also starts and goes on when the computer runs on battery.
+        /// </summary>
+        private static XElement taskSettings()
+        {
+            return new XElement(TaskNamespace + "Settings",
+                new XElement(TaskNamespace + "DisallowStartIfOnBatteries", false),
+                new XElement(TaskNamespace + "StopIfGoingOnBatteries", false));
+        }
+
+        /// <summary>
+        /// A weekly schedule every given number of weeks on the day.
+        /// </summary>
+        private static XElement weeklySchedule(string weeksInterval, DayOfWeek day)
+        {
+            return new XElement(TaskNamespace + "ScheduleByWeek",
+                new XElement(TaskNamespace + "WeeksInterval", weeksInterval),
+                new XElement(TaskNamespace + "DaysOfWeek", new XElement(TaskNamespace + day.ToString())));
+        }
+
+        /// <summary>
+        /// A calendar trigger from today on the schedule, at the start of the time range: range n of
+        /// TIME_Ranges begins at n o'clock.
+        /// </summary>
+        private static XElement calendarTrigger(string timeIndex, XElement schedule)
+        {
+            int hour;
+            int.TryParse(timeIndex, out hour);
+            return new XElement(TaskNamespace + "CalendarTrigger",
+                new XElement(TaskNamespace + "StartBoundary", DateTime.Today.AddHours(hour % 24).ToString("s")),
+                schedule);
+        }
+
+        /// <summary>
+        /// Registers (or replaces) the task from a task definition, which alone carries the
+        /// description, time limit and run level that schtasks' own switches cannot set. The task
+        /// runs in the user's logon session, so no password is asked for.
+        /// </summary>
+        private static void createTask(string taskName, string description, XElement trigger, string userName, bool elevated, XElement settings, string command, string arguments)
+        {
+            XElement task = new XElement(TaskNamespace + "Task", new XAttribute("version", "1.2"),
+                new XElement(TaskNamespace + "RegistrationInfo", new XElement(TaskNamespace + "Description", description)),
+                new XElement(TaskNamespace + "Triggers", trigger),
+                new XElement(TaskNamespace + "Principals", new XElement(TaskNamespace + "Principal", new XAttribute("id", "Author"),
+                    new XElement(TaskNamespace + "UserId", userName),
+                    new XElement(TaskNamespace + "LogonType", "InteractiveToken"),
+                    new XElement(TaskNamespace + "RunLevel", elevated ? "HighestAvailable" : "LeastPrivilege"))),
+                settings,
+                new XElement(TaskNamespace + "Actions", new XAttribute("Context", "Author"),
+                    new XElement(TaskNamespace + "Exec", new XElement(TaskNamespace + "Command", command),
+                        arguments.Length > 0 ? new XElement(TaskNamespace + "Arguments", arguments) : null)));
+
+            string definition = Path.GetTempPath() + taskName + ".xml";
+            using (StreamWriter writer = new StreamWriter(definition, false, Encoding.Unicode))
+            {
+                task.Save(writer);
+            }
+
+            string output;
+            runSchTasks("/Create /TN \"" + taskName + "\" /XML \"" + definition + "\" /F", out output);
+            File.Delete(definition);
         }
 
         /// <summary>
