@@ -772,11 +772,12 @@ namespace GalroMex
         }
 
         /// <summary>
-        /// Shows the information collected about the sessions.
+        /// Shows the information collected about the sessions: the folder of their saved records.
         /// </summary>
         public void loadSessionDisplay()
         {
-            throw new NotImplementedException();
+            Directory.CreateDirectory(HPSFSession.SessionsPath);
+            System.Diagnostics.Process.Start(HPSFSession.SessionsPath);
         }
 
         #endregion

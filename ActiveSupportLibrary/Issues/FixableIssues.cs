@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace HP.ActiveSupportLibrary.Issues
 {
@@ -75,11 +76,12 @@ namespace HP.ActiveSupportLibrary.Issues
         public IssueResult Result { get; set; }
 
         /// <summary>
-        /// Hands the serialized list of issues at the given path to the installer task.
+        /// Hands the serialized list of issues at the given path to the installer task, which
+        /// installs them from %TEMP%\FixableIssues.xml and writes their results back there.
         /// </summary>
         public void writeSerializedFile(string path)
         {
-            throw new NotImplementedException();
+            File.Copy(path, Environment.GetEnvironmentVariable("temp") + "\\FixableIssues.xml", true);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Xml;
 
 namespace HP.ActiveSupportLibrary.Issues
 {
@@ -105,14 +107,32 @@ namespace HP.ActiveSupportLibrary.Issues
             NotAvailable
         }
 
-        private readonly LaunchPoint launchPoint;
+        /// <summary>
+        /// Folder of the assistant's files in the user's application data, ending with a separator.
+        /// </summary>
+        private static readonly string UserDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\MellaDor\HP Active Support\";
+
+        /// <summary>
+        /// The session saved while SoftPaqs install; while it exists, the restart task is kept.
+        /// </summary>
+        private static readonly string TempSessionFile = UserDataPath + "HPSF_SPInstall.xml";
+
+        /// <summary>
+        /// Folder of the saved session records, one file per session, ending with a separator.
+        /// </summary>
+        public static readonly string SessionsPath = UserDataPath + @"Sessions\";
+
+        // The record: <SESSION LaunchPoint Start [End]> with one ASSIST, ANALYSIS, RESOURCE or
+        // ACTION element per add, each attribute named after the property it holds.
+        private XmlDocument record;
+        private bool closed;
 
         /// <summary>
         /// Starts a new session launched from the given point.
         /// </summary>
         public HPSFSession(LaunchPoint launchPoint)
         {
-            this.launchPoint = launchPoint;
+            start(launchPoint);
         }
 
         /// <summary>
@@ -120,7 +140,35 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public HPSFSession(bool loadTempSession)
         {
-            throw new NotImplementedException();
+            if (loadTempSession && File.Exists(TempSessionFile))
+            {
+                try
+                {
+                    record = new XmlDocument();
+                    using (FileStream stream = File.OpenRead(TempSessionFile))
+                    {
+                        record.Load(stream);
+                    }
+                    return;
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            start(LaunchPoint.Unknown);
+        }
+
+        /// <summary>
+        /// Begins an empty record launched from the given point, starting now.
+        /// </summary>
+        private void start(LaunchPoint launchPoint)
+        {
+            record = new XmlDocument();
+            XmlElement session = record.CreateElement("SESSION");
+            session.SetAttribute("LaunchPoint", launchPoint.ToString());
+            session.SetAttribute("Start", DateTime.Now.ToString("s"));
+            record.AppendChild(session);
         }
 
         /// <summary>Contact used for assistance: a contact service name, "Phone", "HPRemoteText" or "HPRemoteVoice".</summary>
@@ -233,7 +281,8 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public void addGetAssistInfo()
         {
-            throw new NotImplementedException();
+            addRecord("ASSIST", "AssistContact", "AssistCategory", "AssistTimeFrame", "AssistLocation", "AssistProblemText", "AssistDuration",
+                "AssistNewRequest", "AssistAnalysis", "AssistInformation", "AssistSurvey", "AssistSurveyID", "AssistSessionCaseID");
         }
 
         /// <summary>
@@ -241,15 +290,21 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public void addAnalysisInfo()
         {
-            throw new NotImplementedException();
+            addRecord("ANALYSIS", "AnalysisType", "AnalysisServer", "AnalysisDownload", "AnalysisGather", "AnalysisAnalyze", "AnalysisReport");
         }
 
         /// <summary>
-        /// Adds the Resource values to the session.
+        /// Adds the Resource values to the session; with no duration set, the time since
+        /// ResourceDurationTime, as days.hours.minutes.seconds.
         /// </summary>
         public void addResourceInfo()
         {
-            throw new NotImplementedException();
+            XmlElement resource = addRecord("RESOURCE", "ResourceName", "ResourceLaunch", "ResourceType", "ResourceTypeString", "ResourceIsCustomUI", "ResourceResult", "ResourceDuration");
+            if (string.IsNullOrEmpty(ResourceDuration))
+            {
+                TimeSpan duration = DateTime.Now - ResourceDurationTime;
+                resource.SetAttribute("ResourceDuration", duration.Days + "." + duration.Hours + "." + duration.Minutes + "." + duration.Seconds);
+            }
         }
 
         /// <summary>
@@ -257,7 +312,7 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public void addActionInfo()
         {
-            throw new NotImplementedException();
+            addRecord("ACTION", "ActionGuid", "ActionName", "ActionSoftPaq", "ActionImportance", "ActionResult", "ActionSource", "ActionStatus", "ActionType");
         }
 
         /// <summary>
@@ -265,7 +320,16 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public void updateActionStatus(string issueId, FixableIssues.IssueResult result)
         {
-            throw new NotImplementedException();
+            lock (record)
+            {
+                foreach (XmlElement action in record.DocumentElement.SelectNodes("ACTION"))
+                {
+                    if (action.GetAttribute("ActionGuid") == issueId)
+                    {
+                        action.SetAttribute("ActionResult", result.ToString());
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -273,7 +337,7 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public void saveTempSession()
         {
-            throw new NotImplementedException();
+            save(UserDataPath, TempSessionFile);
         }
 
         /// <summary>
@@ -281,7 +345,10 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public void deleteTempSession()
         {
-            throw new NotImplementedException();
+            if (File.Exists(TempSessionFile))
+            {
+                File.Delete(TempSessionFile);
+            }
         }
 
         /// <summary>
@@ -289,7 +356,47 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public void closeSaveSession(bool keepOpen)
         {
-            throw new NotImplementedException();
+            if (closed)
+            {
+                return;
+            }
+
+            lock (record)
+            {
+                record.DocumentElement.SetAttribute("End", DateTime.Now.ToString("s"));
+                save(SessionsPath, SessionsPath + DateTime.Parse(record.DocumentElement.GetAttribute("Start")).ToString("yyyyMMddHHmmss") + ".xml");
+            }
+            closed = !keepOpen;
+        }
+
+        /// <summary>
+        /// Appends a record of the named properties' values, with the time it was added.
+        /// </summary>
+        private XmlElement addRecord(string kind, params string[] properties)
+        {
+            lock (record)
+            {
+                XmlElement entry = record.CreateElement(kind);
+                foreach (string property in properties)
+                {
+                    entry.SetAttribute(property, Convert.ToString(GetType().GetProperty(property).GetValue(this, null)));
+                }
+                entry.SetAttribute("Time", DateTime.Now.ToString("s"));
+                record.DocumentElement.AppendChild(entry);
+                return entry;
+            }
+        }
+
+        /// <summary>
+        /// Writes the session to the file, creating its folder.
+        /// </summary>
+        private void save(string folder, string file)
+        {
+            lock (record)
+            {
+                Directory.CreateDirectory(folder);
+                record.Save(file);
+            }
         }
     }
 }
