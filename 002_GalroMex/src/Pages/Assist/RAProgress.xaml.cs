@@ -72,8 +72,8 @@ namespace GalroMex.Pages.Assist
         }
 
         /// <summary>
-        /// This constructor resumes a previous case. ContactProperty stays null, so only paths that
-        /// read it for voice hours and phones depend on the first constructor.
+        /// This constructor resumes a previous case. ContactProperty is the "HPRemote_voice" contact
+        /// service, whose hours and phones the voice paths show.
         /// </summary>
         public RAProgress(string _strPreviousCaseId, GalroMex.Controls.chatWrapper.RemoteAssistOption rao, 
             HP.ActiveSupportLibrary.Issues.SupportCategories[] sc, Boolean isCaseAssigned)
@@ -84,6 +84,14 @@ namespace GalroMex.Pages.Assist
             remOption = rao;               
             strPreviousCaseID = _strPreviousCaseId;
             bIsCaseAssigned = isCaseAssigned;
+            foreach (ServiceProperties sp in new ContactHelper().getContactServices())
+            {
+                if (sp.ServiceName == "HPRemote_voice")
+                {
+                    ContactProperty = sp;
+                    break;
+                }
+            }
             
             this.Unloaded += new RoutedEventHandler(RAProgress_Unloaded);
             this.Loaded += new RoutedEventHandler(RAProgress_Loaded);
@@ -281,16 +289,20 @@ namespace GalroMex.Pages.Assist
 
         void timBrowser_Elapsed(object sender, ElapsedEventArgs e)
         {
-            try
+            // The timer fires on a pool thread; the page is changed on its own thread.
+            Dispatcher.Invoke(new Action(() =>
             {
-                ucChat.wb.Stop();
-            }
-            catch { }
+                try
+                {
+                    ucChat.wb.Stop();
+                }
+                catch { }
 
-            txtTitle.Text = SFSettings.getResourceTranslation("GA_Problem_Chat");            
-            txtProbDesc.Text = SFSettings.getResourceTranslation("GA_Problem_Transf");            
+                txtTitle.Text = SFSettings.getResourceTranslation("GA_Problem_Chat");            
+                txtProbDesc.Text = SFSettings.getResourceTranslation("GA_Problem_Transf");            
 
-            displayErrors();
+                displayErrors();
+            }));
         }
 
         void wb_Navigated(object sender, System.Windows.Forms.WebBrowserNavigatedEventArgs e)
@@ -304,8 +316,8 @@ namespace GalroMex.Pages.Assist
                 {
                     pnlLoading.Visibility = Visibility.Collapsed;
                     pnlPhone.Visibility = Visibility.Visible;
-                    // For voice, the hours and phone numbers come from ContactProperty, which only
-                    // the first constructor sets. Each number is followed by a space.
+                    // For voice, the hours and phone numbers come from ContactProperty. Each number
+                    // is followed by a space.
                     txtHoursOp.Text = ContactProperty.Day + " " + ContactProperty.Time;
                     String sPhone = "";
                     foreach (String s in ContactProperty.Phones)
