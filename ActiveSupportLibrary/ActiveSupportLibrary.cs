@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Management;
+using System.Text;
+using System.Threading;
+using System.Xml;
 using Microsoft.Win32;
 
 namespace HP.ActiveSupportLibrary
@@ -12,7 +17,10 @@ namespace HP.ActiveSupportLibrary
     public class ActiveSupportLibrary : Scheduler.Scheduler, Issues.IssueTasks
     {
         private const string EventSource = "HP Support Framework";
-        private const string ProgressKey = SettingsKey + @"\Progress";
+        /// <summary>
+        /// Key under HKLM, in the 32-bit view, of the progress of the fixes and of the health check scan.
+        /// </summary>
+        public const string ProgressKey = SettingsKey + @"\Progress";
         private const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
         private const string RebootRequiredKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\RebootRequired";
 
@@ -47,9 +55,36 @@ namespace HP.ActiveSupportLibrary
         public static readonly string AppPath = AppDomain.CurrentDomain.BaseDirectory;
 
         /// <summary>
-        /// Raised when the status of the issues or their actions changes.
+        /// Raised when the status of the issues or their actions changes: by a library made to watch it, within
+        /// about a second of a change of the results or of the issue states by any instance or process.
         /// </summary>
-        public event ASLApplication_StatusChange ASLChangeEvent;
+        public event ASLApplication_StatusChange ASLChangeEvent
+        {
+            add
+            {
+                lock (watchLock)
+                {
+                    statusChange += value;
+                    if (watching && watchTimer == null)
+                    {
+                        lastStatus = readStatus();
+                        watchTimer = new Timer(checkStatus, null, 1000, Timeout.Infinite);
+                    }
+                }
+            }
+            remove
+            {
+                lock (watchLock)
+                {
+                    statusChange -= value;
+                    if (statusChange == null && watchTimer != null)
+                    {
+                        watchTimer.Dispose();
+                        watchTimer = null;
+                    }
+                }
+            }
+        }
 
         /// <summary>
         /// A library that does not watch the status of the issues.
@@ -63,7 +98,7 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public ActiveSupportLibrary(bool watchStatus)
         {
-            throw new NotImplementedException();
+            watching = watchStatus;
         }
 
         /// <summary>
@@ -274,19 +309,358 @@ namespace HP.ActiveSupportLibrary
         }
 
         /// <summary>
+        /// Key under HKLM, in the 32-bit view, of the ignored issues: one value per issue GUID, the date (en-US
+        /// M/D/YYYY) until which it is ignored.
+        /// </summary>
+        public const string IgnoredIssuesKey = SettingsKey + @"\Issues\Ignored";
+
+        /// <summary>
+        /// Key under HKLM, in the 32-bit view, of the issues whose fix failed: one value per issue GUID, a date
+        /// (en-US M/D/YYYY) 200 years ahead.
+        /// </summary>
+        public const string FailedIssuesKey = SettingsKey + @"\Issues\Failed";
+
+        /// <summary>
+        /// Key under HKLM, in the 32-bit view, of the issues fixed that wait for a restart or the next scan: one
+        /// value per issue GUID, the time it was marked (sortable format).
+        /// </summary>
+        public const string PendingIssuesKey = SettingsKey + @"\Issues\Pending";
+
+        // The issue catalogue that ships with the assistant, the scan's results and the update tool's packages.
+        private static readonly string CatalogueFile = AppPath + "HCIssues.xml";
+        private const string ResultsFile = "issueresult2.xml";
+        private const string HPUPackagesFile = "hpupackages.xml";
+
+        private static readonly object scanLock = new object();
+        private static readonly object logLock = new object();
+        private static volatile bool hcRunning;
+        private static volatile bool hcStopped;
+        private static Process hcProcess;
+        private static Process hpuProcess;
+
+        private readonly bool watching;
+        private readonly object watchLock = new object();
+        private ASLApplication_StatusChange statusChange;
+        private Timer watchTimer;
+        private string lastStatus;
+
+        /// <summary>
+        /// Values of a key under HKLM (32-bit view) by name; empty when the key is absent.
+        /// </summary>
+        public static Dictionary<string, string> readSettings(string key)
+        {
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            try
+            {
+                using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey settings = hklm.OpenSubKey(key))
+                {
+                    if (settings != null)
+                    {
+                        foreach (string name in settings.GetValueNames())
+                        {
+                            values[name] = settings.GetValue(name, "").ToString();
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return values;
+        }
+
+        /// <summary>
+        /// Removes a setting under HKLM (32-bit view); nothing happens when it is absent or may not be removed.
+        /// </summary>
+        public static void deleteSetting(string key, string name)
+        {
+            try
+            {
+                using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                using (RegistryKey settings = hklm.OpenSubKey(key, true))
+                {
+                    if (settings != null)
+                    {
+                        settings.DeleteValue(name, false);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Program of the update tool (HPU) as Windows' App Paths register it; empty when it is not installed.
+        /// </summary>
+        public static string getHPUPath()
+        {
+            string path = readSetting(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\HPU.exe", "", "");
+            return File.Exists(path) ? path : "";
+        }
+
+        /// <summary>
+        /// What the status watch compares: the times of the results and packages files and the issue states.
+        /// </summary>
+        private static string readStatus()
+        {
+            StringBuilder status = new StringBuilder();
+            foreach (string file in new string[] { ResultsFile, HPUPackagesFile })
+            {
+                status.Append(File.GetLastWriteTimeUtc(AssetAgentPath + file).Ticks).Append(';');
+            }
+            foreach (string key in new string[] { IgnoredIssuesKey, FailedIssuesKey, PendingIssuesKey })
+            {
+                foreach (KeyValuePair<string, string> state in readSettings(key))
+                {
+                    status.Append(key).Append(state.Key).Append('=').Append(state.Value).Append(';');
+                }
+            }
+            return status.ToString();
+        }
+
+        /// <summary>
+        /// Raises ASLChangeEvent when the status changed since the last look, then looks again a second later.
+        /// The handlers run outside the lock: they may wait for the UI thread.
+        /// </summary>
+        private void checkStatus(object state)
+        {
+            string status = readStatus();
+            ASLApplication_StatusChange handlers = status != lastStatus ? statusChange : null;
+            lastStatus = status;
+            if (handlers != null)
+            {
+                handlers(this, new AslEventArgs());
+            }
+            lock (watchLock)
+            {
+                if (watchTimer != null)
+                {
+                    watchTimer.Change(1000, Timeout.Infinite);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The document in the file, or null when it is missing or unreadable.
+        /// </summary>
+        private static XmlDocument loadXml(string path)
+        {
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
+                using (FileStream stream = File.OpenRead(path))
+                {
+                    doc.Load(stream);
+                }
+                return doc;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Writes the document to a temporary file, then puts it in place, so that readers never see it half done.
+        /// </summary>
+        private static void saveXml(XmlDocument doc, string folder, string file)
+        {
+            Directory.CreateDirectory(folder);
+            doc.Save(folder + file + ".tmp");
+            if (File.Exists(folder + file))
+            {
+                File.Replace(folder + file + ".tmp", folder + file, null);
+            }
+            else
+            {
+                File.Move(folder + file + ".tmp", folder + file);
+            }
+        }
+
+        /// <summary>
+        /// An empty list of issue results.
+        /// </summary>
+        private static XmlDocument newResults()
+        {
+            XmlDocument results = new XmlDocument();
+            results.AppendChild(results.CreateElement("ISSUERESULT"));
+            return results;
+        }
+
+        /// <summary>
+        /// Counts the tested, detected and failed issues into the root and saves the results in the file.
+        /// </summary>
+        private static void saveResults(XmlDocument results, string file)
+        {
+            XmlElement root = results.DocumentElement;
+            root.SetAttribute("Tested", root.SelectNodes("ISSUE").Count.ToString());
+            root.SetAttribute("Detected", root.SelectNodes("ISSUE[@DETECTED='1']").Count.ToString());
+            root.SetAttribute("Failed", root.SelectNodes("ISSUE[@DETECTED!='1' and @DETECTED!='0']").Count.ToString());
+            saveXml(results, AssetAgentPath, file);
+        }
+
+        /// <summary>
+        /// The ISSUE child with the GUID, or null.
+        /// </summary>
+        private static XmlElement findIssue(XmlNode parent, string issueGuid)
+        {
+            foreach (XmlElement issue in parent.SelectNodes("ISSUE"))
+            {
+                if (issue.GetAttribute("GUID") == issueGuid)
+                {
+                    return issue;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The catalogue's entry of the issue, or null.
+        /// </summary>
+        private static XmlElement findCatalogueIssue(string issueGuid)
+        {
+            XmlDocument catalogue = loadXml(CatalogueFile);
+            return catalogue == null ? null : findIssue(catalogue.DocumentElement, issueGuid);
+        }
+
+        /// <summary>
+        /// Starts the program, with no window unless showWindow, and waits for it; the process can be stopped
+        /// through running. Gives its exit code, -1 when it could not run.
+        /// </summary>
+        private static int runProgram(string program, string arguments, bool showWindow, ref Process running)
+        {
+            try
+            {
+                ProcessStartInfo info = new ProcessStartInfo(program, arguments);
+                info.UseShellExecute = false;
+                info.CreateNoWindow = !showWindow;
+                using (Process process = Process.Start(info))
+                {
+                    running = process;
+                    process.WaitForExit();
+                    running = null;
+                    return process.ExitCode;
+                }
+            }
+            catch (Exception)
+            {
+                running = null;
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// Ends the process if it still runs.
+        /// </summary>
+        private static void killProgram(Process process)
+        {
+            try
+            {
+                if (process != null)
+                {
+                    process.Kill();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs a catalogue command (PROGRAM and ARGUMENTS); -1 when there is none.
+        /// </summary>
+        private static int runCommand(XmlElement command, bool showWindow)
+        {
+            return command == null ? -1 : runProgram(command.GetAttribute("PROGRAM"), command.GetAttribute("ARGUMENTS"), showWindow, ref hcProcess);
+        }
+
+        /// <summary>
+        /// Runs the catalogue issue's detection and gives its result: the entry without its commands, with
+        /// DETECTED set to the exit code (1 detected, 0 clear, anything else: the test failed).
+        /// </summary>
+        private static XmlElement detectIssue(XmlDocument results, XmlElement issue)
+        {
+            int exitCode = runCommand(issue["DETECT"], false);
+            XmlElement result = (XmlElement)results.ImportNode(issue, true);
+            foreach (string command in new string[] { "DETECT", "SOLUTION" })
+            {
+                if (result[command] != null)
+                {
+                    result.RemoveChild(result[command]);
+                }
+            }
+            result.SetAttribute("DETECTED", exitCode.ToString());
+            return result;
+        }
+
+        /// <summary>
+        /// Publishes the step of the scan (0 to 20). Each step stays a moment, as the analysis page looks every 500 ms.
+        /// </summary>
+        private static void setScanStatus(int status)
+        {
+            writeSetting(ProgressKey, "ScanStatus", status.ToString());
+            if (status > 0)
+            {
+                Thread.Sleep(300);
+            }
+        }
+
+        /// <summary>
         /// Runs the health check scan in the language given.
         /// </summary>
         public void runHealthCheckScan(string language)
         {
-            throw new NotImplementedException();
+            runHealthCheckScan(language, false);
         }
 
         /// <summary>
-        /// Runs the health check scan in the language given, with its final scan at once.
+        /// Runs the health check scan in the language given, with its final scan at once: every issue of the
+        /// catalogue is detected and the results are written before it returns, unless stopHCScan stops it. The
+        /// texts in the language are read from the guid\ files when the results are shown.
         /// </summary>
         public void runHealthCheckScan(string language, bool finalScanNow)
         {
-            throw new NotImplementedException();
+            lock (scanLock)
+            {
+                hcStopped = false;
+                hcRunning = true;
+                try
+                {
+                    setScanStatus(0);
+                    XmlDocument catalogue = loadXml(CatalogueFile);
+                    setScanStatus(5);
+                    XmlDocument results = newResults();
+                    setScanStatus(10);
+                    if (catalogue != null)
+                    {
+                        foreach (XmlElement issue in catalogue.DocumentElement.SelectNodes("ISSUE"))
+                        {
+                            if (hcStopped)
+                            {
+                                break;
+                            }
+                            results.DocumentElement.AppendChild(detectIssue(results, issue));
+                        }
+                    }
+                    if (!hcStopped)
+                    {
+                        setScanStatus(15);
+                        results.DocumentElement.SetAttribute("ScanDate", DateTime.Now.ToString("s"));
+                        saveResults(results, ResultsFile);
+                        setScanStatus(20);
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    hcRunning = false;
+                }
+            }
         }
 
         /// <summary>
@@ -294,7 +668,7 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public bool isHCRunning()
         {
-            throw new NotImplementedException();
+            return hcRunning;
         }
 
         /// <summary>
@@ -302,23 +676,49 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void stopHCScan()
         {
-            throw new NotImplementedException();
+            hcStopped = true;
+            killProgram(hcProcess);
         }
 
         /// <summary>
-        /// Date of the last health check scan.
+        /// Date of the last health check scan; DateTime.MinValue when there was none.
         /// </summary>
         public DateTime getHCScanDate()
         {
-            throw new NotImplementedException();
+            XmlDocument results = loadXml(AssetAgentPath + ResultsFile);
+            DateTime scanDate;
+            if (results != null && DateTime.TryParse(results.DocumentElement.GetAttribute("ScanDate"), CultureInfo.InvariantCulture, DateTimeStyles.None, out scanDate))
+            {
+                return scanDate;
+            }
+            return DateTime.MinValue;
         }
 
         /// <summary>
-        /// Gets the update packages that apply to this computer.
+        /// Gets the update packages that apply to this computer: the update tool, where it is installed, writes
+        /// them in the format of the scan's results (ISSUE entries with AUTOSOLUTION="HPU"), asking for
+        /// permission when isAdmin. Else, or when it was stopped, the list is empty.
         /// </summary>
         public void getHPUPackages(bool isAdmin)
         {
-            throw new NotImplementedException();
+            try
+            {
+                if (File.Exists(AssetAgentPath + HPUPackagesFile))
+                {
+                    File.Delete(AssetAgentPath + HPUPackagesFile);
+                }
+                if (getHPUPath() != "")
+                {
+                    runProgram(getHPUPath(), "/GetPackages \"" + AssetAgentPath + HPUPackagesFile + "\"" + (isAdmin ? " /AskPermission" : ""), false, ref hpuProcess);
+                }
+                if (loadXml(AssetAgentPath + HPUPackagesFile) == null)
+                {
+                    saveResults(newResults(), HPUPackagesFile);
+                }
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>
@@ -326,23 +726,50 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void stopHPUGetPackages()
         {
-            throw new NotImplementedException();
+            killProgram(hpuProcess);
         }
 
         /// <summary>
-        /// Scans again for one issue.
+        /// Scans again for one issue: its result and the counts are updated in the results before it returns.
         /// </summary>
         public void runHealthCheckSingleScan(string issueGuid)
         {
-            throw new NotImplementedException();
+            XmlElement issue = findCatalogueIssue(issueGuid);
+            if (issue == null)
+            {
+                return;
+            }
+            lock (scanLock)
+            {
+                try
+                {
+                    XmlDocument results = loadXml(AssetAgentPath + ResultsFile) ?? newResults();
+                    XmlElement result = detectIssue(results, issue);
+                    XmlElement old = findIssue(results.DocumentElement, issueGuid);
+                    if (old != null)
+                    {
+                        results.DocumentElement.ReplaceChild(result, old);
+                    }
+                    else
+                    {
+                        results.DocumentElement.AppendChild(result);
+                    }
+                    saveResults(results, ResultsFile);
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
 
         /// <summary>
-        /// Runs the solution of one issue in the mode given; true when it ran.
+        /// Runs the solution of one issue in the mode given; true when it ran (exit code 0). The rescan tells
+        /// whether it fixed the issue. An issue with no solution gives false.
         /// </summary>
         public bool runHealthCheckSolution(string issueGuid, string mode, bool interactive)
         {
-            throw new NotImplementedException();
+            XmlElement issue = findCatalogueIssue(issueGuid);
+            return issue != null && runCommand(issue["SOLUTION"], interactive) == 0;
         }
 
         /// <summary>
@@ -350,15 +777,16 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void saveFailedIssue(string issueGuid)
         {
-            throw new NotImplementedException();
+            writeSetting(FailedIssuesKey, issueGuid, DateTime.Today.AddYears(200).ToString("M/d/yyyy", new CultureInfo("en-US")));
+            deleteSetting(PendingIssuesKey, issueGuid);
         }
 
         /// <summary>
-        /// Takes the issue out of the issue lists.
+        /// Takes the issue out of the issue lists until the next restart or until a scan no longer detects it.
         /// </summary>
         public void removeIssueFromUI(string issueGuid)
         {
-            throw new NotImplementedException();
+            writeSetting(PendingIssuesKey, issueGuid, DateTime.Now.ToString("s"));
         }
 
         /// <summary>
@@ -366,31 +794,63 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void saveIgnoredIssue(string issueGuid, string untilDate)
         {
-            throw new NotImplementedException();
+            writeSetting(IgnoredIssuesKey, issueGuid, untilDate);
         }
 
         /// <summary>
-        /// Stops ignoring the issue.
+        /// Stops ignoring the issue, and forgets that its fix failed.
         /// </summary>
         public void removeIgnoredIssue(string issueGuid)
         {
-            throw new NotImplementedException();
+            deleteSetting(IgnoredIssuesKey, issueGuid);
+            deleteSetting(FailedIssuesKey, issueGuid);
         }
 
         /// <summary>
-        /// Adds a solution run to the history log of solutions.
+        /// Adds a solution run to the history log of solutions (hc_solutions.xml); status "0" is a success.
         /// </summary>
         public void addHCSolutionToLog(string issueGuid, string date, string runCount, string status, string solutionType, string symptom)
         {
-            throw new NotImplementedException();
+            addLogEntry("hc_solutions.xml", "HC_SOLUTIONS", "SOLUTION", issueGuid, "TITLE", symptom, "START", date, "RETURNCODE", status, "ATTEMPTED", runCount, "MODE", solutionType);
         }
 
         /// <summary>
-        /// Adds a SoftPaq install to the history log of SoftPaqs.
+        /// Adds a SoftPaq install to the history log of SoftPaqs (hc_softpaqs.xml).
         /// </summary>
         public void logSoftPaqResults(DateTime date, string result, string issueGuid, string softPaq, string title)
         {
-            throw new NotImplementedException();
+            // The history counts a SoftPaq as installed only when its code reads SuccessNoReboot
+            addLogEntry("hc_softpaqs.xml", "HC_SOFTPAQS", "SOFTPAQ", issueGuid, "TITLE", title, "START", date.ToString("s"), "RETURNCODE", result == "Success" ? "SuccessNoReboot" : result, "SOFTPAQID", softPaq);
+        }
+
+        /// <summary>
+        /// Appends an entry with the GUID and the fields (name, text, name, text...) to a log in DataPath.
+        /// </summary>
+        private static void addLogEntry(string file, string rootName, string entryName, string issueGuid, params string[] fields)
+        {
+            lock (logLock)
+            {
+                try
+                {
+                    XmlDocument log = loadXml(DataPath + file);
+                    if (log == null)
+                    {
+                        log = new XmlDocument();
+                        log.AppendChild(log.CreateElement(rootName));
+                    }
+                    XmlElement entry = log.CreateElement(entryName);
+                    entry.SetAttribute("GUID", issueGuid);
+                    for (int i = 0; i < fields.Length; i += 2)
+                    {
+                        entry.AppendChild(log.CreateElement(fields[i])).InnerText = fields[i + 1] ?? "";
+                    }
+                    log.DocumentElement.AppendChild(entry);
+                    saveXml(log, DataPath, file);
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Management;
@@ -541,7 +542,7 @@ namespace GalroMex
         /// </summary>
         public DateTime getLastRunVal()
         {
-            throw new NotImplementedException();
+            return new ActiveSupportLibrary().getHCScanDate();
         }
 
         /// <summary>
@@ -549,7 +550,8 @@ namespace GalroMex
         /// </summary>
         public string getLastScan()
         {
-            throw new NotImplementedException();
+            DateTime lastRun = getLastRunVal();
+            return lastRun == DateTime.MinValue ? "" : getLocalizedDate(lastRun);
         }
 
         /// <summary>
@@ -557,7 +559,7 @@ namespace GalroMex
         /// </summary>
         public string getScanStatus()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.ProgressKey, "ScanStatus", "0");
         }
 
         /// <summary>
@@ -565,7 +567,20 @@ namespace GalroMex
         /// </summary>
         public void UpdatePendingIssues(TaskType type)
         {
-            throw new NotImplementedException();
+            // An issue no longer detected loses its marks; a pending one also once the computer restarted
+            DateTime lastBoot = DateTime.Now.AddMilliseconds(-(uint)Environment.TickCount);
+            foreach (string sKey in new string[] { ActiveSupportLibrary.PendingIssuesKey, ActiveSupportLibrary.FailedIssuesKey })
+            {
+                foreach (KeyValuePair<string, string> issue in ActiveSupportLibrary.readSettings(sKey))
+                {
+                    DateTime marked;
+                    if (!isIssueDetected(issue.Key) || (sKey == ActiveSupportLibrary.PendingIssuesKey
+                        && (!DateTime.TryParse(issue.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out marked) || marked < lastBoot)))
+                    {
+                        ActiveSupportLibrary.deleteSetting(sKey, issue.Key);
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -573,7 +588,20 @@ namespace GalroMex
         /// </summary>
         public bool isIssueDetected(string sGuid)
         {
-            throw new NotImplementedException();
+            try
+            {
+                XmlDocument results = new XmlDocument();
+                using (FileStream stream = File.OpenRead(getAssetAgentPath() + "issueresult2.xml"))
+                {
+                    results.Load(stream);
+                }
+                XmlElement issue = (XmlElement)results.DocumentElement.SelectSingleNode("ISSUE[@GUID='" + sGuid + "']");
+                return issue != null && issue.GetAttribute("DETECTED") == "1";
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -581,7 +609,7 @@ namespace GalroMex
         /// </summary>
         public bool isFailedIssue(string sGuid)
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.FailedIssuesKey, sGuid, "") != "";
         }
 
         /// <summary>
@@ -589,7 +617,7 @@ namespace GalroMex
         /// </summary>
         public bool isPendingIssue(string sGuid)
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.PendingIssuesKey, sGuid, "") != "";
         }
 
         /// <summary>
@@ -597,7 +625,9 @@ namespace GalroMex
         /// </summary>
         public bool isIgnoredIssue(string sGuid)
         {
-            throw new NotImplementedException();
+            DateTime until;
+            return DateTime.TryParse(ActiveSupportLibrary.readSetting(ActiveSupportLibrary.IgnoredIssuesKey, sGuid, ""), new CultureInfo("en-US"), DateTimeStyles.None, out until)
+                && until >= DateTime.Today;
         }
 
         /// <summary>
@@ -605,7 +635,7 @@ namespace GalroMex
         /// </summary>
         public void saveIgnoredIssue(string sGuid, string sDate)
         {
-            throw new NotImplementedException();
+            new ActiveSupportLibrary().saveIgnoredIssue(sGuid, sDate);
         }
 
         #endregion

@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.IO;
+using System.Xml;
+using HP.ActiveSupportLibrary;
 
 namespace GalroMex.Data
 {
@@ -35,7 +38,117 @@ namespace GalroMex.Data
         /// </summary>
         public void loadAcData(string filter, bool includePostponed)
         {
-            throw new NotImplementedException();
+            csSettings settings = new csSettings();
+            tableAC_Results.Clear();
+            // The scan's results, then the update tool's packages, in the same format
+            foreach (string sFile in new string[] { "issueresult2.xml", "hpupackages.xml" })
+            {
+                XmlDocument results = new XmlDocument();
+                try
+                {
+                    using (FileStream stream = File.OpenRead(settings.getAssetAgentPath() + sFile))
+                    {
+                        results.Load(stream);
+                    }
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                foreach (XmlElement issue in results.DocumentElement.SelectNodes("ISSUE[@DETECTED='1']"))
+                {
+                    string sGuid = issue.GetAttribute("GUID");
+                    // Failed issues are dated 200 years ahead, ignored ones until the day the user chose
+                    string sPersistance = ActiveSupportLibrary.readSetting(ActiveSupportLibrary.FailedIssuesKey, sGuid, "");
+                    if (sPersistance == "" && settings.isIgnoredIssue(sGuid))
+                    {
+                        sPersistance = ActiveSupportLibrary.readSetting(ActiveSupportLibrary.IgnoredIssuesKey, sGuid, "");
+                    }
+                    if (settings.isPendingIssue(sGuid) || (sPersistance != "" && !includePostponed))
+                    {
+                        continue;
+                    }
+
+                    XmlDocument texts = new XmlDocument();
+                    texts.XmlResolver = null;
+                    try
+                    {
+                        using (FileStream stream = File.OpenRead(settings.getAppPath() + "guid\\" + sGuid + ".xml"))
+                        {
+                            texts.Load(stream);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    XmlElement info = issue["FREEINFO"] ?? results.CreateElement("FREEINFO");
+                    string sSymptom = issueText(texts, settings.getAslLanguage(), "TITLE", "ALERT", "ADVICE");
+                    // Only an issue with a text, or one that brings its own, can be shown
+                    if (sSymptom == "" && info["TYPE"] == null)
+                    {
+                        continue;
+                    }
+
+                    AC_ResultsRow row = tableAC_Results.NewAC_ResultsRow();
+                    foreach (DataColumn column in tableAC_Results.Columns)
+                    {
+                        row[column] = column.DataType == typeof(bool) ? (object)false : "";
+                    }
+                    row.GUID = sGuid;
+                    row.Symptom = sSymptom != "" ? sSymptom : infoText(info, "TITLE");
+                    string sDescription = issueText(texts, settings.getAslLanguage(), "ADVICE");
+                    row["Description"] = sDescription != "" ? sDescription : infoText(info, "DESCRIPTION");
+                    row["Severity"] = issue.GetAttribute("SEVERITY");
+                    row["Category"] = issue.GetAttribute("CATEGORY");
+                    row["AutoSolution"] = issue.GetAttribute("AUTOSOLUTION");
+                    row["AP_InfoUrl"] = issue.GetAttribute("INFOURL");
+                    row["SWSoftPaq"] = infoText(info, "SOFTPAQ");
+                    row["SWType"] = infoText(info, "SWTYPE");
+                    row["MoreUrl"] = infoText(info, "URL");
+                    row["SilentInstall"] = infoText(info, "SILENT");
+                    row["Return0"] = infoText(info, "RETURN0");
+                    row["Return1603"] = infoText(info, "RETURN1603");
+                    row["Return3010"] = infoText(info, "RETURN3010");
+                    row["CausesReboot"] = infoText(info, "REBOOT") == "true";
+                    row["ExceptionSP"] = infoText(info, "EXCEPTION") == "true";
+                    row.Persistance = sPersistance;
+                    tableAC_Results.Rows.Add(row);
+                }
+            }
+            if (filter != "")
+            {
+                foreach (DataRow row in tableAC_Results.Select("NOT (" + filter + ")"))
+                {
+                    tableAC_Results.Rows.Remove(row);
+                }
+            }
+        }
+
+        /// <summary>
+        /// First text of an issue's guid\ file among the parts, in the language, else in English; "" when none.
+        /// </summary>
+        private static string issueText(XmlDocument texts, string sLang, params string[] parts)
+        {
+            foreach (string sTextLang in new string[] { sLang, "en" })
+            {
+                foreach (string sPart in parts)
+                {
+                    XmlNode text = texts.SelectSingleNode("LOCALIZATION/" + sPart + "/" + sTextLang);
+                    if (text != null)
+                    {
+                        return text.InnerText;
+                    }
+                }
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// Text of a child of the issue's FREEINFO, "" when absent.
+        /// </summary>
+        private static string infoText(XmlElement info, string sName)
+        {
+            return info[sName] == null ? "" : info[sName].InnerText;
         }
 
         /// <summary>
