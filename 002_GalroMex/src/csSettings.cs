@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Management;
@@ -613,7 +614,7 @@ namespace GalroMex
         /// </summary>
         public DateTime getLastRunVal()
         {
-            throw new NotImplementedException();
+            return new ActiveSupportLibrary().getHCScanDate();
         }
 
         /// <summary>
@@ -621,7 +622,8 @@ namespace GalroMex
         /// </summary>
         public string getLastScan()
         {
-            throw new NotImplementedException();
+            DateTime lastRun = getLastRunVal();
+            return lastRun == DateTime.MinValue ? "" : getLocalizedDate(lastRun);
         }
 
         /// <summary>
@@ -629,7 +631,7 @@ namespace GalroMex
         /// </summary>
         public string getScanStatus()
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.ProgressKey, "ScanStatus", "0");
         }
 
         /// <summary>
@@ -637,7 +639,20 @@ namespace GalroMex
         /// </summary>
         public void UpdatePendingIssues(TaskType type)
         {
-            throw new NotImplementedException();
+            // An issue no longer detected loses its marks; a pending one also once the computer restarted
+            DateTime lastBoot = DateTime.Now.AddMilliseconds(-(uint)Environment.TickCount);
+            foreach (string sKey in new string[] { ActiveSupportLibrary.PendingIssuesKey, ActiveSupportLibrary.FailedIssuesKey })
+            {
+                foreach (KeyValuePair<string, string> issue in ActiveSupportLibrary.readSettings(sKey))
+                {
+                    DateTime marked;
+                    if (!isIssueDetected(issue.Key) || (sKey == ActiveSupportLibrary.PendingIssuesKey
+                        && (!DateTime.TryParse(issue.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out marked) || marked < lastBoot)))
+                    {
+                        ActiveSupportLibrary.deleteSetting(sKey, issue.Key);
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -645,7 +660,20 @@ namespace GalroMex
         /// </summary>
         public bool isIssueDetected(string sGuid)
         {
-            throw new NotImplementedException();
+            try
+            {
+                XmlDocument results = new XmlDocument();
+                using (FileStream stream = File.OpenRead(getAssetAgentPath() + "issueresult2.xml"))
+                {
+                    results.Load(stream);
+                }
+                XmlElement issue = (XmlElement)results.DocumentElement.SelectSingleNode("ISSUE[@GUID='" + sGuid + "']");
+                return issue != null && issue.GetAttribute("DETECTED") == "1";
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -653,7 +681,7 @@ namespace GalroMex
         /// </summary>
         public bool isFailedIssue(string sGuid)
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.FailedIssuesKey, sGuid, "") != "";
         }
 
         /// <summary>
@@ -661,7 +689,7 @@ namespace GalroMex
         /// </summary>
         public bool isPendingIssue(string sGuid)
         {
-            throw new NotImplementedException();
+            return ActiveSupportLibrary.readSetting(ActiveSupportLibrary.PendingIssuesKey, sGuid, "") != "";
         }
 
         /// <summary>
@@ -669,7 +697,9 @@ namespace GalroMex
         /// </summary>
         public bool isIgnoredIssue(string sGuid)
         {
-            throw new NotImplementedException();
+            DateTime until;
+            return DateTime.TryParse(ActiveSupportLibrary.readSetting(ActiveSupportLibrary.IgnoredIssuesKey, sGuid, ""), new CultureInfo("en-US"), DateTimeStyles.None, out until)
+                && until >= DateTime.Today;
         }
 
         /// <summary>
@@ -677,7 +707,7 @@ namespace GalroMex
         /// </summary>
         public void saveIgnoredIssue(string sGuid, string sDate)
         {
-            throw new NotImplementedException();
+            new ActiveSupportLibrary().saveIgnoredIssue(sGuid, sDate);
         }
 
         #endregion
