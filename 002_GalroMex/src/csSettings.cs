@@ -821,7 +821,6 @@ namespace GalroMex
 
         private const string ASLServiceName = "HPSupportFramework";
         private const string InternetProbe = "http://www.msftconnecttest.com/connecttest.txt";
-        private const string HPUDisplayName = "HP Update";
 
         /// <summary>
         /// True when the support library's service runs.
@@ -895,27 +894,7 @@ namespace GalroMex
         /// </summary>
         public bool isHPUInstalled()
         {
-            foreach (Microsoft.Win32.RegistryView view in new Microsoft.Win32.RegistryView[] { Microsoft.Win32.RegistryView.Registry32, Microsoft.Win32.RegistryView.Registry64 })
-            {
-                using (Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, view))
-                using (Microsoft.Win32.RegistryKey uninstallKey = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall"))
-                {
-                    if (uninstallKey != null)
-                    {
-                        foreach (string sApp in uninstallKey.GetSubKeyNames())
-                        {
-                            using (Microsoft.Win32.RegistryKey app = uninstallKey.OpenSubKey(sApp))
-                            {
-                                if (app != null && HPUDisplayName.Equals(app.GetValue("DisplayName")))
-                                {
-                                    return true;
-                                }
-                            }
-                        }
-                    }
-                }
-            }
-            return false;
+            return ActiveSupportLibrary.getHPUPath() != "";
         }
 
         #endregion
