@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using Microsoft.Win32;
@@ -184,11 +183,12 @@ namespace HP.ActiveSupportLibrary.Scheduler
         }
 
         /// <summary>
-        /// The assistant's own executable, which the scheduled runs start with their /L switch.
+        /// The assistant's own executable, which the scheduled runs start with their /L switch; the
+        /// helper tools beside it (HPSF_Utils /SetSchedule) register these tasks too.
         /// </summary>
         private static string assistantPath()
         {
-            return Assembly.GetEntryAssembly().Location;
+            return ActiveSupportLibrary.AppPath + "HPSF.exe";
         }
 
         /// <summary>
