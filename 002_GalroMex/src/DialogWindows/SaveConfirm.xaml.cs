@@ -21,11 +21,11 @@ namespace GalroMex.DialogWindows
             windowControlBarThumb.DragDelta += new System.Windows.Controls.Primitives.DragDeltaEventHandler(windowControlBarThumb_DragDelta);
         }
         /// <summary>
-        /// Closing from the header leaves DialogResult unset, so ShowDialog returns null rather
-        /// than false.
+        /// Closing from the header answers no, as Cancel does: Settings reads ShowDialog().Value.
         /// </summary>
         private void closeWindowButton_Click(object sender, RoutedEventArgs e)
         {
+            this.DialogResult = false;
             this.Close();
         }
 
