@@ -113,18 +113,16 @@ namespace GalroMex.Controls
                     else if ((string)dr["Severity"] == "Recommended")
                     {
                         dr["SeverityImage"] = "/Resources/Shared/recommendedyellow.png";
-                        // Both branches test the same condition, so a Recommended row without an
-                        // automatic solution keeps whatever SortOrder it already had.
                         if ((string)dr["AutoSolution"] != "")  dr["SortOrder"] = "ba";
 
-                        else if ((string)dr["AutoSolution"] != "")  dr["SortOrder"] = "bb";
+                        else if ((string)dr["AutoSolution"] == "")  dr["SortOrder"] = "bb";
                     }
                     else
                     {
                         dr["SeverityImage"] = "/Resources/Shared/bookGreen.png";
                         if ((string)dr["AutoSolution"] != "")  dr["SortOrder"] = "ca";
 
-                        else if ((string)dr["AutoSolution"] != "")  dr["SortOrder"] = "cc";
+                        else if ((string)dr["AutoSolution"] == "")  dr["SortOrder"] = "cc";
                     }
                          
                     if (fixGuid != "")
