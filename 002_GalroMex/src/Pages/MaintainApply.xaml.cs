@@ -1360,9 +1360,6 @@ namespace GalroMex.Pages
 
 
 
-                        // Once any fix fails, isClean stays false. Every later success is then
-                        // logged with status "1" and shown with the stop icon, because it is
-                        // passed the running isClean.
                         if ((bIsIssueClean == true) || (bIsFixSucceded == false))
                         {
                             //update the registry
@@ -1372,17 +1369,13 @@ namespace GalroMex.Pages
                         }
                         else
                         {
-                            addObjectAction((string)dr["GUID"], (string)dr["Severity"], (string)dr["Symptom"], isClean);
+                            addObjectAction((string)dr["GUID"], (string)dr["Severity"], (string)dr["Symptom"], true);
 
-                            updateIssueImage((string)dr["GUID"], isClean);
+                            updateIssueImage((string)dr["GUID"], true);
 
                             DateTime dt = Convert.ToDateTime(System.DateTime.Now, new System.Globalization.CultureInfo("en-US"));            
 
                             string iStatus = "0";
-                            if (isClean == false)
-                            {
-                                iStatus = "1";
-                            }
 
                             api.addHCSolutionToLog((string)dr["GUID"], dt.ToString("d"), "1", iStatus, "Auto", (string)dr["Symptom"]);
 
