@@ -329,7 +329,7 @@ namespace GalroMex.Classes.General
             {
                 if (job.State == JobState.TRANSFERRING || job.State == JobState.TRANSFERRED)
                 {
-                    decimal i = job.Progress.BytesTransferred / job.Progress.BytesTotal;
+                    decimal i = (decimal)job.Progress.BytesTransferred / job.Progress.BytesTotal;
                     i = i * 100;
                     i = Math.Round(i, 0);
                     api.setActionProgress(sActionProgress, "1", i.ToString());
