@@ -128,13 +128,9 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public void setActionProgress(string issueGuid, string step, string downloadPercent)
         {
-            using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
-            using (RegistryKey progress = hklm.CreateSubKey(ProgressKey))
-            {
-                progress.SetValue("Action", issueGuid);
-                progress.SetValue("Step", step);
-                progress.SetValue("DownloadPercent", downloadPercent);
-            }
+            writeSetting(ProgressKey, "Action", issueGuid);
+            writeSetting(ProgressKey, "Step", step);
+            writeSetting(ProgressKey, "DownloadPercent", downloadPercent);
         }
 
         /// <summary>
