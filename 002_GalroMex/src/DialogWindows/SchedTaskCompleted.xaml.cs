@@ -33,6 +33,8 @@ namespace GalroMex.DialogWindows
             string sTask = (string)Application.Current.Properties["LoadTopLevel"];
             if (sTask == "PostTuneUp" || sTask == "PostRepair")
             {
+                // The restart task has relaunched the assistant; without the main window no App_Exit removes it.
+                new ActiveSupportLibrary().deleteTask("HP Assistant Restart");
                 txtTitle.Text = SFSettings.getResourceTranslation("MESS_TUNE_End");
             }
             else
