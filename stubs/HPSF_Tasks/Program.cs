@@ -4,7 +4,8 @@
 // arguments, and writes each item's result back to that file. The item's success code gives Success, or
 // GoodNoReboot (which the assistant takes as fixed once the computer restarts) when the SoftPaq needs a
 // restart, as its restart code does; any other code, or a missing installer, gives Failed. An item with
-// no installer (an HPU update) is NA.
+// no installer (an HPU update) is NA. The item being installed is published in the HPSF Progress key, at step
+// "2", for the fix page's progress.
 using System.Diagnostics;
 using System.IO;
 using System.Xml.Serialization;
@@ -25,6 +26,7 @@ namespace HPSF_Tasks
 
             foreach (FixableIssues issue in issues)
             {
+                new HP.ActiveSupportLibrary.ActiveSupportLibrary().setActionProgress(issue.IssueID, "2", "");
                 issue.Result = install(issue);
             }
 
