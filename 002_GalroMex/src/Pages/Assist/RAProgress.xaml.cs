@@ -1074,7 +1074,7 @@ namespace GalroMex.Pages.Assist
             {
                 // Only the most recent error is kept, because WriteAllText overwrites the file.
                 // Logging failures are ignored so they never replace the original error.
-                string path = Environment.GetEnvironmentVariable("localappdata") + @"\MellaDor\Support Framework\RemoteAssistance.txt";
+                string path = Environment.GetEnvironmentVariable("localappdata") + @"\MellaDor\HP Support Framework\RemoteAssistance.txt";
                 StringBuilder sb = new StringBuilder();
                 sb.Append("Message: " + ex.Message);
                 sb.AppendLine("");
@@ -1097,7 +1097,7 @@ namespace GalroMex.Pages.Assist
         /// </summary>
         private void writeTestValues(RemoteAssistType typ, object[] dat, HP.ActiveSupportLibrary.HPSystemInformation si, string strProductNumber, string Server, GalroMex.Classes.RegistrationInfo reg)
         {
-            string path = Environment.GetEnvironmentVariable("localappdata") + @"\MellaDor\Support Framework\RemoteAssistanceValues.txt";
+            string path = Environment.GetEnvironmentVariable("localappdata") + @"\MellaDor\HP Support Framework\RemoteAssistanceValues.txt";
             try
             {
                 StringBuilder objSB = new StringBuilder();
