@@ -682,10 +682,6 @@ namespace GalroMex.Pages.Assist
                         }
                     }
 
-                    // The reload starts before the session and registration info are updated
-                    // below.
-                    loadContactOptions();
-
                     SFSession.AssistLocation = countryIso;
                     regInfo.CountryISO = countryIso;
                     regInfo.CountryName = countryName;
@@ -696,6 +692,9 @@ namespace GalroMex.Pages.Assist
 
                     HP.ActiveSupportLibrary.ActiveSupportLibrary ASL = new ActiveSupportLibrary();
                     ASL.setHPSFCountry(countryIso);
+                    // The list is reloaded once the new country is stored, since the contact
+                    // services are read for the stored country.
+                    loadContactOptions();
                     txtSelectCountry.Visibility = System.Windows.Visibility.Collapsed;
                     brdContacts.Visibility = System.Windows.Visibility.Visible;
 
