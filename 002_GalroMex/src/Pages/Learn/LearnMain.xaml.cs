@@ -25,7 +25,8 @@ namespace GalroMex.Pages.Learn
         }
 
         /// <summary>
-        /// Opened as the first page ("/L Learn") there is nothing to go back to, so Back is hidden.
+        /// Opened as the first page ("/L Learn") there is nothing to go back to, so Back is hidden,
+        /// and the start flag is cleared so that the next page is not taken for a first page.
         /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
@@ -33,6 +34,7 @@ namespace GalroMex.Pages.Learn
             {
                 spBack.Visibility = Visibility.Hidden;
             }
+            Application.Current.Properties["LoadTopLevel"] = null;
         }
 
         private void btnBack_Click(object sender, RoutedEventArgs e)
