@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml.Linq;
-using Microsoft.Win32;
 
 namespace HP.ActiveSupportLibrary.Scheduler
 {
@@ -97,22 +96,12 @@ namespace HP.ActiveSupportLibrary.Scheduler
         public void createTuneUpTask(string userName, string taskName, string description)
         {
             // The tune-up reports each run afresh in the Tune-up key: only the chosen tasks (Optin) stay.
-            try
+            foreach (string name in ActiveSupportLibrary.readSettings(ActiveSupportLibrary.TuneUpKey).Keys)
             {
-                using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
-                using (RegistryKey tuneUp = hklm.OpenSubKey(ActiveSupportLibrary.TuneUpKey, true))
+                if (name != "Optin")
                 {
-                    foreach (string name in tuneUp.GetValueNames())
-                    {
-                        if (name != "Optin")
-                        {
-                            tuneUp.DeleteValue(name);
-                        }
-                    }
+                    ActiveSupportLibrary.deleteSetting(ActiveSupportLibrary.TuneUpKey, name);
                 }
-            }
-            catch (Exception)
-            {
             }
 
             createTask(taskName, description, null, userName, true, taskSettings(), ActiveSupportLibrary.AppPath + "HPTuneUp.exe", "");

@@ -9,7 +9,6 @@ using System.Diagnostics;
 using System.IO;
 using GARRIRAConfigReader;
 using HP.ActiveSupportLibrary;
-using Microsoft.Win32;
 
 namespace HPTuneUp
 {
@@ -38,11 +37,7 @@ namespace HPTuneUp
                 ActiveSupportLibrary.writeSetting(ActiveSupportLibrary.TuneUpKey, task, run(config, task).ToString());
             }
 
-            using (RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
-            using (RegistryKey tuneUp = hklm.OpenSubKey(ActiveSupportLibrary.TuneUpKey, true))
-            {
-                tuneUp.DeleteValue("currentTask", false);
-            }
+            ActiveSupportLibrary.deleteSetting(ActiveSupportLibrary.TuneUpKey, "currentTask");
             return 0;
         }
 
