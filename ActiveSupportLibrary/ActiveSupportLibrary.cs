@@ -362,15 +362,7 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public bool isSystemInfoScanNeeded()
         {
-            try
-            {
-                loadInventory();
-                return false;
-            }
-            catch (Exception)
-            {
-                return true;
-            }
+            return loadXml(LogPath + SystemInfoFile) == null;
         }
 
         /// <summary>
@@ -386,15 +378,7 @@ namespace HP.ActiveSupportLibrary
         /// </summary>
         public HPSystemInformation getSystemInformation()
         {
-            XmlDocument inventory;
-            try
-            {
-                inventory = loadInventory();
-            }
-            catch (Exception)
-            {
-                inventory = new XmlDocument();
-            }
+            XmlDocument inventory = loadXml(LogPath + SystemInfoFile) ?? new XmlDocument();
             HPSystemInformation info = new HPSystemInformation();
             info.ProductName = getInventoryValue(inventory, "Win32_ComputerSystemProduct/Name");
             info.ProductNumber = getInventoryValue(inventory, "Win32_ComputerSystem/SystemSKUNumber");
@@ -402,16 +386,6 @@ namespace HP.ActiveSupportLibrary
             info.PsgProductFamily = getInventoryValue(inventory, "Win32_ComputerSystem/SystemFamily");
             info.ComputerModel = getInventoryValue(inventory, "Win32_ComputerSystem/Model");
             return info;
-        }
-
-        private static XmlDocument loadInventory()
-        {
-            XmlDocument inventory = new XmlDocument();
-            using (FileStream file = File.OpenRead(LogPath + SystemInfoFile))
-            {
-                inventory.Load(file);
-            }
-            return inventory;
         }
 
         private static string getInventoryValue(XmlDocument inventory, string path)
@@ -557,7 +531,7 @@ namespace HP.ActiveSupportLibrary
         /// <summary>
         /// The document in the file, or null when it is missing or unreadable.
         /// </summary>
-        private static XmlDocument loadXml(string path)
+        public static XmlDocument loadXml(string path)
         {
             try
             {

@@ -179,16 +179,7 @@ namespace GalroMex
             {
                 if (transDoc == null)
                 {
-                    XmlDocument doc = new XmlDocument();
-                    try
-                    {
-                        doc.Load(getMainAppPath() + @"Properties\Trans\GARRIRA_Trans.xml");
-                    }
-                    catch (Exception)
-                    {
-                        doc = new XmlDocument();
-                    }
-                    transDoc = doc;
+                    transDoc = ActiveSupportLibrary.loadXml(getMainAppPath() + @"Properties\Trans\GARRIRA_Trans.xml") ?? new XmlDocument();
                 }
                 return transDoc;
             }
@@ -259,14 +250,10 @@ namespace GalroMex
             }
             if (bFull)
             {
-                try
+                XmlDocument items = ActiveSupportLibrary.loadXml(getSystemInfoItemsPath());
+                if (items != null)
                 {
-                    XmlDocument items = new XmlDocument();
-                    items.Load(getSystemInfoItemsPath());
                     properties["SystemInfoItems"] = items;
-                }
-                catch (Exception)
-                {
                 }
                 setTranslationFiles();
             }
@@ -662,12 +649,8 @@ namespace GalroMex
         {
             try
             {
-                XmlDocument results = new XmlDocument();
-                using (FileStream stream = File.OpenRead(getAssetAgentPath() + "issueresult2.xml"))
-                {
-                    results.Load(stream);
-                }
-                XmlElement issue = (XmlElement)results.DocumentElement.SelectSingleNode("ISSUE[@GUID='" + sGuid + "']");
+                XmlDocument results = ActiveSupportLibrary.loadXml(getAssetAgentPath() + "issueresult2.xml");
+                XmlElement issue = results == null ? null : (XmlElement)results.DocumentElement.SelectSingleNode("ISSUE[@GUID='" + sGuid + "']");
                 return issue != null && issue.GetAttribute("DETECTED") == "1";
             }
             catch (Exception)
@@ -923,14 +906,8 @@ namespace GalroMex
         public bool isSolutionWithCustomUI(string sSolution)
         {
             // The issue's text file marks a solution with its own user interface: <LOCALIZATION CustomUI="1">
-            string sFile = getAppPath() + @"guid\" + sSolution + ".xml";
-            if (!File.Exists(sFile))
-            {
-                return false;
-            }
-            XmlDocument doc = new XmlDocument();
-            doc.Load(sFile);
-            return doc.DocumentElement.GetAttribute("CustomUI") == "1";
+            XmlDocument doc = ActiveSupportLibrary.loadXml(getAppPath() + @"guid\" + sSolution + ".xml");
+            return doc != null && doc.DocumentElement.GetAttribute("CustomUI") == "1";
         }
 
         /// <summary>

@@ -140,19 +140,12 @@ namespace HP.ActiveSupportLibrary.Issues
         /// </summary>
         public HPSFSession(bool loadTempSession)
         {
-            if (loadTempSession && File.Exists(TempSessionFile))
+            if (loadTempSession)
             {
-                try
+                record = ActiveSupportLibrary.loadXml(TempSessionFile);
+                if (record != null)
                 {
-                    record = new XmlDocument();
-                    using (FileStream stream = File.OpenRead(TempSessionFile))
-                    {
-                        record.Load(stream);
-                    }
                     return;
-                }
-                catch (Exception)
-                {
                 }
             }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.IO;
 using System.Xml;
 using HP.ActiveSupportLibrary;
 
@@ -43,15 +42,8 @@ namespace GalroMex.Data
             // The scan's results, then the update tool's packages, in the same format
             foreach (string sFile in new string[] { "issueresult2.xml", "hpupackages.xml" })
             {
-                XmlDocument results = new XmlDocument();
-                try
-                {
-                    using (FileStream stream = File.OpenRead(settings.getAssetAgentPath() + sFile))
-                    {
-                        results.Load(stream);
-                    }
-                }
-                catch (Exception)
+                XmlDocument results = ActiveSupportLibrary.loadXml(settings.getAssetAgentPath() + sFile);
+                if (results == null)
                 {
                     continue;
                 }
@@ -69,18 +61,7 @@ namespace GalroMex.Data
                         continue;
                     }
 
-                    XmlDocument texts = new XmlDocument();
-                    texts.XmlResolver = null;
-                    try
-                    {
-                        using (FileStream stream = File.OpenRead(settings.getAppPath() + "guid\\" + sGuid + ".xml"))
-                        {
-                            texts.Load(stream);
-                        }
-                    }
-                    catch (Exception)
-                    {
-                    }
+                    XmlDocument texts = ActiveSupportLibrary.loadXml(settings.getAppPath() + "guid\\" + sGuid + ".xml") ?? new XmlDocument();
                     XmlElement info = issue["FREEINFO"] ?? results.CreateElement("FREEINFO");
                     string sSymptom = issueText(texts, settings.getAslLanguage(), "TITLE", "ALERT", "ADVICE");
                     // Only an issue with a text, or one that brings its own, can be shown
