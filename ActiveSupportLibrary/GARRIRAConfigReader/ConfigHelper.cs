@@ -42,16 +42,7 @@ namespace GARRIRAConfigReader
 
         private static XmlDocument loadConfig()
         {
-            XmlDocument doc = new XmlDocument();
-            try
-            {
-                doc.Load(ConfigFile);
-            }
-            catch (Exception)
-            {
-                doc = new XmlDocument();
-            }
-            return doc;
+            return HP.ActiveSupportLibrary.ActiveSupportLibrary.loadXml(ConfigFile) ?? new XmlDocument();
         }
 
         /// <summary>
