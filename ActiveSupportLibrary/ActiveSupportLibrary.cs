@@ -332,7 +332,13 @@ namespace HP.ActiveSupportLibrary
                                     {
                                         if (Array.IndexOf(wmiClass, property.Name, 1) > 0)
                                         {
-                                            item.AppendChild(inventory.CreateElement(property.Name)).InnerText = Convert.ToString(property.Value);
+                                            // a date (yyyymmddHHMMSS.mmmmmm+UUU) is stored as its yyyymmdd date
+                                            string value = Convert.ToString(property.Value);
+                                            if (property.Type == CimType.DateTime && value.Length > 8)
+                                            {
+                                                value = value.Substring(0, 8);
+                                            }
+                                            item.AppendChild(inventory.CreateElement(property.Name)).InnerText = value;
                                         }
                                     }
                                     root.AppendChild(item);
@@ -550,20 +556,12 @@ namespace HP.ActiveSupportLibrary
         }
 
         /// <summary>
-        /// Writes the document to a temporary file, then puts it in place, so that readers never see it half done.
+        /// Saves the document in the file of the folder, which is created when missing.
         /// </summary>
         private static void saveXml(XmlDocument doc, string folder, string file)
         {
             Directory.CreateDirectory(folder);
-            doc.Save(folder + file + ".tmp");
-            if (File.Exists(folder + file))
-            {
-                File.Replace(folder + file + ".tmp", folder + file, null);
-            }
-            else
-            {
-                File.Move(folder + file + ".tmp", folder + file);
-            }
+            doc.Save(folder + file);
         }
 
         /// <summary>

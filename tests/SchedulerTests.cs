@@ -33,6 +33,7 @@ namespace Tests
                 XElement exec = XDocument.Load(copy).Descendants().First(e => e.Name.LocalName == "Exec");
                 Assert.Equal(ActiveSupportLibrary.AppPath + "HPSF.exe", exec.Elements().First(e => e.Name.LocalName == "Command").Value);
                 Assert.Equal("/L Analysis", exec.Elements().First(e => e.Name.LocalName == "Arguments").Value);
+                Assert.Equal("HighestAvailable", XDocument.Load(copy).Descendants().First(e => e.Name.LocalName == "RunLevel").Value);
             }
             finally
             {

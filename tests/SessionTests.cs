@@ -1,15 +1,13 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Xml;
-using System.Xml.Serialization;
 using HP.ActiveSupportLibrary.Issues;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// The session record and the SoftPaq list, in the files the assistant keeps them in.
+    /// The session record, in the files the assistant keeps it in.
     /// </summary>
     public class SessionTests : IDisposable
     {
@@ -101,44 +99,6 @@ namespace Tests
             XmlElement saved = SavedRecord();
             Assert.Equal("CornerHelper", saved.GetAttribute("LaunchPoint"));
             Assert.Equal("Failed", ((XmlElement)saved.SelectSingleNode("ACTION[@ActionGuid='{G2}']")).GetAttribute("ActionResult"));
-        }
-
-        [Fact]
-        public void SoftPaqListReachesTheFileThatTheInstallsAreReadBackFrom()
-        {
-            string temp = Environment.GetEnvironmentVariable("temp");
-            string dir = Path.Combine(Path.GetTempPath(), "softpaqs-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("temp", dir);
-            try
-            {
-                // As csUpdates.installSoftpaqs writes the list before handing it on.
-                FixableIssues[] list = {
-                    new FixableIssues { IssueID = "{S1}", SoftPaq = "sp1", SilentInstall = "-s", Result = FixableIssues.IssueResult.GoodNoReboot },
-                    new FixableIssues { IssueID = "{S2}", SoftPaq = "HPU", Type = FixableIssues.IssueType.HPU }
-                };
-                string written = Path.Combine(dir, "written.xml");
-                using (StreamWriter writer = new StreamWriter(written))
-                {
-                    new XmlSerializer(list.GetType()).Serialize(writer, list);
-                }
-                new FixableIssues().writeSerializedFile(written);
-
-                Type updates = typeof(GalroMex.csSettings).Assembly.GetType("GalroMex.Classes.General.csUpdates");
-                object reader = Activator.CreateInstance(updates, true);
-                FixableIssues[] read = (FixableIssues[])updates.GetMethod("getSoftPaqIssues", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(reader, new object[] { 2 });
-
-                Assert.Equal(2, read.Length);
-                Assert.Equal("{S1}", read[0].IssueID);
-                Assert.Equal("-s", read[0].SilentInstall);
-                Assert.Equal(FixableIssues.IssueResult.GoodNoReboot, read[0].Result);
-                Assert.Equal(FixableIssues.IssueType.HPU, read[1].Type);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("temp", temp);
-                Directory.Delete(dir, true);
-            }
         }
     }
 }

@@ -5,32 +5,23 @@ namespace HP.ActiveSupportLibrary.Issues
     /// </summary>
     public enum SupportCategories
     {
-        Specifications,
         GenSpecifications,
-        SysErrors,
         SystemErrors,
         Performance,
         Software,
         Graphic,
         Audio,
-        HDD,
         HardDiskDrive,
-        ODD,
         HardwareOpticalDrives,
-        ExtMem,
         FlashMediaReader,
         BackupRecovery,
-        Connection,
         Networking,
         Accessories,
-        IODevices,
         Keyboard,
         Printing,
         Power,
         Thermal,
-        Mechanical,
         eMechanical,
-        NonTechnical,
         eNonTechRegWarrantyServices,
         MyComputer
     }

@@ -124,7 +124,7 @@ namespace HP.ActiveSupportLibrary.Scheduler
             }
 
             createTask(taskName, description, calendarTrigger(ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "hcRunTime", "0"), schedule),
-                userName, false, taskSettings(), assistantPath(), "/L Analysis");
+                userName, true, taskSettings(), assistantPath(), "/L Analysis");
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace HP.ActiveSupportLibrary.Scheduler
             }
 
             createTask(taskName, description, calendarTrigger(ActiveSupportLibrary.readSetting(ActiveSupportLibrary.SettingsKey, "TuneUpTime", "0"), schedule),
-                userName, false, taskSettings(), assistantPath(), "/L TuneupTimer");
+                userName, true, taskSettings(), assistantPath(), "/L TuneupTimer");
         }
 
         /// <summary>

@@ -207,6 +207,7 @@ namespace GalroMex.Pages.Assist
                 }
 
                 timBrowser.Elapsed += new ElapsedEventHandler(timBrowser_Elapsed);               
+                timBrowser.Start();
 
                 HP.ActiveSupportLibrary.Issues.HPSFSession tmpSFSession = (HP.ActiveSupportLibrary.Issues.HPSFSession)Application.Current.Properties["HPSF_Session"];
                 // Without a case id, the session and survey ids are stored as "N/A" so the session
