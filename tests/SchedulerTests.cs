@@ -30,10 +30,11 @@ namespace Tests
                 Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
                 new Scheduler().setAnalysisScheduledTask(Environment.UserName, "PC Health Analysis", "PC Health Analysis");
 
-                XElement exec = XDocument.Load(copy).Descendants().First(e => e.Name.LocalName == "Exec");
+                XDocument task = XDocument.Load(copy);
+                XElement exec = task.Descendants().First(e => e.Name.LocalName == "Exec");
                 Assert.Equal(ActiveSupportLibrary.AppPath + "HPSF.exe", exec.Elements().First(e => e.Name.LocalName == "Command").Value);
                 Assert.Equal("/L Analysis", exec.Elements().First(e => e.Name.LocalName == "Arguments").Value);
-                Assert.Equal("HighestAvailable", XDocument.Load(copy).Descendants().First(e => e.Name.LocalName == "RunLevel").Value);
+                Assert.Equal("HighestAvailable", task.Descendants().First(e => e.Name.LocalName == "RunLevel").Value);
             }
             finally
             {
