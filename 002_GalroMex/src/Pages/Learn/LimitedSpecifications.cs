@@ -170,10 +170,6 @@ namespace GalroMex.Pages.Learn
             catch { }
         }
 
-        /// <summary>
-        /// The physical memory array provider is fetched but never given a document, so it stays
-        /// unbound.
-        /// </summary>
         public void loadDictionary()
         {
             try
@@ -193,15 +189,45 @@ namespace GalroMex.Pages.Learn
                 dpPD.Document = xdHF;
                 dpPM.Document = xdHF;
                 dpHP.Document = xdHF;
+                dpPMArray.Document = xdHF;
                 dpLD.Document = xdHF;
+                spSlotsOpen_Loaded(dpPMArray, dpPM);
             }
             catch (Exception)
             {
             }
         }
 
+        /// <summary>
+        /// Lists the memory slots of the arrays in xdFree and the modules in xdAvail.
+        /// </summary>
         private void spSlotsOpen_Loaded(XmlDataProvider xdFree, XmlDataProvider xdAvail)
         {
+            addSlots(this.lbSlots, xdFree.Document.SelectNodes(xdFree.XPath), xdAvail.Document.SelectNodes(xdAvail.XPath));
+        }
+
+        /// <summary>
+        /// Adds one line for each memory module, its slot and size, then one line for each open slot: the
+        /// arrays' slot count less the modules. GenSpecifications lists its slots here too.
+        /// </summary>
+        internal static void addSlots(ItemsControl lbList, XmlNodeList xnArrays, XmlNodeList xnModules)
+        {
+            int iOpen = 0;
+            foreach (XmlNode xnArray in xnArrays)
+            {
+                int iDevices;
+                if (int.TryParse(xnArray.SelectSingleNode("MemoryDevices")?.InnerText, out iDevices))
+                    iOpen += iDevices;
+            }
+            foreach (XmlNode xnModule in xnModules)
+            {
+                ulong uCapacity;
+                ulong.TryParse(xnModule.SelectSingleNode("Capacity")?.InnerText, out uCapacity);
+                lbList.Items.Add(xnModule.SelectSingleNode("DeviceLocator")?.InnerText + " - " + (uCapacity / 1048576) + " MB");
+                iOpen--;
+            }
+            for (; iOpen > 0; iOpen--)
+                lbList.Items.Add("Open slot");
         }
 
     }

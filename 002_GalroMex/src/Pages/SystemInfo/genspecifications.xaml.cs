@@ -58,6 +58,7 @@ namespace GalroMex.Pages.SystemInfo
                 modem.Document = siDocument;
                 keyboard.Document = siDocument;
                 languageProvider.Document = siDocument;
+                Learn.LimitedSpecifications.addSlots(lbSlots, siDocument.SelectNodes("HPAsset-Lite/Win32_PhysicalMemoryArray"), siDocument.SelectNodes(memory.XPath));
             }
             catch (Exception e1) 
             {
