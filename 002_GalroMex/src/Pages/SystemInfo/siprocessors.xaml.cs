@@ -47,13 +47,13 @@ namespace GalroMex.Pages.SystemInfo
 
         public void doPrint(object sender, RoutedEventArgs e)
         {
-            // Only the dialog is shown; its result is not read and nothing is printed here.
             PrintDialog target = new System.Windows.Controls.PrintDialog();
             target.PageRangeSelection = PageRangeSelection.AllPages;
             target.UserPageRangeEnabled = true;
-            target.ShowDialog();
-
-            
+            if (target.ShowDialog() == true)
+            {
+                target.PrintVisual(this, "System Information");
+            }
         }
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
