@@ -226,6 +226,8 @@ namespace RemoteAssistServer
             byte[] bytes = Encoding.UTF8.GetBytes(body);
             response.StatusCode = status;
             response.ContentType = contentType;
+            // the assistant's browser polls the chat page and must not answer from its cache
+            response.Headers["Cache-Control"] = "no-cache";
             response.ContentLength64 = bytes.Length;
             response.OutputStream.Write(bytes, 0, bytes.Length);
             response.Close();
