@@ -58,7 +58,9 @@ namespace GalroMex.Pages.SystemInfo
                 modem.Document = siDocument;
                 keyboard.Document = siDocument;
                 languageProvider.Document = siDocument;
-                Learn.LimitedSpecifications.addSlots(lbSlots, siDocument.SelectNodes("HPAsset-Lite/Win32_PhysicalMemoryArray"), siDocument.SelectNodes(memory.XPath));
+                // Without an inventory the page stays empty, as its bindings do, and shows no error.
+                if (siDocument != null)
+                    Learn.LimitedSpecifications.addSlots(lbSlots, siDocument.SelectNodes("HPAsset-Lite/Win32_PhysicalMemoryArray"), siDocument.SelectNodes(memory.XPath));
             }
             catch (Exception e1) 
             {
