@@ -211,8 +211,8 @@ namespace CASLExec
                     }
 
                     // A second read, so the comparison below checks what is actually stored after
-                    // any legacy rewrite. The Set return code from the rewrite is overwritten
-                    // here.
+                    // any legacy rewrite. The return code of the rewrite is kept for the result.
+                    enReturnCode rewriteCode = errCode;
                     errCode = iCASLDiag.Get(ref outXmlDoc);
                     String wsdBack = "";
                     // Got it back okay
@@ -233,12 +233,13 @@ namespace CASLExec
                         }
 
                         // A mismatch, including the year lost in legacy format outside 2000-2009,
-                        // is recorded in the registry. The return code still reports the Get
-                        // result.
+                        // is recorded in the registry. The return code reports the Get result, or
+                        // the rewrite's when the Get succeeded and the rewrite failed.
                         if (!wsdBack.Equals(wsd))
                         {
                             markCASLInvalid(wsdBack);
                         }
+                        errCode = rewriteCode;
                     }
                 }
 
@@ -403,8 +404,10 @@ namespace CASLExec
             {
                 // CreateSubKey under HKLM needs administrator rights. Without them the exception
                 // is swallowed and nothing is recorded.
-                RegistryKey CASLExec = Registry.LocalMachine.CreateSubKey(@"Software\"+set64BitPath()+@"MellaDor\CASLExec");
-                CASLExec.SetValue("Invalid", wsdDate);
+                using (RegistryKey CASLExec = Registry.LocalMachine.CreateSubKey(@"Software\"+set64BitPath()+@"MellaDor\CASLExec"))
+                {
+                    CASLExec.SetValue("Invalid", wsdDate);
+                }
             }
             catch
             {
