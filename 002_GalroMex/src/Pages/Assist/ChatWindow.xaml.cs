@@ -40,7 +40,7 @@ namespace GalroMex.Pages.Assist
 
             regInfo = (RegistrationInfo)Application.Current.Properties["RegistrationInfo"];
 
-            if (regInfo != null && string.IsNullOrEmpty(regInfo.UniqueCaseID))
+            if (regInfo != null && !string.IsNullOrEmpty(regInfo.UniqueCaseID))
             {
                 strPreviousCaseID = regInfo.UniqueCaseID;
             }
@@ -146,6 +146,7 @@ namespace GalroMex.Pages.Assist
             ucChat.wb.DocumentCompleted -= wb_DocumentCompleted;
             try
             {
+                Application.Current.MainWindow.Closing -= MainWindow_Closing;
                 GalroMex.BelneVel targetMainWindow = (GalroMex.BelneVel)Application.Current.MainWindow;
 
                 //restore resize capabilities
@@ -242,6 +243,8 @@ namespace GalroMex.Pages.Assist
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            Application.Current.MainWindow.Closing -= MainWindow_Closing;
+            Application.Current.MainWindow.Closing += MainWindow_Closing;
             addTextPrefixes();
             // "true" by default, so an unload or shutdown asks for feedback unless Back sets it to
             // "false".

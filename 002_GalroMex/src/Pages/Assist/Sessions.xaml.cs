@@ -218,7 +218,8 @@ namespace GalroMex.Pages.Assist
                 return;
             }
 
-            // Slot 0 holds the chat result and slot 1 the phone result. DoWork writes only
+            // Slot 0 holds the test or consumer chat result and slot 1 the test or consumer phone
+            // result; slots 2 and 3 hold the commercial chat and phone results. DoWork writes only
             // non-empty arrays, so a slot is read only when its matching open flag was set.
             object[] workerResults = (object[])e.Result;
             spOpen.Children.Clear();
@@ -251,12 +252,10 @@ namespace GalroMex.Pages.Assist
                 else
                 {
                     // In normal mode both the commercial and the consumer chat flags can be set.
-                    // Both then read slot 0, which holds whichever array DoWork stored last.
-                    // DoWork queries commercial after consumer, so the commercial array is the one
-                    // in the slot.
+                    // The commercial array is read from slot 2 and the consumer array from slot 0.
                     if (openTextCom)
                     {
-                        RemoteAssistTextCommercial.SRForUniqueIDResult[] comTextResult = (RemoteAssistTextCommercial.SRForUniqueIDResult[])objResult;
+                        RemoteAssistTextCommercial.SRForUniqueIDResult[] comTextResult = (RemoteAssistTextCommercial.SRForUniqueIDResult[])workerResults[2];
                         for (int i = 0; i < comTextResult.Length; i++)
                         {
                             string caseOpen = "";
@@ -266,8 +265,6 @@ namespace GalroMex.Pages.Assist
                             addOpenCases("TextCom", caseOpen, obComTextResult);
                         }
                     }
-                    // This cast assumes slot 0 holds a consumer array. It only holds one when the
-                    // commercial chat service returned nothing.
                     if (openTextCon)
                     {
                         RemoteAssistTextConsumer.SRForUniqueIDResult[] conTextResult = (RemoteAssistTextConsumer.SRForUniqueIDResult[])objResult;
@@ -301,8 +298,8 @@ namespace GalroMex.Pages.Assist
                 else
                 {
                     // The phone branch checks consumer before commercial, the reverse of the chat
-                    // branch. Both casts read the single slot 1, so only one of the two casts
-                    // matches the stored type.
+                    // branch. The consumer array is read from slot 1 and the commercial one from
+                    // slot 3.
                     if (openVoiceCon)
                     {
                         RemoteAssistVoiceConsumer.SRForUniqueIDResult[] conVoiceResult = (RemoteAssistVoiceConsumer.SRForUniqueIDResult[])objResult;
@@ -317,7 +314,7 @@ namespace GalroMex.Pages.Assist
                     }
                     if (openVoiceCom)
                     {
-                        RemoteAssistVoiceCommercial.SRForUniqueIDResult[] comVoiceResult = (RemoteAssistVoiceCommercial.SRForUniqueIDResult[])objResult;
+                        RemoteAssistVoiceCommercial.SRForUniqueIDResult[] comVoiceResult = (RemoteAssistVoiceCommercial.SRForUniqueIDResult[])workerResults[3];
                         for (int i = 0; i < comVoiceResult.Length; i++)
                         {
                             string caseOpen = "";
@@ -467,7 +464,7 @@ namespace GalroMex.Pages.Assist
 
         /// <summary>
         /// Opening a case hands it to RAProgress with the category parsed from the ProblemDesc
-        /// prefix. For example, "Printer:Jams often" yields category "Printer".
+        /// prefix. For example, "Printing:Jams often" yields category "Printing".
         /// </summary>
         private void hyp_Click(object sender, RoutedEventArgs e)
         {
@@ -486,11 +483,12 @@ namespace GalroMex.Pages.Assist
             if (hypLink.Name == "TextTest" && SFSettings.isRaChatTestMode())
             {
                 RemoteAssistTextTest.SRForUniqueIDResult objCase = (RemoteAssistTextTest.SRForUniqueIDResult)hypLink.Tag;
-                problemType = objCase.ProblemDesc.Substring(0, objCase.ProblemDesc.IndexOf(":"));
-                // Enum.Parse is case-sensitive and throws on a prefix that is not a
-                // SupportCategories name, or on a ProblemDesc with no colon. This handler has no
-                // catch.
-                HP.ActiveSupportLibrary.Issues.SupportCategories sType = (HP.ActiveSupportLibrary.Issues.SupportCategories)Enum.Parse(typeof(HP.ActiveSupportLibrary.Issues.SupportCategories), problemType);                
+                problemType = objCase.ProblemDesc.Split(':')[0];
+                // If the text before the first colon (the whole text when there is none) is not a
+                // SupportCategories name (case-sensitive), sType keeps the default category, so the
+                // case still opens.
+                HP.ActiveSupportLibrary.Issues.SupportCategories sType;
+                Enum.TryParse(problemType, out sType);
                 HP.ActiveSupportLibrary.Issues.SupportCategories[] sTypeArray = new HP.ActiveSupportLibrary.Issues.SupportCategories[]{sType};
                 NavigationService.Navigate(new RAProgress(objCase.CaseID, GalroMex.Controls.chatWrapper.RemoteAssistOption.Text, sTypeArray, continueExistingCase));
             }
@@ -502,8 +500,9 @@ namespace GalroMex.Pages.Assist
                 System.Windows.Application.Current.Properties["GetAssistConsumerQueue"] = "True";
                 System.Windows.Application.Current.Properties["RAServiceURL"] = sTextConURL;
                 RemoteAssistTextConsumer.SRForUniqueIDResult objCase = (RemoteAssistTextConsumer.SRForUniqueIDResult)hypLink.Tag;
-                problemType = objCase.ProblemDesc.Substring(0, objCase.ProblemDesc.IndexOf(":"));
-                HP.ActiveSupportLibrary.Issues.SupportCategories sType = (HP.ActiveSupportLibrary.Issues.SupportCategories)Enum.Parse(typeof(HP.ActiveSupportLibrary.Issues.SupportCategories), problemType);
+                problemType = objCase.ProblemDesc.Split(':')[0];
+                HP.ActiveSupportLibrary.Issues.SupportCategories sType;
+                Enum.TryParse(problemType, out sType);
                 HP.ActiveSupportLibrary.Issues.SupportCategories[] sTypeArray = new HP.ActiveSupportLibrary.Issues.SupportCategories[] { sType };
                 NavigationService.Navigate(new RAProgress(objCase.CaseID, GalroMex.Controls.chatWrapper.RemoteAssistOption.Text, sTypeArray, continueExistingCase));
             }
@@ -512,16 +511,18 @@ namespace GalroMex.Pages.Assist
                 System.Windows.Application.Current.Properties["GetAssistConsumerQueue"] = "False";
                 System.Windows.Application.Current.Properties["RAServiceURL"] = sTextComURL;
                 RemoteAssistTextCommercial.SRForUniqueIDResult objCase = (RemoteAssistTextCommercial.SRForUniqueIDResult)hypLink.Tag;
-                problemType = objCase.ProblemDesc.Substring(0, objCase.ProblemDesc.IndexOf(":"));
-                HP.ActiveSupportLibrary.Issues.SupportCategories sType = (HP.ActiveSupportLibrary.Issues.SupportCategories)Enum.Parse(typeof(HP.ActiveSupportLibrary.Issues.SupportCategories), problemType);
+                problemType = objCase.ProblemDesc.Split(':')[0];
+                HP.ActiveSupportLibrary.Issues.SupportCategories sType;
+                Enum.TryParse(problemType, out sType);
                 HP.ActiveSupportLibrary.Issues.SupportCategories[] sTypeArray = new HP.ActiveSupportLibrary.Issues.SupportCategories[] { sType };
                 NavigationService.Navigate(new RAProgress(objCase.CaseID, GalroMex.Controls.chatWrapper.RemoteAssistOption.Text, sTypeArray, continueExistingCase));
             }
             if (hypLink.Name == "VoiceTest" && SFSettings.isRaPhoneTestMode())
             {
                 RemoteAssistVoiceTest.SRForUniqueIDResult objCase = (RemoteAssistVoiceTest.SRForUniqueIDResult)hypLink.Tag;
-                problemType = objCase.ProblemDesc.Substring(0, objCase.ProblemDesc.IndexOf(":"));
-                HP.ActiveSupportLibrary.Issues.SupportCategories sType = (HP.ActiveSupportLibrary.Issues.SupportCategories)Enum.Parse(typeof(HP.ActiveSupportLibrary.Issues.SupportCategories), problemType);
+                problemType = objCase.ProblemDesc.Split(':')[0];
+                HP.ActiveSupportLibrary.Issues.SupportCategories sType;
+                Enum.TryParse(problemType, out sType);
                 HP.ActiveSupportLibrary.Issues.SupportCategories[] sTypeArray = new HP.ActiveSupportLibrary.Issues.SupportCategories[] { sType };
                 //Check if this is re-connect to existing case
                 if (objCase.statusName == "New") continueExistingCase = false;
@@ -532,8 +533,9 @@ namespace GalroMex.Pages.Assist
                 System.Windows.Application.Current.Properties["GetAssistConsumerQueue"] = "True";
                 System.Windows.Application.Current.Properties["RAServiceURL"] = sPhoneConURL;
                 RemoteAssistVoiceConsumer.SRForUniqueIDResult objCase = (RemoteAssistVoiceConsumer.SRForUniqueIDResult)hypLink.Tag;
-                problemType = objCase.ProblemDesc.Substring(0, objCase.ProblemDesc.IndexOf(":"));
-                HP.ActiveSupportLibrary.Issues.SupportCategories sType = (HP.ActiveSupportLibrary.Issues.SupportCategories)Enum.Parse(typeof(HP.ActiveSupportLibrary.Issues.SupportCategories), problemType);
+                problemType = objCase.ProblemDesc.Split(':')[0];
+                HP.ActiveSupportLibrary.Issues.SupportCategories sType;
+                Enum.TryParse(problemType, out sType);
                 HP.ActiveSupportLibrary.Issues.SupportCategories[] sTypeArray = new HP.ActiveSupportLibrary.Issues.SupportCategories[] { sType };
                 //Check if this is re-connect to existing case
                 if (objCase.statusName == "New") continueExistingCase = false;
@@ -544,8 +546,9 @@ namespace GalroMex.Pages.Assist
                 System.Windows.Application.Current.Properties["GetAssistConsumerQueue"] = "False";
                 System.Windows.Application.Current.Properties["RAServiceURL"] = sPhoneComURL;
                 RemoteAssistVoiceCommercial.SRForUniqueIDResult objCase = (RemoteAssistVoiceCommercial.SRForUniqueIDResult)hypLink.Tag;
-                problemType = objCase.ProblemDesc.Substring(0, objCase.ProblemDesc.IndexOf(":"));
-                HP.ActiveSupportLibrary.Issues.SupportCategories sType = (HP.ActiveSupportLibrary.Issues.SupportCategories)Enum.Parse(typeof(HP.ActiveSupportLibrary.Issues.SupportCategories), problemType);
+                problemType = objCase.ProblemDesc.Split(':')[0];
+                HP.ActiveSupportLibrary.Issues.SupportCategories sType;
+                Enum.TryParse(problemType, out sType);
                 HP.ActiveSupportLibrary.Issues.SupportCategories[] sTypeArray = new HP.ActiveSupportLibrary.Issues.SupportCategories[] { sType };
                 //Check if this is re-connect to existing case
                 if (objCase.statusName == "New") continueExistingCase = false;
@@ -557,7 +560,7 @@ namespace GalroMex.Pages.Assist
 
         /// <summary>
         /// Runs on a worker thread, so it must not touch controls. It fills the service URL fields,
-        /// the client fields and the open flags, and returns a two-slot array through e.Result.
+        /// the client fields and the open flags, and returns a four-slot array through e.Result.
         /// </summary>
         private void bgLoadService_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -606,7 +609,7 @@ namespace GalroMex.Pages.Assist
                     }
                 }
 
-                object[] workerResults = new Object[2];
+                object[] workerResults = new Object[4];
 
                 // When either test mode is on, both test clients are queried and the normal
                 // consumer and commercial services are skipped entirely.
@@ -711,9 +714,8 @@ namespace GalroMex.Pages.Assist
                         }
                         if (openTextCom)
                         {
-                            // This overwrites any consumer chat array already in slot 0. Both
-                            // flags can stay true while only this array is kept.
-                            workerResults[0] = comTextResult;
+                            // Slot 2 keeps it apart from any consumer chat array in slot 0.
+                            workerResults[2] = comTextResult;
                         }
                     }
 
@@ -732,9 +734,8 @@ namespace GalroMex.Pages.Assist
                         }
                         if (openVoiceCom)
                         {
-                            // This overwrites any consumer phone array already in slot 1, in the
-                            // same way as the chat slot.
-                            workerResults[1] = comVoiceResult;
+                            // Slot 3 keeps it apart from any consumer phone array in slot 1.
+                            workerResults[3] = comVoiceResult;
                         }
                     }
 
@@ -754,6 +755,7 @@ namespace GalroMex.Pages.Assist
 
         private bool loadRegDataTotalCare(string sDecr)
         {
+            string sOut = Environment.GetEnvironmentVariable("temp") + "\\DecyptedFile.xml";
             try
             {
 
@@ -761,7 +763,6 @@ namespace GalroMex.Pages.Assist
                 // A null resolver stops the XmlDocument from fetching external DTDs or entities
                 // while loading.
                 doc.XmlResolver = null;
-                string sOut = Environment.GetEnvironmentVariable("temp") + "\\DecyptedFile.xml";
 
                 Process p;
                 p = new Process();
@@ -777,7 +778,8 @@ namespace GalroMex.Pages.Assist
                     doc.Load(sOut);
                     regInfo = new GalroMex.Classes.RegistrationInfo();
                     // First name, last name and email are required attributes. If any is missing,
-                    // the null dereference is caught below and the method returns false.
+                    // the null dereference is caught below, the decrypted file is deleted there and
+                    // the method returns false.
                     regInfo.FirstName = doc.DocumentElement.SelectSingleNode("payload/registration/FoundationBlock").Attributes["pers_give_nm"].Value;
                     regInfo.LastName = doc.DocumentElement.SelectSingleNode("payload/registration/FoundationBlock").Attributes["pers_last_nm"].Value;
                     regInfo.Email = doc.DocumentElement.SelectSingleNode("payload/registration/FoundationBlock").Attributes["email_add_nm"].Value;
@@ -814,6 +816,8 @@ namespace GalroMex.Pages.Assist
             }
             catch (Exception ex)
             {
+                //Delete decrypted file for safety
+                File.Delete(sOut);
                 return false;
             }
         }
@@ -851,14 +855,14 @@ namespace GalroMex.Pages.Assist
                     }
                     finally
                     {
-                        // The stream is closed before File.Delete below, which would otherwise
-                        // fail on the open file.
+                        // The stream is closed before File.Delete, which would otherwise fail on
+                        // the open file. The file is deleted even when deserializing fails.
                         if (myFileStream != null) myFileStream.Close();
+                        //Delete decrypted file for safety
+                        File.Delete(sOut);
                     }
 
                     System.Windows.Application.Current.Properties["RegistrationInfo"] = regInfo;
-                    //Delete decrypted file for safety
-                    File.Delete(sOut);
 
                     //Check if we imported first name properly, if it looks odd, return false so we can return other type of reg data
                     if (!string.IsNullOrEmpty(regInfo.FirstName) && regInfo.FirstName != "NotProvided")
