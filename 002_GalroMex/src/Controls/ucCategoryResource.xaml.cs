@@ -216,7 +216,7 @@ namespace GalroMex.Controls
                     }
                     catch
                     {
-
+                        throw;
                     }
                 }
                 else if (path.ToLower().StartsWith("mshelp:"))
@@ -230,7 +230,7 @@ namespace GalroMex.Controls
                     }
                     catch
                     {
-
+                        throw;
                     }
                 }
                 else

@@ -94,7 +94,7 @@ namespace GalroMex.DialogWindows
         /// <summary>
         /// Days per option are 7, 30, 90, or 3640 for ignore forever. Choosing that last option
         /// from history saves nothing and only sets DialogResult so the caller can restore the
-        /// issue. All errors are swallowed.
+        /// issue. An error while saving is shown in a message box.
         /// </summary>
         private void saveRemindOptions()
         {
@@ -142,9 +142,9 @@ namespace GalroMex.DialogWindows
                     saveSessionInfo(_strGuid, days);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                
+                MessageBox.Show(ex.Message);
             }
         }
 

@@ -79,9 +79,9 @@ namespace GalroMex.DialogWindows
                 if (Application.Current.Properties["HPSF_Session"] != null)
                 {
                     HPSFSession session = (HPSFSession)Application.Current.Properties["HPSF_Session"];
-                    // DialogResult is true only when OK was pressed; both close paths set it to
-                    // false first, so Value is never read while unset here.
-                    if (DialogResult.Value == true) session.AssistSurvey = 1;
+                    // DialogResult is true only when OK was pressed; a close that set no result
+                    // (for example Alt+F4) leaves it null, which counts as declined.
+                    if (DialogResult == true) session.AssistSurvey = 1;
                     else session.AssistSurvey = 0;
                     // Empty assist fields are stored as "n/a" rather than left blank.
                     if (string.IsNullOrEmpty(session.AssistContact)) session.AssistContact = "n/a";

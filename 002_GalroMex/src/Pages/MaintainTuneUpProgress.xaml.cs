@@ -167,7 +167,8 @@ namespace GalroMex.Pages
             System.Windows.Application.Current.Properties["HPSF_Session"] = SFSession;
             if ((string)System.Windows.Application.Current.Properties["ScheduledTask"] == "Tuneup")
             {
-                NavigationService.Navigate(new MaintainAnalyzing());
+                if (NavigationService != null)
+                    NavigationService.Navigate(new MaintainAnalyzing());
             }
             else
             {
@@ -290,9 +291,11 @@ namespace GalroMex.Pages
         {
             try
             {
-                RegistryKey RegKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + HCSettings.set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Tune-up");
-                String sKeyValue = (String)RegKey.GetValue(sKey, "-999");
-                return sKeyValue;
+                using (RegistryKey RegKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + HCSettings.set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Tune-up"))
+                {
+                    String sKeyValue = (String)RegKey.GetValue(sKey, "-999");
+                    return sKeyValue;
+                }
             }
             catch
             {
