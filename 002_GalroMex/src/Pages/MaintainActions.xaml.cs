@@ -341,13 +341,17 @@ namespace GalroMex.Pages
         /// </summary>
         void MaintainActions_Unloaded(object sender, RoutedEventArgs e)
         {
-            api.ASLChangeEvent -= new HP.ActiveSupportLibrary.ASLApplication_StatusChange(api_ASLChangeEvent);
+            if (api != null)
+                api.ASLChangeEvent -= new HP.ActiveSupportLibrary.ASLApplication_StatusChange(api_ASLChangeEvent);
+            Application.Current.MainWindow.SizeChanged -= new SizeChangedEventHandler(MainWindow_SizeChanged);
         }
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
+                Application.Current.MainWindow.SizeChanged -= new SizeChangedEventHandler(MainWindow_SizeChanged);
+                Application.Current.MainWindow.SizeChanged += new SizeChangedEventHandler(MainWindow_SizeChanged);
                 //radio button text setup
                 btnActions.Content = SFSettings.getResourceTranslation("MAINTAIN_Actions");
                 btnHistory.Content = SFSettings.getResourceTranslation("MAINTAIN_History");
@@ -633,6 +637,7 @@ namespace GalroMex.Pages
         private void updateUIfromEvent()
         {
             ds.loadAcData("",false);
+            iRows = ds.AC_Results.Rows.Count;
             UpdateRows(false, "", false,false);
             lvActions.DataContext = ds;
         }

@@ -72,8 +72,8 @@ namespace GalroMex.Pages
             ConfirmIgnore fixWindow = new ConfirmIgnore(sGuid, true);
             fixWindow.ShowDialog();
 
-            // DialogResult.Value throws if the dialog closed without setting a result.
-            if (fixWindow.DialogResult.Value == true)
+            // A dialog closed without setting a result leaves DialogResult null, which is not true.
+            if (fixWindow.DialogResult == true)
             {
                 ActiveSupportLibrary AsuLib = new ActiveSupportLibrary();
                 AsuLib.removeIgnoredIssue(sGuid);
@@ -118,11 +118,12 @@ namespace GalroMex.Pages
                     string sGuid = solutionsDoc.DocumentElement.ChildNodes[i].Attributes["GUID"].Value;
 
                     newRow.Symptom = sTitle;
-                    // A START value DateTime.Parse cannot read leaves Persistance unset, and the
-                    // row is still added.
+                    // A START value DateTime.Parse cannot read leaves Persistance and the sort key
+                    // unset, and the row is still added.
                     try
                     {
                         newRow.Persistance = SFSettings.getLocalizedDate(DateTime.Parse(sStart));
+                        newRow["SortOrder"] = DateTime.Parse(sStart).ToString("s");
                     }
                     catch
                     {
@@ -167,8 +168,15 @@ namespace GalroMex.Pages
                     string sGuid = solutionsHistoryDoc.DocumentElement.ChildNodes[i].Attributes["GUID"].Value;
 
                     newRow.Symptom = sTitle;
-                    // Unlike the solutions loop, a bad START here throws out of the method.
-                    newRow.Persistance = SFSettings.getLocalizedDate(DateTime.Parse(sStart));
+                    // As in the solutions loop, a bad START leaves the date unset.
+                    try
+                    {
+                        newRow.Persistance = SFSettings.getLocalizedDate(DateTime.Parse(sStart));
+                        newRow["SortOrder"] = DateTime.Parse(sStart).ToString("s");
+                    }
+                    catch
+                    {
+                    }
                     // Softpaq entries count as successful only when RETURNCODE is exactly
                     // "SuccessNoReboot".
                     if (sReturnCode == "SuccessNoReboot")
@@ -233,9 +241,8 @@ namespace GalroMex.Pages
             // The || short-circuits: when the history log adds rows, the current log is not read.
             if(loadApplied(true) == true || loadApplied(false) == true)
             {
-                // Persistance holds localized date strings, so this sort is textual, not
-                // chronological.
-                dtCom.DefaultView.Sort = "Persistance Desc";
+                // SortOrder holds each START as a sortable date, so the newest comes first.
+                dtCom.DefaultView.Sort = "SortOrder Desc";
                 this.lvCompleted.ItemsSource = dtCom.DefaultView;
                 txnNoneCompleted.Visibility = System.Windows.Visibility.Collapsed;
                 svrCompleted.Visibility = System.Windows.Visibility.Visible;

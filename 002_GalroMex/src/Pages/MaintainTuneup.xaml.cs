@@ -51,9 +51,9 @@ namespace GalroMex.Pages
                 frameWidth = frameWidth - (310.0 * dblScaleFactor);
             }
 
-            // The handler is never removed, so every time this page is created it adds another
-            // subscription to the main window.
+            // The handler is removed when the page unloads and added again when it loads.
             Application.Current.MainWindow.SizeChanged += MainWindow_SizeChanged;
+            this.Unloaded += new RoutedEventHandler(MaintainTuneup_Unloaded);
             txtTitle.Width = frameWidth;
             txtHeading.Width = frameWidth;
         }
@@ -72,6 +72,11 @@ namespace GalroMex.Pages
             }
             txtTitle.Width = frameWidth;
             txtHeading.Width = frameWidth;
+        }
+
+        void MaintainTuneup_Unloaded(object sender, RoutedEventArgs e)
+        {
+            Application.Current.MainWindow.SizeChanged -= MainWindow_SizeChanged;
         }
         
         private void btnActions_Click(object sender, RoutedEventArgs e)
@@ -126,6 +131,8 @@ namespace GalroMex.Pages
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
+            Application.Current.MainWindow.SizeChanged -= MainWindow_SizeChanged;
+            Application.Current.MainWindow.SizeChanged += MainWindow_SizeChanged;
             btnActions.Content = SFSettings.getResourceTranslation("MAINTAIN_Actions");
             btnHistory.Content = SFSettings.getResourceTranslation("MAINTAIN_History");
             btnTuneUp.Content = SFSettings.getResourceTranslation("MAINTAIN_Tuneup");

@@ -51,6 +51,13 @@ namespace GalroMex.Pages
             this.api = new ActiveSupportLibrary();
             InitializeComponent();
 
+            if (SFSettings.isBidirectionalLanguage())
+            {
+                this.FlowDirection = FlowDirection.RightToLeft;
+                btnBack.LayoutTransform = new RotateTransform(180);
+                btnNext.LayoutTransform = new RotateTransform(180);
+            }
+
 			// Any value outside the enum falls back to the Health Analysis tab.
 			switch (tab)
 			{

@@ -36,6 +36,7 @@ namespace GalroMex.Pages
 			txtInst.Width = panelWidth * 0.9;
 
 			Application.Current.MainWindow.SizeChanged += MainWindow_SizeChanged;
+			this.Unloaded += Troubleshoot_Unloaded;
 
 			if (SFSettings.isBidirectionalLanguage())
 			{
@@ -56,9 +57,14 @@ namespace GalroMex.Pages
 			}
 
 			double panelWidth = (double)Application.Current.Properties["ScaleFactor"];
-			// This uses Width rather than ActualWidth, unlike the constructor.
-			panelWidth = Application.Current.MainWindow.Width / panelWidth;
+			// This uses ActualWidth, as the constructor does, so a maximized window counts.
+			panelWidth = Application.Current.MainWindow.ActualWidth / panelWidth;
 			txtInst.Width = panelWidth * forPanel;
+		}
+
+		void Troubleshoot_Unloaded(object sender, RoutedEventArgs e)
+		{
+			Application.Current.MainWindow.SizeChanged -= MainWindow_SizeChanged;
 		}
 
 		void bgProcess_DoWork(object sender, DoWorkEventArgs e)
@@ -166,6 +172,8 @@ namespace GalroMex.Pages
 
 		private void Page_Loaded(object sender, RoutedEventArgs e)
 		{
+			Application.Current.MainWindow.SizeChanged -= MainWindow_SizeChanged;
+			Application.Current.MainWindow.SizeChanged += MainWindow_SizeChanged;
 			// When LoadTopLevel is set, this page acts as a root. The previous journal entry is
 			// dropped, the back control is hidden, and the flag is cleared so that it applies to
 			// only one load.

@@ -333,8 +333,8 @@ namespace GalroMex.Classes.General
                     i = i * 100;
                     i = Math.Round(i, 0);
                     api.setActionProgress(sActionProgress, "1", i.ToString());
-                    Thread.Sleep(1000);
                 }
+                Thread.Sleep(1000);
             } while (job.State != JobState.TRANSFERRED && job.State != JobState.ERROR);
             job.Complete();
         }
