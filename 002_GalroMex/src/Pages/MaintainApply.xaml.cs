@@ -228,7 +228,7 @@ namespace GalroMex.Pages
                 ////////////////////////////////////
                 //Install all SoftPaqs from the list
                 ////////////////////////////////////
-                string[] arrSoftPaqIssues = new string[20];
+                string[] arrSoftPaqIssues = new string[HCsoftpaqs == null ? 0 : HCsoftpaqs.Length];
                 int iCounterSP = 0;
                 if (HCsoftpaqs != null && HCsoftpaqs.Length > 0)
                 {
@@ -251,8 +251,6 @@ namespace GalroMex.Pages
                         ////////////////////
                         if (ir == FixableIssues.IssueResult.Success || ir == FixableIssues.IssueResult.GoodNoReboot || ir == FixableIssues.IssueResult.NA)
                         {
-                            isCriticalSoftPaqOk = true;
-
                             if (ir == FixableIssues.IssueResult.GoodNoReboot)
                             {
                                 // Stored as the string "True". RunWorkerCompleted compares it as a
@@ -278,9 +276,8 @@ namespace GalroMex.Pages
                                 {
                                     updateIssueImage(fSP.IssueID, false);
 
-                                    // Only 20 slots are available. A 21st SoftPaq still detected
-                                    // after install throws IndexOutOfRange, and the empty catch
-                                    // below silently abandons the rest of the run.
+                                    // One slot per SoftPaq in the list, so every SoftPaq still
+                                    // detected after install has room.
                                     arrSoftPaqIssues[iCounterSP] = fSP.IssueID;
                                     iCounterSP += 1;
                                 
@@ -292,6 +289,8 @@ namespace GalroMex.Pages
 
                                     //Log this result
                                     api.logSoftPaqResults(dt, FixableIssues.IssueResult.Failed.ToString(), fSP.IssueID, fSP.SoftPaq, fSP.Title); 
+
+                                    isCriticalSoftPaqOk = false;
                                 }
                                 else
                                 {
@@ -330,7 +329,7 @@ namespace GalroMex.Pages
                 SFSession = new HPSFSession(true);
 
                 // The loop bound must match the size of arrSoftPaqIssues.
-                for (int iLoop = 0; iLoop < 20; iLoop++)
+                for (int iLoop = 0; iLoop < arrSoftPaqIssues.Length; iLoop++)
                 {
                     if (arrSoftPaqIssues[iLoop] != null)
                     {
@@ -430,7 +429,8 @@ namespace GalroMex.Pages
             }
             catch (Exception err)
             {
-
+                // A run that throws reports the final step as failed, which also stops timProgress.
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new MaintainApply.SetTextCallback(updateStepsUI), 6, false);
             }
             finally
             {
@@ -1532,6 +1532,14 @@ namespace GalroMex.Pages
         /// </summary>
         private void updateIssueImage(string sGuid, Boolean bPass)
         {
+            // dtResList backs lvActions and is also edited by the progress tick, so calls from the
+            // worker are run on the UI thread.
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action<string, Boolean>(updateIssueImage), sGuid, bPass);
+                return;
+            }
+
             try
             {
                 foreach (DataRow dr in dtResList.Rows)

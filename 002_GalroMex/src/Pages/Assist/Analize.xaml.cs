@@ -127,10 +127,16 @@ namespace GalroMex.Pages.Assist
         {
             try
             {
-                Application.Current.Properties["AssistScanCompleted"] = "True";
-                // stop the thinger - change label to all is well
+                if (e.Error != null)
+                    MessageBox.Show(e.Error.Message);
+                // A scan that threw, or that btnCancel_Click stopped (AssistAnalysis 0), is not
+                // flagged as completed and shows the 'stopped' label.
+                bool bCompleted = (e.Error == null) && (SFSession.AssistAnalysis != 0);
+                if (bCompleted)
+                    Application.Current.Properties["AssistScanCompleted"] = "True";
+                // stop the thinger - change label to all is well, or to stopped
                 bIsScanning = false;
-                lblAnalyzing.Content = SFSettings.getResourceTranslation("GA_AnalysisComp");
+                lblAnalyzing.Content = SFSettings.getResourceTranslation(bCompleted ? "GA_AnalysisComp" : "MAINTAIN_AnalStop");
                 this.lblAnalyzing.IsEnabled = false;
                 this.lblAnalyzing.SetResourceReference(FrameworkElement.StyleProperty, "sectionLabel");
                 this.lblAnalyzing.IsEnabled = true;
@@ -163,9 +169,14 @@ namespace GalroMex.Pages.Assist
                 x.btnHome.IsEnabled = true;
                 x.btnSettings.IsEnabled = true;
             }
-            catch
+            catch (System.Exception ex)
             {
+                MessageBox.Show(ex.Message);
                 spNext.Visibility = Visibility.Visible;
+                btnBack.IsEnabled = true;
+                BelneVel x = (BelneVel)Application.Current.MainWindow;
+                x.btnHome.IsEnabled = true;
+                x.btnSettings.IsEnabled = true;
             }
         }
 
