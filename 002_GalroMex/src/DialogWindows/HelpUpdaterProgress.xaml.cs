@@ -28,13 +28,14 @@ namespace GalroMex.DialogWindows
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern bool ReleaseCapture();
         [DllImport("user32.dll")]
-        private static extern int SetWindowLong(IntPtr hWnd, int nIndex, long dwNewLong);
+        private static extern int SetWindowLong(IntPtr hWnd, int nIndex, uint dwNewLong);
 
         private const int GWL_STYLE = -16;
         /// <summary>
-        /// The popup style value does not fit in an int, which is why it is declared long.
+        /// The popup style value does not fit in an int, which is why it is declared uint, the
+        /// same 32 bits as the native LONG.
         /// </summary>
-        private const long WS_POPUP = 0x80000000L;
+        private const uint WS_POPUP = 0x80000000;
 
         private csSettings SFSettings = new csSettings();
         private string sHelpTopic;
@@ -222,6 +223,8 @@ namespace GalroMex.DialogWindows
 
         private void closeWindowButton_Click(object sender, RoutedEventArgs e)
         {
+            if (timUpdater != null)
+                timUpdater.Stop();
             Close();
         }
     }

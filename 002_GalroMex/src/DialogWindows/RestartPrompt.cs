@@ -77,10 +77,12 @@ namespace GalroMex.DialogWindows
 
         /// <summary>
         /// When a restart was chosen, a startup task is registered so the assistant runs again
-        /// after reboot.
+        /// after reboot. The countdown stops with the window.
         /// </summary>
         private void RestartPrompt_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            if (this.timTuneup != null)
+                this.timTuneup.Stop();
             if (this.bDoRestart == true)
             {
                 ActiveSupportLibrary api = new ActiveSupportLibrary();
@@ -182,7 +184,7 @@ namespace GalroMex.DialogWindows
 
         private void timTuneup_Elapsed(object sender, ElapsedEventArgs e)
         {
-            this.iMinutes--;
+            Interlocked.Decrement(ref this.iMinutes);
             // Stays hidden until ten minutes or fewer remain; a postpone of 60 shows the window
             // again after 50 ticks.
             if (this.iMinutes < 11)
@@ -217,7 +219,8 @@ namespace GalroMex.DialogWindows
             }
             else
             {
-                // At zero the machine restarts. The window closes but the timer is never stopped.
+                // At zero the machine restarts. The window closes, and its Closing handler stops the
+                // timer.
                 this.Hide();
                 this.bDoRestart = true;
                 System.Diagnostics.Process.Start("shutdown.exe", "/g");

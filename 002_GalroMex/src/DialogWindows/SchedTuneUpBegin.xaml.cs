@@ -81,6 +81,7 @@ namespace GalroMex.DialogWindows
         /// <param name="e">RoutedEventArgs that contains the event data.</param>
         private void closeWindowButton_Click(object sender, RoutedEventArgs e)
         {
+            timTuneup.Stop();
             this.Close();
         }
         #endregion
@@ -104,17 +105,20 @@ namespace GalroMex.DialogWindows
                 System.Diagnostics.Process.Start(SFSettings.getMainAppPath() + "HPSF.exe", "/L Settings Tuneup");
             }
             catch { }
+            timTuneup.Stop();
             this.Close();
         }
 
         private void btnStart_Click(object sender, RoutedEventArgs e)
         {
             this.startTuneUP();
+            timTuneup.Stop();
             this.Close();
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
+            timTuneup.Stop();
             this.Close();
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -170,7 +174,7 @@ namespace GalroMex.DialogWindows
         {
 
             // Runs off the UI thread, so all control changes go through the Dispatcher below.
-            iMinutes--;
+            System.Threading.Interlocked.Decrement(ref iMinutes);
 
             // After a long postpone the window stays hidden and silent until only 10 minutes
             // remain.
@@ -183,8 +187,8 @@ namespace GalroMex.DialogWindows
         private void updateCounter()
         {
 
-            // At zero the scan starts and the window closes; otherwise the window is shown again
-            // and the text refreshed.
+            // At zero the timer stops, the scan starts and the window closes; otherwise the window
+            // is shown again and the text refreshed.
             if (this.iMinutes > 0)
             {
                 if (this.Visibility != Visibility.Visible)
@@ -212,6 +216,7 @@ namespace GalroMex.DialogWindows
             }
             else
             {
+                timTuneup.Stop();
                 this.startTuneUP();
                 this.Close();
             }

@@ -53,6 +53,7 @@ namespace GalroMex.Pages
             // that point, and setHealthStatus lands in its catch branch until the background run
             // completes.
             runBatDiag(true);           
+            this.Unloaded += new RoutedEventHandler(Page_Unloaded);
 		}
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
@@ -64,11 +65,21 @@ namespace GalroMex.Pages
             lblBat1Message.Text = Properties.Trans.Battery.batResource.strTestingMessage;
             setHealthStatus();
             timRefreshCharge = new System.Timers.Timer();
-            // The status is refreshed every 13 seconds, and each tick runs a full battery test
-            // first.
+            // The status is refreshed every 13 seconds while the page is loaded, and each tick
+            // runs a full battery test first. Page_Unloaded stops the timer.
             timRefreshCharge.Interval = 13000;
             timRefreshCharge.Elapsed += new ElapsedEventHandler(timRefreshCharge_Elapsed);
             timRefreshCharge.Start();
+        }
+
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (timRefreshCharge != null)
+            {
+                timRefreshCharge.Stop();
+                timRefreshCharge.Dispose();
+                timRefreshCharge = null;
+            }
         }
 
         #endregion
@@ -145,10 +156,11 @@ namespace GalroMex.Pages
         {
             // Environment.TickCount counts milliseconds since boot. In the first 90 seconds after
             // startup this polls every 3 seconds until that mark passes, then starts the service
-            // only if it has not started on its own meanwhile.
-            if (Environment.TickCount < 90000)
+            // only if it has not started on its own meanwhile. It is read as unsigned, so after
+            // about 24.9 days of uptime, when the signed value turns negative, it does not wait.
+            if ((uint)Environment.TickCount < 90000)
             {
-                while (Environment.TickCount < 90000)
+                while ((uint)Environment.TickCount < 90000)
                 {
                     Thread.Sleep(3000);
                 }
@@ -405,7 +417,8 @@ namespace GalroMex.Pages
                 lblBat1Message.Text = Properties.Trans.Battery.batResource.strMessageNoBat;
             }
             // The refresh timer is null on the first call from Page_Loaded, because it is created
-            // after setHealthStatus runs. It is re-enabled after every later status update.
+            // after setHealthStatus runs, and after Page_Unloaded. It is re-enabled after every
+            // other status update.
             if(timRefreshCharge != null)
                 timRefreshCharge.Enabled = true;
 
@@ -465,10 +478,11 @@ namespace GalroMex.Pages
         void timRefreshCharge_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             // The Elapsed handler runs on a thread-pool thread, so the test runs off the UI
-            // thread. bcResults is not re-read here, so setHealthStatus redraws from the last
-            // results fetched.
+            // thread. bcResults is re-read here, so setHealthStatus redraws from this test's
+            // results.
             HP.ActiveSupportLibrary.ActiveSupportLibrary hcApi = new HP.ActiveSupportLibrary.ActiveSupportLibrary();
             hcApi.runBatteryCheckTest();
+            bcResults = hcApi.getBatteryCheckResults();
             hcApi = null;
            
             SetTextCallbackStatus d = new SetTextCallbackStatus(setHealthStatus);
