@@ -131,15 +131,14 @@ namespace GalroMex
                             if (argValue == "TuneupTimer")
                             {
                                 // Wait until the system has been running for 30 mins
-                                if (Environment.TickCount < 1800000)
+                                if ((uint)Environment.TickCount < 1800000)
                                 {
                                     // This blocks the startup thread until the system has been up
                                     // for 30 minutes (1,800,000 ms), checking once a minute; the
-                                    // splash is hidden only after this wait ends. TickCount is a
-                                    // signed 32-bit value that wraps after about 24.9 days of
-                                    // uptime and becomes negative, so on a long-running system
-                                    // this loop can run on for a long time.
-                                    while (Environment.TickCount < 1800000)
+                                    // splash is hidden only after this wait ends. TickCount is
+                                    // read unsigned, so after it wraps past about 24.9 days of
+                                    // uptime it does not turn negative and the wait ends at once.
+                                    while ((uint)Environment.TickCount < 1800000)
                                     {
                                         System.Threading.Thread.Sleep(60000);
                                     }
@@ -409,10 +408,13 @@ namespace GalroMex
                     }
                     catch
                     {
+                        hpsf_Session.ResourceResult = HP.ActiveSupportLibrary.Issues.HPSFSession.ResourceResultEnum.Failed;
+                        hpsf_Session.addResourceInfo();
+                        Application.Current.Properties["HPSF_Session"] = hpsf_Session;
                     }
 
-                    // Shutdown runs even when opening the link threw; in that case no result is
-                    // recorded and the session is never stored.
+                    // Shutdown runs even when opening the link threw; in that case Failed is
+                    // recorded and the session is stored.
                     Application.Current.Shutdown();
                 }
                 else if (command.ToLower().StartsWith("mshelp:"))
@@ -426,6 +428,9 @@ namespace GalroMex
                     }
                     catch
                     {
+                        hpsf_Session.ResourceResult = HP.ActiveSupportLibrary.Issues.HPSFSession.ResourceResultEnum.Failed;
+                        hpsf_Session.addResourceInfo();
+                        Application.Current.Properties["HPSF_Session"] = hpsf_Session;
                     }
 
                     Application.Current.Shutdown();

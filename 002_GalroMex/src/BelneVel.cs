@@ -92,6 +92,7 @@ namespace GalroMex
             // change events.
             this.bgNet.RunWorkerAsync();
             StateChanged += BelneVel_StateChanged;
+            Closed += BelneVel_Closed;
             this.windowResizeThumb.DragDelta += windowResizeThumb_DragDelta;
             this.windowResizeThumb.MouseEnter += windowResizeThumb_MouseEnter;
             this.windowResizeThumb.MouseLeave += windowResizeThumb_MouseLeave;
@@ -130,12 +131,13 @@ namespace GalroMex
                 //Wait until 30 seconds after boot before starting the ASL service
                 if (!SFSettings.isServiceStarted())
                 {
-                    // Environment.TickCount is milliseconds since system start. This polls every 3
-                    // s until 30 s after boot. The service state is checked again after the wait
-                    // because it may have started in the meantime.
-                    if ((Environment.TickCount) < 30000)
+                    // Environment.TickCount is milliseconds since system start, read unsigned so
+                    // it does not turn negative when it wraps after about 24.9 days. This polls
+                    // every 3 s until 30 s after boot. The service state is checked again after
+                    // the wait because it may have started in the meantime.
+                    if (((uint)Environment.TickCount) < 30000)
                     {
-                        while ((Environment.TickCount) < 30000)
+                        while (((uint)Environment.TickCount) < 30000)
                         {
                             System.Threading.Thread.Sleep(3000);
                         }
@@ -583,7 +585,9 @@ namespace GalroMex
                             // Scheduled analysis waits until ten minutes after boot, checking
                             // every 10 s, with the window hidden and off the taskbar. It is
                             // skipped entirely while an HPTCS or msoobe process is running.
-                            while (Environment.TickCount < (1000 * 60 * 10))
+                            // TickCount is read unsigned so a wrap after about 24.9 days of
+                            // uptime does not make it negative and prolong the wait.
+                            while ((uint)Environment.TickCount < (1000 * 60 * 10))
                             {
                                 System.Threading.Thread.Sleep(10 * 1000);
                             }
@@ -662,6 +666,12 @@ namespace GalroMex
             {
 
             }
+        }
+
+        private void BelneVel_Closed(object sender, EventArgs e)
+        {
+            NetworkChange.NetworkAvailabilityChanged -= NetworkChange_NetworkAvailabilityChanged;
+            NetworkChange.NetworkAddressChanged -= NetworkChange_NetworkAddressChanged;
         }
 
         private void NetworkChange_NetworkAddressChanged(object sender, EventArgs e)

@@ -98,6 +98,8 @@ namespace GalroMex.Controls
 
                 xctTranslate.Load(xmlRead);
                 xctTranslate.Transform(xmlReader, null, msXslt);
+                xmlReader.Close();
+                xmlRead.Close();
                 msXslt.Position = 0;
 
                 webBrowser.ObjectForScripting = this;
@@ -127,11 +129,13 @@ namespace GalroMex.Controls
                     if (arrParameters != null)
                     {
                         string sInstallPath = SFSettings.getMainAppPath() + @"Solutions\";
-                        if (!System.IO.File.Exists(sInstallPath + arrParameters[0])) { sInstallPath = ""; }
+                        // Only a program inside the Solutions folder is started; any other link opens only as an http(s) address.
+                        bool bInFolder = System.IO.File.Exists(sInstallPath + arrParameters[0]) && Path.GetFullPath(sInstallPath + arrParameters[0]).StartsWith(Path.GetFullPath(sInstallPath), StringComparison.OrdinalIgnoreCase);
 
                         string sCommand = "";
                         if (arrParameters.Length > 1)
                         {
+                            if (!bInFolder) { return; }
                             for (int i = 1; i < arrParameters.Length; i++)
                             {
                                 sCommand = sCommand + " " + arrParameters[i];
@@ -140,11 +144,11 @@ namespace GalroMex.Controls
                         }
                         else
                         {
-                            if (arrParameters[0].ToLower().StartsWith("http"))
+                            if (arrParameters[0].ToLower().StartsWith("http://") || arrParameters[0].ToLower().StartsWith("https://"))
                             {
                                 Process.Start("\"" + arrParameters[0] + "\"");
                             }
-                            else
+                            else if (bInFolder)
                             {
                                 Process.Start("\"" + sInstallPath + arrParameters[0] + "\"");
                             }
@@ -246,6 +250,7 @@ namespace GalroMex.Controls
             {
                 if (oProcess.Length > 0)
                 {
+                    foreach (Process p in oProcess) { p.Dispose(); }
                     oProcess = null;
                     return true;
                 }

@@ -122,8 +122,7 @@ namespace GalroMex.DialogWindows
                 spOk.Visibility = System.Windows.Visibility.Visible;
                 spCancel.Visibility = System.Windows.Visibility.Collapsed;
                 LayoutChangeWaiter.Visibility = System.Windows.Visibility.Collapsed;
-                // If DoWork threw, Result was never set, so this cast fails and the surrounding
-                // catch skips both the logging and the status text.
+                // If DoWork threw, Result is false, so the action is logged and shown as failed.
                 bool bFixed = (bool)e.Result;
                 addObjectAction(strGuid, strSeverity, strSymptom, bFixed);
 
@@ -168,7 +167,8 @@ namespace GalroMex.DialogWindows
             }
             catch (Exception ex)
             {
-                // Runs on the worker thread; the result stays unset after this message.
+                // Runs on the worker thread; the run counts as not fixed.
+                e.Result = false;
                 MessageBox.Show(ex.Message);
             }
 
