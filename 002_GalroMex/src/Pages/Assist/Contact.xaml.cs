@@ -94,6 +94,7 @@ namespace GalroMex.Pages.Assist
 
         private void Contact_Unloaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            Application.Current.MainWindow.Closing -= MainWindow_Closing;
         }
 
         /// <summary>
@@ -171,6 +172,8 @@ namespace GalroMex.Pages.Assist
 
         private void Page_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            Application.Current.MainWindow.Closing -= MainWindow_Closing;
+            Application.Current.MainWindow.Closing += MainWindow_Closing;
             cbxLocation.IsEnabled = false;
 
             // A support session is required. Without one the page goes to Sessions and loads
@@ -196,8 +199,12 @@ namespace GalroMex.Pages.Assist
             {
                 this.BindCountries();
             }
-            regInfo.CountryISO = countryIso;
-            regInfo.CountryName = countryName;
+            // Without a country found or chosen, the stored one is kept.
+            if (countryIso != null)
+            {
+                regInfo.CountryISO = countryIso;
+                regInfo.CountryName = countryName;
+            }
             SFSession.AssistLocation = regInfo.CountryISO;
 
             Application.Current.Properties["RegistrationInfo"] = regInfo;
@@ -226,12 +233,12 @@ namespace GalroMex.Pages.Assist
                 bool country_found = false;
                 bool regInfo_found = false;
 
-                // A stored country counts as found even if no supported ISO matches it. In that
-                // case no placeholder is shown and tDisplay stays empty.
+                // A stored country counts as found only if a supported ISO matches it. Otherwise
+                // the user location is not tried, the placeholder is shown and tDisplay stays
+                // empty.
                 if (!string.IsNullOrEmpty(regInfo.CountryISO))
                 {
                     regInfo_found = true;
-                    country_found = true;
                 }
 
                 String tDisplay = "";
@@ -250,6 +257,7 @@ namespace GalroMex.Pages.Assist
                             {
                                 tDisplay = cName;
                                 countryIso = cIso;
+                                country_found = true;
                             }
                         }
                         else
@@ -370,11 +378,11 @@ namespace GalroMex.Pages.Assist
                 ContactHelper ch = new ContactHelper();
                 arrC = ch.getContactServices();
             }
-            catch
+            catch (Exception x)
             {
-                // On failure the completed handler returns at once. The loading label then stays
-                // visible, and the combo box and Back button stay disabled.
-                e.Cancel = true;
+                // On failure the completed handler ends the loading state, shows the message and
+                // lists no services.
+                e.Result = x;
             }
         }
 
@@ -392,6 +400,11 @@ namespace GalroMex.Pages.Assist
             cbxLocation.IsEnabled = true;  
             spType0.Children.Clear();
             spType1.Children.Clear();
+            if (e.Result is Exception)
+            {
+                MessageBox.Show(((Exception)e.Result).Message);
+                return;
+            }
            
             try
             {
@@ -914,29 +927,26 @@ namespace GalroMex.Pages.Assist
             return (constructedString);
         }
         /// <summary>
-        /// The command is split on spaces. The first part is the program and the rest are
-        /// arguments, each followed by a space. For example, "tool.exe /a /b" launches "tool.exe"
-        /// with "/a /b ". A program path containing spaces is split too. Errors are swallowed.
+        /// The program is the command's first word, or its first quoted part, and the rest are
+        /// arguments; environment variables are expanded after the split. For example,
+        /// "%ProgramFiles%\T\t.exe /a /b" launches "C:\Program Files\T\t.exe" with "/a /b". A failed
+        /// launch marks the session's resource as failed.
         /// </summary>
         private void launchFile(string sArg)
         {
             try
             {
-                sArg = SFSettings.getVariableFromPath(sArg);
-                string[] sargs = sArg.Split(' ');
-                sArg = sargs[0];
-                string sInlineArgs = "";
-                if (sargs.Length > 1)
+                ConfigHelper ch = new ConfigHelper();
+                string sInlineArgs = SFSettings.getVariableFromPath(ch.getExecutableArguments(sArg));
+                sArg = SFSettings.getVariableFromPath(ch.getExecutableName(sArg));
+                if (SFSettings.launchResource(sArg, sInlineArgs) != HPSFSession.ResourceResultEnum.Success)
                 {
-                    for (int i = 1; i < sargs.Length; i++)
-                    {
-                        sInlineArgs = sInlineArgs + sargs[i] + " ";
-                    }
+                    SFSession.ResourceResult = HPSFSession.ResourceResultEnum.Failed;
                 }
-                SFSettings.launchResource(sArg, sInlineArgs);
             }
             catch (Exception)
             {
+                SFSession.ResourceResult = HPSFSession.ResourceResultEnum.Failed;
             }
         }
         private bool IsNumeric(object num)

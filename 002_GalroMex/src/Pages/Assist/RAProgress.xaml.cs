@@ -172,8 +172,7 @@ namespace GalroMex.Pages.Assist
                 {
                     // This covers a resumed voice request whose case is not yet assigned. The
                     // phone number and hours come from the "HPRemote_voice" entry in the contact
-                    // services loaded by loadRemoteAssistance, not from ContactProperty. This
-                    // constructor leaves ContactProperty unset.
+                    // services loaded by loadRemoteAssistance, not from ContactProperty.
                     if (!bIsCaseAssigned && bIsFromPrevious)
                     {
                         String sPhone = "";
@@ -382,6 +381,13 @@ namespace GalroMex.Pages.Assist
         {
             HP.ActiveSupportLibrary.Issues.HPSFSession tmpSFSession = (HP.ActiveSupportLibrary.Issues.HPSFSession)Application.Current.Properties["HPSF_Session"];
 
+            // The first constructor's closing hook is released on unload and taken again here.
+            if (!bIsFromPrevious)
+            {
+                Application.Current.MainWindow.Closing -= new CancelEventHandler(MainWindow_Closing);
+                Application.Current.MainWindow.Closing += new CancelEventHandler(MainWindow_Closing);
+            }
+
             // Leaving the page prompts for feedback by default. The back and return buttons and
             // the chat path set this to "false" before leaving.
             Application.Current.Properties["PromptFeedback"] = "true";
@@ -407,6 +413,11 @@ namespace GalroMex.Pages.Assist
                     tmpSFSession.AssistCategory = supptCategory[0];
                     tmpSFSession.AssistInformation = 0;
                     tmpSFSession.AssistLocation = SFSettings.getHPSFCountry();
+                    // A new request keeps the contact type chosen on the Contact page.
+                    if (!bIsFromPrevious)
+                    {
+                        remOption = ContactProperty.Type == "3" ? GalroMex.Controls.chatWrapper.RemoteAssistOption.Voice : GalroMex.Controls.chatWrapper.RemoteAssistOption.Text;
+                    }
                     if (remOption == GalroMex.Controls.chatWrapper.RemoteAssistOption.Text)
                     {
                         tmpSFSession.AssistContact = "HPRemoteText";
@@ -488,6 +499,7 @@ namespace GalroMex.Pages.Assist
         {
             try
             {
+                Application.Current.MainWindow.Closing -= new CancelEventHandler(MainWindow_Closing);
                 BelneVel mWin = (BelneVel)Application.Current.MainWindow;
                 // The back entry is removed so the frame cannot navigate back into a finished or
                 // half-started request.
