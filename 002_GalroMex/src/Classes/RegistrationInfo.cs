@@ -119,23 +119,23 @@ namespace GalroMex.Classes
                 }
 
                 // The saved object is the one kept in the application properties, not this
-                // instance; if that entry is missing, rinfo is null and the outer catch swallows
-                // the failure.
+                // instance; if that entry is missing, rinfo is null and nothing is saved.
                 RegistrationInfo rinfo = (RegistrationInfo)System.Windows.Application.Current.Properties["RegistrationInfo"];
 
                 //serialzie object 
                 try
                 {
-                    // Any serializer or write failure is ignored here; the temp file existence
-                    // check below decides whether encryption runs.
+                    // A serializer or write failure deletes the temp file, so the existence check
+                    // below skips encryption and the registration file keeps its content.
                     XmlSerializer serializer = new XmlSerializer(rinfo.GetType());
-                    StreamWriter stream = new StreamWriter
-                        (tempFile);
-                    serializer.Serialize(stream, rinfo);
-                    stream.Close();
+                    using (StreamWriter stream = new StreamWriter
+                        (tempFile))
+                    {
+                        serializer.Serialize(stream, rinfo);
+                    }
 
                 }
-                catch { }
+                catch { File.Delete(tempFile); }
 
                 // The helper tool encrypts the plain XML into regFile, and the wait makes sure it
                 // has finished before the plain copy in the temp folder is deleted.
@@ -181,6 +181,8 @@ namespace GalroMex.Classes
                     break;
                 }
             }
+            instances.Dispose();
+            searcher.Dispose();
 
             if (foundTools)
             {

@@ -121,14 +121,16 @@ namespace GalroMex.DialogWindows
 
         /// <summary>
         /// Runs on the UI thread once DoWork ends, even when DoWork swallowed an exception, in
-        /// which case ch is still null.
+        /// which case arrW is still null and the window shows only the start date, as it does
+        /// when there are no warranties.
         /// </summary>
         private void bgWork_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             string sWarrantyStart = SFSettings.getWarrantyStartDate();
             txtMessage.Text = SFSettings.getResourceTranslation("TS_WarrantyStart") + " " + sWarrantyStart;
-            // The list is fetched again here rather than reusing the one DoWork stored in arrW.
-            arrW = ch.getWarrantyBoxServices();
+            // The list is fetched again here rather than reusing the one DoWork stored in arrW,
+            // unless DoWork failed to fetch it.
+            arrW = arrW == null ? new ArrayList() : ch.getWarrantyBoxServices();
             bool bWarrantyFilled = false;
             for (int i = 0; i < arrW.Count; i++)
             {
@@ -161,7 +163,7 @@ namespace GalroMex.DialogWindows
         }
 
         /// <summary>
-        /// Runs on a worker thread, so it touches no controls; any failure is dropped silently.
+        /// Runs on a worker thread, so it touches no controls; a failure leaves arrW null.
         /// </summary>
         void bgWork_DoWork(object sender, DoWorkEventArgs e)
         {

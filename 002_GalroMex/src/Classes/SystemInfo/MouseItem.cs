@@ -53,19 +53,21 @@ namespace GalroMex.Classes.SystemInfo
                 String Name = "", NumberOfButtons = "";
                 StringBuilder sBuilder = new StringBuilder();
 
-                ManagementObjectSearcher Finder = new ManagementObjectSearcher("Select * from Win32_PointingDevice");
-                foreach (ManagementObject Device in Finder.Get())
+                using (ManagementObjectSearcher Finder = new ManagementObjectSearcher("Select * from Win32_PointingDevice"))
+                using (ManagementObjectCollection Devices = Finder.Get())
                 {
-                    if (Device["Name"] != null)
-                        Name = Device["Name"].ToString();
+                    foreach (ManagementObject Device in Devices)
+                    {
+                        if (Device["Name"] != null)
+                            Name = Device["Name"].ToString();
 
-                    if (Device["NumberOfButtons"] != null)
-                        NumberOfButtons = Device["NumberOfButtons"].ToString();
+                        if (Device["NumberOfButtons"] != null)
+                            NumberOfButtons = Device["NumberOfButtons"].ToString();
 
-                    mouseList.Add(new MouseItem(Name, NumberOfButtons));
-                    Name = ""; NumberOfButtons = "";
+                        mouseList.Add(new MouseItem(Name, NumberOfButtons));
+                        Name = ""; NumberOfButtons = "";
+                    }
                 }
-                Finder.Dispose();
             }
             catch { }
         }

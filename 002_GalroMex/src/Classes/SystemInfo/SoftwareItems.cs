@@ -89,6 +89,8 @@ namespace GalroMex.Classes.SystemInfo
                         try
                         {
                             HP.ActiveSupportLibrary.ActiveSupportLibrary AslLibrary = new HP.ActiveSupportLibrary.ActiveSupportLibrary();
+                            if (uninstallKey != null)
+                                uninstallKey.Close();
                             uninstallKey = AslLibrary.GetApplicationsOn64();
                         }
                         catch { }
@@ -117,8 +119,13 @@ namespace GalroMex.Classes.SystemInfo
                                     bisMSDriverInstallPackage = false;
                                     bAppNameError = false;
 
+                                    // A subkey removed since the names were read cannot be opened and is skipped.
+                                    RegistryKey subKey = uninstallKey.OpenSubKey(subKeyname);
+                                    if (subKey == null)
+                                        continue;
+
                                     //Looking for HP Application in "Publisher Name"
-                                    oPublisher = uninstallKey.OpenSubKey(subKeyname).GetValue("Publisher", null);
+                                    oPublisher = subKey.GetValue("Publisher", null);
                                     if (oPublisher != null)
                                     {
                                         sPublisher = (String)oPublisher;
@@ -137,7 +144,7 @@ namespace GalroMex.Classes.SystemInfo
                                     }
 
                                     //Looking for HP Application in "Application Name"
-                                    oDisplayname = uninstallKey.OpenSubKey(subKeyname).GetValue("DisplayName", null);
+                                    oDisplayname = subKey.GetValue("DisplayName", null);
                                     if (oDisplayname != null && (string)oDisplayname != "")
                                     {
                                         sDisplayname = (String)oDisplayname;
@@ -153,11 +160,11 @@ namespace GalroMex.Classes.SystemInfo
                                     else { bAppNameError = true; }
 
                                     // Looking for the Version Number
-                                    oVersion = uninstallKey.OpenSubKey(subKeyname).GetValue("DisplayVersion", null);
+                                    oVersion = subKey.GetValue("DisplayVersion", null);
                                     bVersionExists = (oVersion != null);
 
                                     //Don't include Windows Hot Fixes in list!
-                                    object oMicrosoftNonDriver = uninstallKey.OpenSubKey(subKeyname).GetValue("SystemComponent", null);
+                                    object oMicrosoftNonDriver = subKey.GetValue("SystemComponent", null);
 
                                     // If HP App
                                     if (bisHPDriverInstallPackage && !bAppNameError)
@@ -173,7 +180,7 @@ namespace GalroMex.Classes.SystemInfo
                                             // Software Version Number exists in registry
                                             if (bVersionExists)
                                             {
-                                                sVersion = (String)uninstallKey.OpenSubKey(subKeyname).GetValue("DisplayVersion");
+                                                sVersion = (String)subKey.GetValue("DisplayVersion");
                                                 if (sVersion == "")
                                                     sVersion = "-----";
                                             }
@@ -211,7 +218,7 @@ namespace GalroMex.Classes.SystemInfo
                                             // Software Version Number exists in registry
                                             if (bVersionExists)
                                             {
-                                                sVersion = (String)uninstallKey.OpenSubKey(subKeyname).GetValue("DisplayVersion");
+                                                sVersion = (String)subKey.GetValue("DisplayVersion");
                                                 if (sVersion == "")
                                                     sVersion = "-----";
                                             }
@@ -252,7 +259,7 @@ namespace GalroMex.Classes.SystemInfo
                                                 // Software Version Number exists in registry
                                                 if (bVersionExists)
                                                 {
-                                                    sVersion = (String)uninstallKey.OpenSubKey(subKeyname).GetValue("DisplayVersion");
+                                                    sVersion = (String)subKey.GetValue("DisplayVersion");
                                                     if (sVersion == "")
                                                         sVersion = "-----";
                                                 }
@@ -285,6 +292,7 @@ namespace GalroMex.Classes.SystemInfo
                                     bisHPDriverInstallPackage = false;
                                     bVersionExists = true;
                                     sDisplayname = "";
+                                    subKey.Close();
                                 }
                             }
                         }

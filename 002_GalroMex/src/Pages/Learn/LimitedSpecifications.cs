@@ -28,8 +28,8 @@ namespace GalroMex.Pages.Learn
         private ActiveSupportLibrary api = new ActiveSupportLibrary();
         private delegate void dCheckRun();
         /// <summary>
-        /// Created with the page; it is stopped and disposed either on unload or once the system
-        /// info data becomes available.
+        /// Created with the page and again each time it loads; it is stopped and disposed either on
+        /// unload or once the system info data becomes available.
         /// </summary>
         internal System.Timers.Timer timCheck = new System.Timers.Timer();
         private csSettings SISettings = new csSettings();
@@ -113,6 +113,10 @@ namespace GalroMex.Pages.Learn
                 // "SystemInfoSI" document.
                 if (timCheck != null)
                 {
+                    // A timer disposed on an earlier unload cannot start again, so a new one
+                    // replaces it.
+                    timCheck.Dispose();
+                    timCheck = new System.Timers.Timer();
                     timCheck.Interval = 1000;
                     timCheck.Elapsed += new ElapsedEventHandler(timCheck_Elapsed);
                     timCheck.AutoReset = true;
@@ -151,21 +155,23 @@ namespace GalroMex.Pages.Learn
             {
                 // Lists one caption per line; controllers without a caption are skipped and add no
                 // blank line.
-                System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher("Select * from Win32_VideoController");
-                string output = "";
-                bool bAddCRLF = false;
-                foreach (ManagementObject queryObj in searcher.Get())
+                using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher("Select * from Win32_VideoController"))
+                using (ManagementObjectCollection videos = searcher.Get())
                 {
-                    if (queryObj["Caption"] != null)
+                    string output = "";
+                    bool bAddCRLF = false;
+                    foreach (ManagementObject queryObj in videos)
                     {
-                        if (bAddCRLF)
-                            output += "\n";
-                        output += queryObj["Caption"].ToString();
-                        bAddCRLF = true;
+                        if (queryObj["Caption"] != null)
+                        {
+                            if (bAddCRLF)
+                                output += "\n";
+                            output += queryObj["Caption"].ToString();
+                            bAddCRLF = true;
+                        }
                     }
+                    this.txtDescription.Text = output;
                 }
-                searcher.Dispose();
-                this.txtDescription.Text = output;
             }
             catch { }
         }

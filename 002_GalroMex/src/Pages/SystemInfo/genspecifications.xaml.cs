@@ -102,36 +102,38 @@ namespace GalroMex.Pages.SystemInfo
         {
             try
             {
-                ManagementObjectSearcher info = new ManagementObjectSearcher("Select * from Win32_VideoController");
-                string desc = "";
-                string rate = "";
-                string res = "";
-                // Only the last controller that has each value is shown, because later controllers
-                // overwrite desc, res and rate.
-                foreach (ManagementObject obj in info.Get())
+                using (ManagementObjectSearcher info = new ManagementObjectSearcher("Select * from Win32_VideoController"))
+                using (ManagementObjectCollection videos = info.Get())
                 {
-                    if (obj["Caption"] != null)
+                    string desc = "";
+                    string rate = "";
+                    string res = "";
+                    // Only the last controller that has each value is shown, because later controllers
+                    // overwrite desc, res and rate.
+                    foreach (ManagementObject obj in videos)
                     {
-                        desc = obj["Caption"].ToString();
+                        if (obj["Caption"] != null)
+                        {
+                            desc = obj["Caption"].ToString();
+                        }
+                        if (obj["CurrentHorizontalResolution"] != null)
+                        {
+                            // The vertical resolution is assumed to be present whenever the horizontal
+                            // one is; if it is null the exception ends the method with no text set.
+                            res = obj["CurrentHorizontalResolution"].ToString() + " x " + obj["CurrentVerticalResolution"].ToString();
+                        }
+                        if (obj["CurrentRefreshRate"] != null)
+                        {
+                            rate = obj["CurrentRefreshRate"].ToString();
+                            // Every "59" in the rate becomes "60", so 59 shows as 60, and a rate such
+                            // as 159 would show as 160.
+                            rate = rate.Replace("59", "60");
+                        }
                     }
-                    if (obj["CurrentHorizontalResolution"] != null)
-                    {
-                        // The vertical resolution is assumed to be present whenever the horizontal
-                        // one is; if it is null the exception ends the method with no text set.
-                        res = obj["CurrentHorizontalResolution"].ToString() + " x " + obj["CurrentVerticalResolution"].ToString();
-                    }
-                    if (obj["CurrentRefreshRate"] != null)
-                    {
-                        rate = obj["CurrentRefreshRate"].ToString();
-                        // Every "59" in the rate becomes "60", so 59 shows as 60, and a rate such
-                        // as 159 would show as 160.
-                        rate = rate.Replace("59", "60");
-                    }
+                    txtDescription.Text = desc;
+                    txtRefresh.Text = rate;
+                    txtResolution.Text = res;
                 }
-                info.Dispose();
-                txtDescription.Text = desc;
-                txtRefresh.Text = rate;
-                txtResolution.Text = res;
 
             }
             catch { }

@@ -149,7 +149,9 @@ namespace GalroMex.Pages.SystemInfo
             System.Windows.Controls.StackPanel sp;
             System.Windows.Controls.TextBlock tb1, tb2;
 
-            for (int i = 0; i < arrW.Count; i++)
+            // A failed lookup leaves arrW null: no rows are added, but the start date is still
+            // shown and the warranty button re-enabled.
+            for (int i = 0; arrW != null && i < arrW.Count; i++)
             {
                 wProp = (Configurator.WarrantyProperties)arrW[i];
 
