@@ -129,7 +129,8 @@ namespace GalroMex.Controls
                     if (arrParameters != null)
                     {
                         string sInstallPath = SFSettings.getMainAppPath() + @"Solutions\";
-                        // Only a program inside the Solutions folder is started; any other link opens only as an http(s) address.
+                        // Only a program inside the Solutions folder is started; any other link opens
+                        // only as an http(s) address.
                         bool bInFolder = System.IO.File.Exists(sInstallPath + arrParameters[0]) && Path.GetFullPath(sInstallPath + arrParameters[0]).StartsWith(Path.GetFullPath(sInstallPath), StringComparison.OrdinalIgnoreCase);
 
                         string sCommand = "";
