@@ -408,13 +408,11 @@ namespace GalroMex
                     }
                     catch
                     {
-                        hpsf_Session.ResourceResult = HP.ActiveSupportLibrary.Issues.HPSFSession.ResourceResultEnum.Failed;
-                        hpsf_Session.addResourceInfo();
-                        Application.Current.Properties["HPSF_Session"] = hpsf_Session;
+                        throw;
                     }
 
-                    // Shutdown runs even when opening the link threw; in that case Failed is
-                    // recorded and the session is stored.
+                    // A link that fails to open goes to the outer catch, which records Failed,
+                    // stores the session and shuts down.
                     Application.Current.Shutdown();
                 }
                 else if (command.ToLower().StartsWith("mshelp:"))
@@ -428,9 +426,7 @@ namespace GalroMex
                     }
                     catch
                     {
-                        hpsf_Session.ResourceResult = HP.ActiveSupportLibrary.Issues.HPSFSession.ResourceResultEnum.Failed;
-                        hpsf_Session.addResourceInfo();
-                        Application.Current.Properties["HPSF_Session"] = hpsf_Session;
+                        throw;
                     }
 
                     Application.Current.Shutdown();

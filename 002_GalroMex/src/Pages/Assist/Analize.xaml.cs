@@ -161,19 +161,17 @@ namespace GalroMex.Pages.Assist
                     Application.Current.Properties["SystemInfoSI"] = siXML;
                 }
 
-                spNext.Visibility = Visibility.Visible;
-                btnBack.IsEnabled = true;
-
-                // Re-enables the main window buttons that Page_Loaded disabled while the scan ran.
-                BelneVel x = (BelneVel)Application.Current.MainWindow;
-                x.btnHome.IsEnabled = true;
-                x.btnSettings.IsEnabled = true;
             }
             catch (System.Exception ex)
             {
                 MessageBox.Show(ex.Message);
+            }
+            finally
+            {
                 spNext.Visibility = Visibility.Visible;
                 btnBack.IsEnabled = true;
+
+                // Re-enables the main window buttons that Page_Loaded disabled while the scan ran.
                 BelneVel x = (BelneVel)Application.Current.MainWindow;
                 x.btnHome.IsEnabled = true;
                 x.btnSettings.IsEnabled = true;
