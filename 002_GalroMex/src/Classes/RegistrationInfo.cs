@@ -146,10 +146,16 @@ namespace GalroMex.Classes
                     // Both paths are quoted so folders with spaces reach the tool as single
                     // arguments.
                     p.StartInfo.Arguments = "encrypt \"" + tempFile +"\" \"" + regFile + "\"";
-                    p.Start();
-                    p.WaitForExit();
-
-                    File.Delete(tempFile);
+                    try
+                    {
+                        p.Start();
+                        p.WaitForExit();
+                    }
+                    finally
+                    {
+                        // The plain copy goes even when the tool cannot be started.
+                        File.Delete(tempFile);
+                    }
                 }
             }
             catch { }

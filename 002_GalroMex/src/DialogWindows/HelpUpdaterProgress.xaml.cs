@@ -69,8 +69,8 @@ namespace GalroMex.DialogWindows
                     SolutionViewer newWindow = new SolutionViewer(sTopic);
                     var windowInteropHelper = new WindowInteropHelper(newWindow);
                     // Replaces the whole style of the solution window with the popup style before
-                    // it is shown modally.
-                    var exStyle = SetWindowLong(windowInteropHelper.Handle, GWL_STYLE, WS_POPUP);
+                    // it is shown modally; the handle is created first, as it does not exist yet.
+                    var exStyle = SetWindowLong(windowInteropHelper.EnsureHandle(), GWL_STYLE, WS_POPUP);
                     newWindow.ShowDialog();
                 }
                 else if (!isUpdaterRunning())
