@@ -381,7 +381,7 @@ namespace CASLExec
                 //loop through our array and write to all of our files
                 for (int i = 0; i < fLocations.Length; i++)
                 {
-                    string fPath = fLocations[i].ToString();
+                    string fPath = fLocations[i];
 
                     strW = new StreamWriter(fPath);
                     strW.Write(date);
