@@ -128,8 +128,8 @@ namespace GalroMex.DialogWindows
                 if (bSaveOptions)
                 {
                     // The date is built with the en-US Gregorian calendar and written as
-                    // month/day/year without padding; for example, 10 March plus 30 days gives
-                    // "4/9/2024"-style text such as "4/9/YYYY".
+                    // month/day/year without padding; for example, 10 March 2024 plus 30 days gives
+                    // "4/9/2024".
                     System.Globalization.CultureInfo cult = new System.Globalization.CultureInfo("en-US");
                     System.Globalization.DateTimeFormatInfo format = cult.DateTimeFormat;
                     System.DateTime dt = new System.DateTime(dtNow.Year, dtNow.Month, dtNow.Day, format.Calendar);

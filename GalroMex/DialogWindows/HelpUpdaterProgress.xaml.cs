@@ -19,7 +19,7 @@ namespace GalroMex.DialogWindows
     public partial class HelpUpdaterProgress : Window
     {
         /// <summary>
-        /// Win32 imports; only SetWindowLong is called in the shown code.
+        /// Win32 imports; only SetWindowLong is called here.
         /// </summary>
         [DllImport("advapi32.dll", SetLastError = true)]
         private static extern int RegDisableReflectionKey(IntPtr hBase);
@@ -70,7 +70,7 @@ namespace GalroMex.DialogWindows
                     var windowInteropHelper = new WindowInteropHelper(newWindow);
                     // Replaces the whole style of the solution window with the popup style before
                     // it is shown modally; the handle is created first, as it does not exist yet.
-                    var exStyle = SetWindowLong(windowInteropHelper.EnsureHandle(), GWL_STYLE, WS_POPUP);
+                    SetWindowLong(windowInteropHelper.EnsureHandle(), GWL_STYLE, WS_POPUP);
                     newWindow.ShowDialog();
                 }
                 else if (!isUpdaterRunning())
@@ -91,7 +91,7 @@ namespace GalroMex.DialogWindows
                 return;
             }
 
-            bool bDontLaunch = true;
+            bool bLaunch = true;
             // Only one updater progress window is kept: an existing one with this title is brought
             // forward instead of showing another.
             foreach (Window window in Application.Current.Windows)
@@ -99,10 +99,10 @@ namespace GalroMex.DialogWindows
                 if (window.Title == "HPHelpUpdater")
                 {
                     window.Activate();
-                    bDontLaunch = false;
+                    bLaunch = false;
                 }
             }
-            if (bDontLaunch)
+            if (bLaunch)
             {
                 InitializeComponent();
                 //Set title of the window

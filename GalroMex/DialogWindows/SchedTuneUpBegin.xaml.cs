@@ -136,36 +136,36 @@ namespace GalroMex.DialogWindows
             cbxPostPone.Items.Clear();
 
 
-            ComboBoxItem inDevCBI = new ComboBoxItem();
-            inDevCBI.Content = SFSettings.getResourceTranslation("MESS_TUNE_Post1");
+            ComboBoxItem cbi1 = new ComboBoxItem();
+            cbi1.Content = SFSettings.getResourceTranslation("MESS_TUNE_Post1");
             // Postpone choices are 20 minutes, 1 hour, 4 hours and 24 hours; the first is selected
             // by default so btnPospone always has a selection.
-            inDevCBI.Tag = 20;
-            inDevCBI.IsSelected = true;
-            inDevCBI.SetResourceReference(FrameworkElement.StyleProperty, "NoirMouseComboBoxItem");
+            cbi1.Tag = 20;
+            cbi1.IsSelected = true;
+            cbi1.SetResourceReference(FrameworkElement.StyleProperty, "NoirMouseComboBoxItem");
 
-            this.cbxPostPone.Items.Add(inDevCBI);
+            this.cbxPostPone.Items.Add(cbi1);
 
-            ComboBoxItem inDev1CBI = new ComboBoxItem();
-            inDev1CBI.Content = SFSettings.getResourceTranslation("MESS_TUNE_Post2");
-            inDev1CBI.Tag = 60;
-            inDev1CBI.SetResourceReference(FrameworkElement.StyleProperty, "NoirMouseComboBoxItem");
+            ComboBoxItem cbi2 = new ComboBoxItem();
+            cbi2.Content = SFSettings.getResourceTranslation("MESS_TUNE_Post2");
+            cbi2.Tag = 60;
+            cbi2.SetResourceReference(FrameworkElement.StyleProperty, "NoirMouseComboBoxItem");
 
-            this.cbxPostPone.Items.Add(inDev1CBI);
+            this.cbxPostPone.Items.Add(cbi2);
 
-            ComboBoxItem inDev2CBI = new ComboBoxItem();
-            inDev2CBI.Content = SFSettings.getResourceTranslation("MESS_TUNE_Post3");
-            inDev2CBI.Tag = 240;
-            inDev2CBI.SetResourceReference(FrameworkElement.StyleProperty, "NoirMouseComboBoxItem");
+            ComboBoxItem cbi3 = new ComboBoxItem();
+            cbi3.Content = SFSettings.getResourceTranslation("MESS_TUNE_Post3");
+            cbi3.Tag = 240;
+            cbi3.SetResourceReference(FrameworkElement.StyleProperty, "NoirMouseComboBoxItem");
 
-            this.cbxPostPone.Items.Add(inDev2CBI);
+            this.cbxPostPone.Items.Add(cbi3);
 
-            ComboBoxItem inDev3CBI = new ComboBoxItem();
-            inDev3CBI.Content = SFSettings.getResourceTranslation("MESS_TUNE_Post4");
-            inDev3CBI.Tag = 1440;
-            inDev3CBI.SetResourceReference(FrameworkElement.StyleProperty, "NoirMouseComboBoxItem");
+            ComboBoxItem cbi4 = new ComboBoxItem();
+            cbi4.Content = SFSettings.getResourceTranslation("MESS_TUNE_Post4");
+            cbi4.Tag = 1440;
+            cbi4.SetResourceReference(FrameworkElement.StyleProperty, "NoirMouseComboBoxItem");
 
-            this.cbxPostPone.Items.Add(inDev3CBI);
+            this.cbxPostPone.Items.Add(cbi4);
         }
         #endregion
 

@@ -147,7 +147,7 @@ namespace GalroMex.DialogWindows
             {
                 ActiveSupportLibrary hp = new ActiveSupportLibrary();
                 bool bFixed = true;
-                bool bCheckFixed = false;
+                bool bStillDetected = false;
                 // The issue counts as fixed only when the solution ran and a rescan no longer
                 // detects it; otherwise it is saved as failed.
                 bool bRan = hp.runHealthCheckSolution(strGuid, "APMode",false);
@@ -155,9 +155,9 @@ namespace GalroMex.DialogWindows
                 {
                     hp.runHealthCheckSingleScan(strGuid);
                     //check for fix
-                    bCheckFixed = SFSettings.isIssueDetected(strGuid); 
+                    bStillDetected = SFSettings.isIssueDetected(strGuid); 
                 }
-                if (bCheckFixed || !bRan)
+                if (bStillDetected || !bRan)
                 {
                     hp.saveFailedIssue(strGuid);
                     bFixed = false;
