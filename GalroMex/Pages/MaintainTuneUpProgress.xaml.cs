@@ -124,7 +124,7 @@ namespace GalroMex.Pages
                 if (HCSettings.sfAutoInstall == "" || HCSettings.sfAutoInstall == "0")
                 {
                     // The extra true argument is passed only when auto-install is off. With
-                    // auto-install on, the one-argument form is used, which the original comment
+                    // auto-install on, the one-argument form is used, which the comment above
                     // ties to delaying the final scan.
                     api.runHealthCheckScan(HCSettings.AslLanguage, true);
                 }
@@ -293,8 +293,7 @@ namespace GalroMex.Pages
             {
                 using (RegistryKey RegKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + HCSettings.set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Tune-up"))
                 {
-                    String sKeyValue = (String)RegKey.GetValue(sKey, "-999");
-                    return sKeyValue;
+                    return (String)RegKey.GetValue(sKey, "-999");
                 }
             }
             catch
@@ -390,11 +389,11 @@ namespace GalroMex.Pages
                 {
                     //Create Resources direcotry if does not exitst
                     //this resources folder need to be created since TU csv file will check thisduring startup
-                    string planFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                    planFolder += "\\MellaDor\\IXVEVO Support Framework\\Resources";
-                    if (!Directory.Exists(planFolder))
+                    string resourcesFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                    resourcesFolder += "\\MellaDor\\IXVEVO Support Framework\\Resources";
+                    if (!Directory.Exists(resourcesFolder))
                     {
-                        Directory.CreateDirectory(planFolder);
+                        Directory.CreateDirectory(resourcesFolder);
                     }
 
 

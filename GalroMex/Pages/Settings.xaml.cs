@@ -368,8 +368,7 @@ namespace GalroMex.Pages
             if (trans == "COMMON_Copyright")
             {
                 // The year comes from the local clock on every load.
-                DateTime myDate = DateTime.Now;
-                int currentYear = myDate.Year;
+                int currentYear = DateTime.Now.Year;
                 return "©" + currentYear.ToString() + " MellaDor Development Company, L.P.";
             }
             return SFSettings.getResourceTranslation(trans);
@@ -378,7 +377,7 @@ namespace GalroMex.Pages
         private void loadTuneUPSettings()
         {
             bool bFirstTime = false;
-            string sTemp = "";
+            string sDefaultTasks = "";
             // An empty task list means no saved choice, so the Enabled flags in the config become
             // the defaults. Saving with every box unchecked stores an empty list, and the next
             // load restores these defaults.
@@ -421,7 +420,7 @@ namespace GalroMex.Pages
                         if (resource.Enabled == "1")
                         {
                             checkBox.IsChecked = true;
-                            sTemp = sTemp + resource.Name + ",";
+                            sDefaultTasks = sDefaultTasks + resource.Name + ",";
                         }
                     }
                     checkBox.Checked += new RoutedEventHandler(control_Checked);
@@ -444,11 +443,11 @@ namespace GalroMex.Pages
                 }
             }
 
-            if (bFirstTime && !string.IsNullOrEmpty(sTemp))
+            if (bFirstTime && !string.IsNullOrEmpty(sDefaultTasks))
             {
                 // The defaults are written back without the trailing comma, for example "A,B,"
                 // becomes "A,B".
-                SFSettings.TuneupSettingTasks = sTemp.Remove (sTemp.Length - 1, 1);
+                SFSettings.TuneupSettingTasks = sDefaultTasks.Remove (sDefaultTasks.Length - 1, 1);
             }
             
             //frequency load settings
@@ -699,26 +698,26 @@ namespace GalroMex.Pages
         }
         private void saveTuneUpSettings()
         {
-            CheckBox ciTemp;
-            string sTemp = "";
+            CheckBox cbTask;
+            string sCheckedTasks = "";
 
             // Every child of spTuneUp is cast to CheckBox, so only checkboxes may be added to it.
             foreach (UIElement ui in spTuneUp.Children)
             {
-                ciTemp = (CheckBox)ui;
-                if (ciTemp.IsChecked == true)
+                cbTask = (CheckBox)ui;
+                if (cbTask.IsChecked == true)
                 {
-                    string sListName = (string)ciTemp.Tag;
-                    sTemp = sTemp + sListName + ",";
+                    string sListName = (string)cbTask.Tag;
+                    sCheckedTasks = sCheckedTasks + sListName + ",";
 
                 }
             }
 
-            if (!string.IsNullOrEmpty(sTemp))
+            if (!string.IsNullOrEmpty(sCheckedTasks))
             {
-                sTemp = sTemp.Remove(sTemp.Length - 1, 1);
+                sCheckedTasks = sCheckedTasks.Remove(sCheckedTasks.Length - 1, 1);
             }
-            SFSettings.TuneupSettingTasks = sTemp;
+            SFSettings.TuneupSettingTasks = sCheckedTasks;
 
             //frequency save settings
             ComboBoxItem ciFrequency = (ComboBoxItem)cbxFrequencyTuneup.SelectedItem;

@@ -51,11 +51,11 @@ namespace GalroMex.Pages.Assist
 
         private void Analize_Unloaded(object sender, RoutedEventArgs e)
         {
-            BelneVel x = (BelneVel)Application.Current.MainWindow;
-            x.btnHome.IsEnabled = true;
-            x.btnSettings.IsEnabled = true;
+            BelneVel mainWindow = (BelneVel)Application.Current.MainWindow;
+            mainWindow.btnHome.IsEnabled = true;
+            mainWindow.btnSettings.IsEnabled = true;
             // Removes the newest back entry when leaving this page.
-            x.cfMainFrame.NavigationService.RemoveBackEntry();
+            mainWindow.cfMainFrame.NavigationService.RemoveBackEntry();
             // finally update the session 
             Application.Current.Properties["HPSF_Session"] = SFSession;
         }
@@ -87,8 +87,8 @@ namespace GalroMex.Pages.Assist
                 // The cutoff is now minus scanFreq hours, and a scan runs only if the last run is
                 // older than that. With scanFreq "5" at 14:00 the cutoff is 09:00, so a last run
                 // at 08:00 triggers a scan and one at 10:00 does not.
-                DateTime nextScan = DateTime.Now.AddHours(Convert.ToDouble(scanFreq) * -1);
-                if (nextScan > lastScan)
+                DateTime scanCutoff = DateTime.Now.AddHours(Convert.ToDouble(scanFreq) * -1);
+                if (scanCutoff > lastScan)
                 {
                     // Type "1" always passes true to the scan. Any other non-zero type passes true
                     // only when auto install is set to something other than "" or "0".
@@ -104,7 +104,7 @@ namespace GalroMex.Pages.Assist
                         {
                             // get HPU packages for auto updates AND ask permission if admin
                             if (SFSettings.isHPUInstalled())
-                                ((IssueTasks)ASL).getHPUPackages(SFSettings.IsAccountAdmin());
+                                ASL.getHPUPackages(SFSettings.IsAccountAdmin());
                             ASL.runHealthCheckScan(SFSettings.getAslLanguage());
                         }
                         else
@@ -172,9 +172,9 @@ namespace GalroMex.Pages.Assist
                 btnBack.IsEnabled = true;
 
                 // Re-enables the main window buttons that Page_Loaded disabled while the scan ran.
-                BelneVel x = (BelneVel)Application.Current.MainWindow;
-                x.btnHome.IsEnabled = true;
-                x.btnSettings.IsEnabled = true;
+                BelneVel mainWindow = (BelneVel)Application.Current.MainWindow;
+                mainWindow.btnHome.IsEnabled = true;
+                mainWindow.btnSettings.IsEnabled = true;
             }
         }
 
@@ -315,9 +315,9 @@ namespace GalroMex.Pages.Assist
                 }
                 // Home and Settings stay disabled while the scan runs, and Back stays disabled
                 // until the scan completes.
-                BelneVel x = (BelneVel)Application.Current.MainWindow;
-                x.btnHome.IsEnabled = false;
-                x.btnSettings.IsEnabled = false;
+                BelneVel mainWindow = (BelneVel)Application.Current.MainWindow;
+                mainWindow.btnHome.IsEnabled = false;
+                mainWindow.btnSettings.IsEnabled = false;
                 btnBack.IsEnabled = false;
 
                 //support category list
@@ -350,7 +350,6 @@ namespace GalroMex.Pages.Assist
                 lblAnalyzing.Content = SFSettings.getResourceTranslation("GA_Analyzing");
 
                 // check for updates
-                BelneVel main = (BelneVel)Application.Current.MainWindow;
                 // ShowDialog blocks, so the update consent is settled before the scan starts.
                 if ((SFSettings.sfAutoInstall == "") || (SFSettings.sfAutoInstall == "0"))
                 {

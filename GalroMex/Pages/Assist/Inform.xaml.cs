@@ -282,27 +282,27 @@ namespace GalroMex.Pages.Assist
                 string countryDisplayName = "";
                 foreach (System.Xml.XmlNode nd in SFSettings.getHPSupportedISOs())
                 {
-                    string name = nd.Name.ToLower();
-                    string iso = nd.InnerText;
+                    string iso = nd.Name.ToLower();
+                    string name = nd.InnerText;
                     // Duplicate entries are skipped, so only the first node carrying a given value
                     // can set the selection.
-                    if (!countryNames.Contains(iso))
+                    if (!countryNames.Contains(name))
                     {
-                        countryNames.Add(iso);
+                        countryNames.Add(name);
                         if (bUseRegInfo)
                         {
-                            if (regInfo.CountryISO.ToLower() == name)
+                            if (regInfo.CountryISO.ToLower() == iso)
                             {
-                                countryDisplayName = iso;
-                                this.countryIso = name;
+                                countryDisplayName = name;
+                                this.countryIso = iso;
                             }
                         }
                         else
                         {
-                            if (defaultValue == name)
+                            if (defaultValue == iso)
                             {
-                                countryDisplayName = iso;
-                                this.countryIso = name;
+                                countryDisplayName = name;
+                                this.countryIso = iso;
                             }
                         }
                     }
