@@ -44,7 +44,7 @@ namespace GalroMex.Controls
                     {
                         // Categories are compared by their string form, so a resource listed under
                         // several categories appears in each matching panel.
-                        if (r.Categories[j].ToString() == scat.ToString())
+                        if (r.Categories[j] == scat.ToString())
                         {
                             bHasResources = true;
                             string name = r.Name;
@@ -139,7 +139,7 @@ namespace GalroMex.Controls
                                 newpanel.Children.Add(panel);
                                 spResources.Children.Add(newpanel);
                             }
-                        } //if _scat equals the resource category
+                        } //if scat equals the resource category
                     } //for j categories
                 } //for i
             }

@@ -87,26 +87,26 @@ namespace GalroMex.Controls
             // assistance.
             double dScale = 0.62;
             if (bIsRemAsst) { dScale = 0.45; }
-            double hh = Application.Current.MainWindow.ActualHeight * dScale;
+            double dMaxHeight = Application.Current.MainWindow.ActualHeight * dScale;
             // Below 470 the cap is replaced by a fixed floor: 330 in remote assistance and 430
             // otherwise. So a 405 px result becomes 330.
             if (bIsRemAsst)
             {
-                if (hh < 470)
+                if (dMaxHeight < 470)
                 {
-                    hh = 330;
+                    dMaxHeight = 330;
                 }
             }
             else
             {
-                if (hh < 470)
+                if (dMaxHeight < 470)
                 {
-                    hh = 430;
+                    dMaxHeight = 430;
                 }
             }
             // This first cap lasts only until the first SizeChanged, which applies a different
             // floor (see sv_SizeChanged).
-            sv.MaxHeight = hh;
+            sv.MaxHeight = dMaxHeight;
 
             sv.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
             sv.Background = Brushes.Transparent;
@@ -253,15 +253,15 @@ namespace GalroMex.Controls
                 dScale = 0.45;
             }
 
-            double hh = Application.Current.MainWindow.ActualHeight * dScale;
+            double dMaxHeight = Application.Current.MainWindow.ActualHeight * dScale;
             if (!bIsRemAsst)
             {
-                if (hh < 470)
+                if (dMaxHeight < 470)
                 {
-                    hh = 470;
+                    dMaxHeight = 470;
                 }
             }
-            theSV.MaxHeight = hh;
+            theSV.MaxHeight = dMaxHeight;
         }
 
         /// <summary>

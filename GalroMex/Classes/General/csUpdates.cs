@@ -81,7 +81,7 @@ namespace GalroMex.Classes.General
 
                     diSoftPaqs = getSoftPaqIssues(Convert.ToInt32(iSize));
                 }
-                catch (Exception ee22)
+                catch (Exception)
                 {
                     return diSoftPaqs;
                 }

@@ -52,10 +52,10 @@ namespace GalroMex.Classes.SystemInfo
                 dpMaster.Document = doc;
 
                 
-                XmlDocument doc2 = new XmlDocument();
-                doc2.Load(SFSettings.getSystemInfoAppPath() + "SystemInfoSI.xml");
+                XmlDocument docSystemInfo = new XmlDocument();
+                docSystemInfo.Load(SFSettings.getSystemInfoAppPath() + "SystemInfoSI.xml");
                 XmlDataProvider dpPOTSmodem = this.FindResource("Win32_POTSModem") as XmlDataProvider;
-                dpPOTSmodem.Document = doc2;
+                dpPOTSmodem.Document = docSystemInfo;
             }
             catch { }
         }
