@@ -158,11 +158,9 @@ namespace GalroMex.Pages
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
         private void btnHome_Click(object sender, RoutedEventArgs e)
         {
-            DiagnoseMain sfMain;
             // This creates a new start page with the default constructor, so IsFirstLoad stays
             // false and the journal is not trimmed.
-            sfMain = new DiagnoseMain();
-            NavigationService.Navigate(sfMain);
+            NavigationService.Navigate(new DiagnoseMain());
         }
 
         /// <summary>
@@ -182,8 +180,7 @@ namespace GalroMex.Pages
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
         private void btnMaitain_Click(object sender, RoutedEventArgs e)
         {
-            MaintainActions SFMaintainActions = new MaintainActions();
-            NavigationService.Navigate(SFMaintainActions);
+            NavigationService.Navigate(new MaintainActions());
         }
 
         /// <summary>

@@ -123,9 +123,7 @@ namespace GalroMex.Pages
 
                 imgBat2.Visibility = System.Windows.Visibility.Hidden;
 
-                // The value is still the local time. The culture argument has no effect when a
-                // DateTime is converted to a DateTime.
-                dtStartTime = Convert.ToDateTime(DateTime.Now, new CultureInfo("en-US"));
+                dtStartTime = DateTime.Now;
 
                 if (!HCSettings.isServiceStarted())
                 {
@@ -251,8 +249,7 @@ namespace GalroMex.Pages
         {
             // Images come from the relative /Resources/Battery/ folder, so the file name must
             // match a resource packed with the application.
-            BitmapImage src = new BitmapImage(new Uri("/Resources/Battery/" + strImg, UriKind.Relative));
-            return src;
+            return new BitmapImage(new Uri("/Resources/Battery/" + strImg, UriKind.Relative));
         }
 
         internal void setHealthStatus()

@@ -134,11 +134,10 @@ namespace GalroMex.Pages
 		private void btnTrouble_Click(object sender, RoutedEventArgs e)
 		{
 			Button clickTrouble = (Button)sender;
-			string id = clickTrouble.Name;
 			// This dispatches on the button's x:Name, so renaming a button in the XAML silently
 			// stops its navigation. Each tile maps to one top category and one or more
 			// subcategories.
-			switch (id)
+			switch (clickTrouble.Name)
 			{
 				case "btnDrives":
 					NavigationService.Navigate(new TroubleshootCategory(new SupportCategories[] { SupportCategories.HardDiskDrive, SupportCategories.HardwareOpticalDrives, SupportCategories.FlashMediaReader, SupportCategories.BackupRecovery }, SupportTopCategories.AllParts));

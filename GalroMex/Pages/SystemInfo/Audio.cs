@@ -39,11 +39,11 @@ public partial class Audio : DockPanel
         }
         try
         {
-            waveOutGetVolume(IntPtr.Zero, out var dwVolume2);
+            waveOutGetVolume(IntPtr.Zero, out var dwVolume);
             // The low 16 bits hold the left-channel volume, 0 to 0xFFFF. Dividing by 6553 gives a
             // 0–10 scale: 0xFFFF gives 10, 0x8000 (32768) gives 5.
-            ushort num = (ushort)(dwVolume2 & 0xFFFFu);
-            _ = num / 6553;
+            ushort leftVolume = (ushort)(dwVolume & 0xFFFFu);
+            _ = leftVolume / 6553;
         }
         catch
         {

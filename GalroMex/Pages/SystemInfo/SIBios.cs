@@ -35,8 +35,8 @@ namespace GalroMex.Pages.SystemInfo
 
                 // Win32_BIOS
 	            XmlDocument xmlDoc = (XmlDocument)Application.Current.Properties["SystemInfoSI"];	
-	            XmlDataProvider xmlProvOs = this.FindResource("Win32_BIOS") as XmlDataProvider;
-	            xmlProvOs.Document = xmlDoc;
+	            XmlDataProvider xmlProvBios = this.FindResource("Win32_BIOS") as XmlDataProvider;
+	            xmlProvBios.Document = xmlDoc;
             }
             catch
             {

@@ -59,11 +59,11 @@ namespace GalroMex.Pages.SystemInfo
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_OperatingSystem");
 
                 String arch = "";
-                foreach (ManagementObject share in searcher.Get())
+                foreach (ManagementObject queryObj in searcher.Get())
 				{
-                    if (share["OSArchitecture"] != null)
+                    if (queryObj["OSArchitecture"] != null)
                     {
-                        arch = share["OSArchitecture"].ToString();
+                        arch = queryObj["OSArchitecture"].ToString();
                         break;
                     }
 				}

@@ -19,17 +19,17 @@ public partial class SystemErrors : DockPanel
     {
         InitializeComponent();
         hasSubItems = false;
-        ucCategoryHealth element = new ucCategoryHealth(SupportCategories.SystemErrors);
-        spHealth.Children.Add(element);
+        ucCategoryHealth health = new ucCategoryHealth(SupportCategories.SystemErrors);
+        spHealth.Children.Add(health);
         // Either source alone sets the flag. It is never reset to false after being set.
-        if (element.bHasActions)
+        if (health.bHasActions)
         {
             hasSubItems = true;
         }
         spResources.Children.Clear();
-        ucCategoryResource element2 = new ucCategoryResource(SupportCategories.SystemErrors);
-        spResources.Children.Add(element2);
-        if (element2.bHasResources)
+        ucCategoryResource resource = new ucCategoryResource(SupportCategories.SystemErrors);
+        spResources.Children.Add(resource);
+        if (resource.bHasResources)
         {
             hasSubItems = true;
         }

@@ -40,7 +40,7 @@ namespace GalroMex.Pages.SystemInfo
             }
 
             // The thermal readings border is always collapsed here, and setThermalStatus is never
-            // called in the shown code.
+            // called.
             brdThermal.Visibility = Visibility.Collapsed;
 		}
 

@@ -45,7 +45,7 @@ namespace GalroMex.Pages.SystemInfo
 
 
 
-                XmlDataProvider languageProvider = this.FindResource("Win32_ComputerSystem") as XmlDataProvider;
+                XmlDataProvider computerSystem = this.FindResource("Win32_ComputerSystem") as XmlDataProvider;
 
 
                 systems.Document = siDocument;
@@ -57,7 +57,7 @@ namespace GalroMex.Pages.SystemInfo
                 optical.Document = siDocument;
                 modem.Document = siDocument;
                 keyboard.Document = siDocument;
-                languageProvider.Document = siDocument;
+                computerSystem.Document = siDocument;
                 // Without an inventory the page stays empty, as its bindings do, and shows no error.
                 if (siDocument != null)
                     Learn.LimitedSpecifications.addSlots(lbSlots, siDocument.SelectNodes("HPAsset-Lite/Win32_PhysicalMemoryArray"), siDocument.SelectNodes(memory.XPath));

@@ -175,8 +175,7 @@ namespace GalroMex.Pages.SystemInfo
                 spWarranty.Children.Add(sp);
             }
 
-            string sd = SFSettings.getWarrantyStartDate();
-            txtStartDate.Text = sd;
+            txtStartDate.Text = SFSettings.getWarrantyStartDate();
 
             BelneVel hpa = (BelneVel)Application.Current.MainWindow;
             hpa.btnWarranty.IsEnabled = true;

@@ -25,14 +25,14 @@ namespace GalroMex.Pages.SystemInfo
             {
                 // The three disk providers all bind to the same "SystemInfoSI" document; a failed
                 // cast or lookup leaves every provider after that point unset.
-                XmlDocument products = (XmlDocument)App.Current.Properties["SystemInfoSI"];
+                XmlDocument siDocument = (XmlDocument)App.Current.Properties["SystemInfoSI"];
                 XmlDataProvider itemsProvider = this.FindResource("Win32_DiskDrive") as XmlDataProvider;
                 XmlDataProvider deviceProvider = this.FindResource("HP_DiskDrive") as XmlDataProvider;
                 XmlDataProvider logicalProvider = this.FindResource("Win32_LogicalDisk") as XmlDataProvider;
 
-                logicalProvider.Document = products;
-                itemsProvider.Document = products;
-                deviceProvider.Document = products;
+                logicalProvider.Document = siDocument;
+                itemsProvider.Document = siDocument;
+                deviceProvider.Document = siDocument;
             }
             catch
             {
