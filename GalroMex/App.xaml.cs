@@ -62,7 +62,7 @@ namespace GalroMex
                 Stream strm = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("GalroMex.Resources.Shared.Splashscreen.png");
                 // The splash image is always built and configured, even when it will not be shown,
                 // so the later Hide calls in OnStartup always have a window to act on.
-                System.Drawing.Image i = System.Drawing.Image.FromStream(strm);
+                System.Drawing.Image sourceImage = System.Drawing.Image.FromStream(strm);
                 int window_size = 400;
                 // Screens shorter than 768 pixels get a 200 by 200 splash instead of 400 by 400 so
                 // it does not crowd a small display.
@@ -70,12 +70,12 @@ namespace GalroMex
                 {
                     window_size = 200;
                 }
-                System.Drawing.Bitmap newImage = new System.Drawing.Bitmap(i, new System.Drawing.Size(window_size, window_size));
+                System.Drawing.Bitmap newImage = new System.Drawing.Bitmap(sourceImage, new System.Drawing.Size(window_size, window_size));
                 // The scaled Bitmap is a separate copy, so the source stream and image can be
                 // released once it has been created.
                 strm.Close();
                 strm.Dispose();
-                i.Dispose();
+                sourceImage.Dispose();
                 SplashLib.SplashWindow.Current.Image = newImage;
                 SplashLib.SplashWindow.Current.ShowShadow = false;
                 // Once shown, the splash stays up at least 4000 ms, that is 4 seconds, even if

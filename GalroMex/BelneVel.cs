@@ -160,14 +160,14 @@ namespace GalroMex
                 // that task is deleted.
                 if (!File.Exists(SFSettings.getAssetAgentPath() + "issueresult2.xml"))
                 {
-                    if (((Scheduler)this.api).doesTaskExist("First Boot"))
+                    if (this.api.doesTaskExist("First Boot"))
                     {
                         Process setSchedule = new Process();
                         setSchedule.StartInfo.FileName = (SFSettings.getMainAppPath() + "HPSF_Utils.exe");
                         setSchedule.StartInfo.Arguments = "/SetSchedule";
                         setSchedule.Start();
                         setSchedule.WaitForExit();
-                        ((Scheduler)this.api).deleteTask("First Boot");
+                        this.api.deleteTask("First Boot");
                     }
                 }
 
@@ -209,8 +209,6 @@ namespace GalroMex
             if (!api.isSystemInfoScanNeeded())
             {
                 HPSystemInformation sysInfo = api.getSystemInformation();
-                string _cProdSeries = sysInfo.PsgProductFamily;
-
                 this.ucProdNameValue.Content = sysInfo.ProductName;
                 this.ucProdNumberValue.Content = sysInfo.ProductNumber;
                 this.ucSerialNumberValue.Content = sysInfo.SerialNumber;
@@ -285,9 +283,7 @@ namespace GalroMex
             string text = this.txtSearch.Text;
             if (!string.IsNullOrEmpty(this.txtSearch.Text))
             {
-                string str = text;
-                char[] trimChars = new char[] { ' ' };
-                if (str.TrimStart(trimChars).Length >= 1)
+                if (text.TrimStart(new char[] { ' ' }).Length >= 1)
                 {
                     if (this.txtSearch.Text.ToLower() == "testmenow")
                     {
@@ -316,10 +312,7 @@ namespace GalroMex
 
         internal void BelneVel_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            Size newSize = e.NewSize;
-            double newHeight = newSize.Height;
-
-            MainScrollerHeight = newHeight;
+            MainScrollerHeight = e.NewSize.Height;
             updateAfterResize(e.NewSize.Width);
 
             // When maximized, the border turns black. Otherwise it is transparent with padding
@@ -334,7 +327,7 @@ namespace GalroMex
             {
                 if (GlassHelper.DwmIsCompositionEnabled())
                 {
-                    this.brdMain.Background = (Brush)Brushes.Transparent;
+                    this.brdMain.Background = Brushes.Transparent;
                     this.brdMain.Padding = new Thickness(10);
                 }
                 else
@@ -461,8 +454,6 @@ namespace GalroMex
             if (!api.isSystemInfoScanNeeded())
             {
                 HPSystemInformation sysInfo = api.getSystemInformation();
-                string _cProdSeries = sysInfo.PsgProductFamily;
-
                 this.ucProdNameValue.Content = sysInfo.ProductName;
                 this.ucProdNumberValue.Content = sysInfo.ProductNumber;
                 this.ucSerialNumberValue.Content = sysInfo.SerialNumber;
@@ -491,28 +482,27 @@ namespace GalroMex
         /// treated as scale 1.0. The result is stored in the application property "ScaleFactor" for
         /// other pages.
         /// </summary>
-        private void updateAfterResize(double w)
+        private void updateAfterResize(double width)
         {
             double scaleRatio = MainScrollerHeight / 900;
 
             //scale ratio based on width:height aspect ratio
             //4:3 ratio has an aspect resize of 1.333
-            double front = w;
-            // z is width over height. Between 1.20 and 1.30 the height-based ratio is kept.
-            // Outside that range, a window taller than it is wide is scaled by width / 1.3
+            // aspectRatio is width over height. Between 1.20 and 1.30 the height-based ratio is
+            // kept. Outside that range, a window taller than it is wide is scaled by width / 1.3
             // instead.
-            double z = front / MainScrollerHeight;
-            if (z > 1.30 || z < 1.200)
+            double aspectRatio = width / MainScrollerHeight;
+            if (aspectRatio > 1.30 || aspectRatio < 1.200)
             {
-                if (front > MainScrollerHeight)
+                if (width > MainScrollerHeight)
                 {
                     scaleRatio = MainScrollerHeight / 900;
                 }
                 else
                 {
-                    // Example: width 800, height 900 gives z = 0.89, so the ratio is 800 / 1.3 /
-                    // 900 = 0.684.
-                    scaleRatio = (front / 1.3) / 900;
+                    // Example: width 800, height 900 gives aspectRatio = 0.89, so the ratio is
+                    // 800 / 1.3 / 900 = 0.684.
+                    scaleRatio = (width / 1.3) / 900;
                 }
             }
             // Ratios of 0.9 or more are used as is. Ratios between 0.79 and 0.9 shrink by 3%, e.g.
@@ -633,9 +623,9 @@ namespace GalroMex
 
         private bool checkOOBE()
         {
-            Process[] p1 = Process.GetProcessesByName("HPTCS");
-            Process[] p2 = Process.GetProcessesByName("msoobe");
-            if (p1.Length > 0 || p2.Length > 0)
+            Process[] tcsProcesses = Process.GetProcessesByName("HPTCS");
+            Process[] oobeProcesses = Process.GetProcessesByName("msoobe");
+            if (tcsProcesses.Length > 0 || oobeProcesses.Length > 0)
                 return true;
             return false;
         }
