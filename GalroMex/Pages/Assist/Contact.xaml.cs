@@ -82,7 +82,6 @@ namespace GalroMex.Pages.Assist
                 // a double. Any other stored type throws here.
                 double ScaleFactor = (double)Application.Current.Properties["ScaleFactor"];
                 newH = 380 * ScaleFactor;
-                Expander exp = new Expander();
             }
             scvContacts.MaxHeight = newH;
             scvContacts1.MaxHeight = newH;
@@ -537,7 +536,6 @@ namespace GalroMex.Pages.Assist
                                 Application.Current.Properties["GetAssistConsumerQueue"] = "True";
                             }
 
-                            Expander eHPaid = new Expander();
                             spType1.Visibility = System.Windows.Visibility.Visible;
                             // The service name becomes the contact type. Clicks treat it as remote
                             // assistance only when it starts with "hpremote", case-insensitive.
@@ -773,8 +771,8 @@ namespace GalroMex.Pages.Assist
                     // to it. It is deleted afterwards whatever the answer, and a failed delete is
                     // ignored.
                     createSendDataFile();
-                    RAConsent gf = new RAConsent(ch.loadDiscFilename(spp.ServiceName, spp.CountryCode));
-                    gf.ShowDialog();
+                    RAConsent raConsent = new RAConsent(ch.loadDiscFilename(spp.ServiceName, spp.CountryCode));
+                    raConsent.ShowDialog();
                     try
                     {
                         File.Delete(Environment.GetEnvironmentVariable("temp") + @"\RADataSent.txt");
@@ -786,7 +784,7 @@ namespace GalroMex.Pages.Assist
 
                     // A null DialogResult throws on .Value. The outer catch then marks the
                     // resource as failed.
-                    if (gf.DialogResult.Value == false)
+                    if (raConsent.DialogResult.Value == false)
                     {
                         bWeAreGood = false;
                     }
@@ -882,7 +880,6 @@ namespace GalroMex.Pages.Assist
 
                 try
                 {
-                    string Characterword = null;
                     MemoryStream stream = new MemoryStream();
 
                     XmlSerializer xml = new XmlSerializer(regInfo.GetType());
@@ -894,8 +891,7 @@ namespace GalroMex.Pages.Assist
                    // written so far.
                    stream = (MemoryStream)xmlTextWriter.BaseStream;
 
-                    Characterword = UTF8ByteArrayToString(stream.ToArray());
-                    strsendXml.Append(Characterword);
+                    strsendXml.Append(UTF8ByteArrayToString(stream.ToArray()));
                 }
                 catch (Exception ex)
                 {
@@ -923,8 +919,7 @@ namespace GalroMex.Pages.Assist
         {
 
             System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-            string constructedString = encoding.GetString(characters);
-            return (constructedString);
+            return encoding.GetString(characters);
         }
         /// <summary>
         /// The program is the command's first word, or its first quoted part, and the rest are
