@@ -91,14 +91,13 @@ namespace GalroMex.Pages
         {
             try
             {
-                SetTextCallback write = new SetTextCallback(updateUIfromEvent);
                 if (this.Dispatcher.CheckAccess())
                 {
                     updateUIfromEvent();
                 }
                 else
                 {
-                    Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, write);
+                    Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new SetTextCallback(updateUIfromEvent));
                 }
             }
             catch 
@@ -174,7 +173,7 @@ namespace GalroMex.Pages
                 DialogWindows.UpdateDetails ud = new DialogWindows.UpdateDetails(
                     (string)selectedResults[0]["Symptom"],
                     (string)selectedResults[0]["Description"]);
-                bool? showIgnore = ud.ShowDialog();
+                ud.ShowDialog();
                 return;
             }
             else
@@ -195,9 +194,9 @@ namespace GalroMex.Pages
                     DateTime dNow = DateTime.Now;
                     DateTime dTempDate = new DateTime(dNow.Year, dNow.Month, dNow.Day, dfi.Calendar);
                     dTempDate = dTempDate.AddYears(150);
-                    string ignoreAction = dTempDate.Month.ToString() + "/" + dTempDate.Day.ToString() + "/" + dTempDate.Year.ToString();
-                    api.saveIgnoredIssue(clickedGuid, ignoreAction);
-                    ((HP.ActiveSupportLibrary.Issues.IssueTasks)api).addHCSolutionToLog(clickedGuid, dNow.ToString("d"), "", "0", "Tip", (string)selectedResults[0]["Symptom"]);
+                    string ignoreUntil = dTempDate.Month.ToString() + "/" + dTempDate.Day.ToString() + "/" + dTempDate.Year.ToString();
+                    api.saveIgnoredIssue(clickedGuid, ignoreUntil);
+                    api.addHCSolutionToLog(clickedGuid, dNow.ToString("d"), "", "0", "Tip", (string)selectedResults[0]["Symptom"]);
                     saveSessionInfo(selectedResults[0], false);
                     updateUIfromEvent();
                 }

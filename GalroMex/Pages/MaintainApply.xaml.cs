@@ -237,13 +237,11 @@ namespace GalroMex.Pages
                     {
 
 
-                        DateTime dt = Convert.ToDateTime(System.DateTime.Now, new System.Globalization.CultureInfo("en-US"));         
-                        bool isIssueFixed = false;
+                        DateTime dt = System.DateTime.Now;         
+                        bool isIssueStillDetected = false;
 
 
-                        // Parses the result back from its own string form. The result is the same
-                        // enum value, and any name that does not match throws.
-                        FixableIssues.IssueResult ir = (FixableIssues.IssueResult)Enum.Parse(typeof(FixableIssues.IssueResult), fSP.Result.ToString());
+                        FixableIssues.IssueResult ir = fSP.Result;
 
 
                         /////////////////////
@@ -267,12 +265,11 @@ namespace GalroMex.Pages
                             {                                
                                 api.runHealthCheckSingleScan(fSP.IssueID);
                                 // isIssueDetected returns true when the rescan still finds the
-                                // issue. Despite the name, "isIssueFixed" true therefore means the
-                                // fix did not take, and that branch records a failure.
-                                isIssueFixed = HCSettings.isIssueDetected(fSP.IssueID);
+                                // issue, so the fix did not take, and that branch records a failure.
+                                isIssueStillDetected = HCSettings.isIssueDetected(fSP.IssueID);
 
                                 
-                                if (isIssueFixed)
+                                if (isIssueStillDetected)
                                 {
                                     updateIssueImage(fSP.IssueID, false);
 
@@ -420,10 +417,9 @@ namespace GalroMex.Pages
                 SFSession.deleteTempSession();
 
 
-                // Step 6 is the final status. The argument is passed wrapped in an object array,
-                // which Dispatcher.Invoke unpacks as the single bool parameter of updateStepsUI.
-                // This stops timProgress and marks download and install together as pass or fail.
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new MaintainApply.SetTextCallback(updateStepsUI), 6, new object[] { isDone });
+                // Step 6 is the final status. It stops timProgress and marks download and install
+                // together as pass or fail.
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new MaintainApply.SetTextCallback(updateStepsUI), 6, isDone);
 
 
             }
@@ -887,7 +883,7 @@ namespace GalroMex.Pages
             for (int iCounter = 0; iCounter < ctrAll; iCounter++)
             {
 
-                string sAP_InfoUrl = (string)dtResults.Rows[iCounter]["Symptom"];
+                string sSymptom = (string)dtResults.Rows[iCounter]["Symptom"];
 
 
                 /////////////////////////////////////////////
@@ -1115,26 +1111,26 @@ namespace GalroMex.Pages
                 // then surfaces on the dispatcher.
                 RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\" + HCSettings.set64BitPath() + "MellaDor\\HPActiveSupport\\HPSF\\Progress");
 
-                var time = rk.GetValue("Action", "");
-                var val = rk.GetValue("Step", "1");
+                var actionGuid = rk.GetValue("Action", "");
+                var actionStep = rk.GetValue("Step", "1");
 
-                string sHexKey = (string)rk.GetValue("DownloadPercent", "0");
+                string sDownloadPercent = (string)rk.GetValue("DownloadPercent", "0");
 
-                if (!string.IsNullOrEmpty((string)time))
+                if (!string.IsNullOrEmpty((string)actionGuid))
                 {
                     // The GUID value is read from the registry and placed straight into the filter
                     // expression. A value that contains a quote changes or breaks the expression.
-                    DataRow[] drIssue = dtResList.Select("GUID='" + time + "'");
+                    DataRow[] drIssue = dtResList.Select("GUID='" + actionGuid + "'");
 
-                    if (string.IsNullOrEmpty(sHexKey))
+                    if (string.IsNullOrEmpty(sDownloadPercent))
                     {
-                        sHexKey = "0";
+                        sDownloadPercent = "0";
                     }
 
-                    double percent = Convert.ToDouble(sHexKey);
+                    double percent = Convert.ToDouble(sDownloadPercent);
 
 
-                    if ((string)val == "1")
+                    if ((string)actionStep == "1")
                     {
                         sStepApplying = "Download";
 
@@ -1154,7 +1150,7 @@ namespace GalroMex.Pages
                         drIssue[0]["Progress"] = percent.ToString();
                         drIssue[0]["Step"] = "1";
 
-                        if ((string.IsNullOrEmpty(sPrevIssue) == false) && (sPrevIssue != time.ToString()))
+                        if ((string.IsNullOrEmpty(sPrevIssue) == false) && (sPrevIssue != actionGuid.ToString()))
                         {
                             DataRow[] drIssue2 = dtResList.Select("GUID='" + sPrevIssue + "'");
                             if (drIssue2.Length > 0)
@@ -1212,7 +1208,7 @@ namespace GalroMex.Pages
                             drIssue[0]["Progress"] = percent.ToString();
 
 
-                            if ((string.IsNullOrEmpty(sPrevIssue) == false) && (sPrevIssue != time.ToString()))
+                            if ((string.IsNullOrEmpty(sPrevIssue) == false) && (sPrevIssue != actionGuid.ToString()))
                             {
                                 DataRow[] drIssue2 = dtResList.Select("GUID='" + sPrevIssue + "'");
                                 if (drIssue2.Length > 0)
@@ -1230,7 +1226,7 @@ namespace GalroMex.Pages
 
                     // This remembers the current GUID. When the registry moves on to another
                     // issue, the previous row is forced to 100.
-                    sPrevIssue = time.ToString();
+                    sPrevIssue = actionGuid.ToString();
                     return;
                 }
             }
@@ -1285,9 +1281,6 @@ namespace GalroMex.Pages
             {
                 if (fiAll[i] != null)
                 {
-                    // This instance is overwritten on the next line. Only the reference from fiAll
-                    // is kept.
-                    fiNoEmpty[iCtr] = new FixableIssues();
                     fiNoEmpty[iCtr] = fiAll[i];
 
                     iCtr = iCtr + 1;
@@ -1341,7 +1334,7 @@ namespace GalroMex.Pages
                         api.setActionProgress((string)dr["GUID"], "2", "");
 
 
-                        Boolean bIsIssueClean = false;
+                        Boolean bIsIssueDetected = false;
 
                         //Execute the core fix only.
                         Boolean bIsFixSucceded = api.runHealthCheckSolution((string)dr["GUID"], "Auto", false);
@@ -1354,13 +1347,13 @@ namespace GalroMex.Pages
 
                             // isIssueDetected true means the rescan still finds the issue, so the
                             // fix counts as failed.
-                            bIsIssueClean = HCSettings.isIssueDetected((string)dr["GUID"]);
+                            bIsIssueDetected = HCSettings.isIssueDetected((string)dr["GUID"]);
                         }
 
 
 
 
-                        if ((bIsIssueClean == true) || (bIsFixSucceded == false))
+                        if ((bIsIssueDetected == true) || (bIsFixSucceded == false))
                         {
                             //update the registry
                             api.saveFailedIssue((string)dr["GUID"]);
@@ -1373,11 +1366,9 @@ namespace GalroMex.Pages
 
                             updateIssueImage((string)dr["GUID"], true);
 
-                            DateTime dt = Convert.ToDateTime(System.DateTime.Now, new System.Globalization.CultureInfo("en-US"));            
+                            DateTime dt = System.DateTime.Now;            
 
-                            string iStatus = "0";
-
-                            api.addHCSolutionToLog((string)dr["GUID"], dt.ToString("d"), "1", iStatus, "Auto", (string)dr["Symptom"]);
+                            api.addHCSolutionToLog((string)dr["GUID"], dt.ToString("d"), "1", "0", "Auto", (string)dr["Symptom"]);
 
                         }
                     }

@@ -69,11 +69,11 @@ namespace GalroMex.Pages
 
             string sGuid = (string)btnPush.Tag;
 
-            ConfirmIgnore fixWindow = new ConfirmIgnore(sGuid, true);
-            fixWindow.ShowDialog();
+            ConfirmIgnore ignoreWindow = new ConfirmIgnore(sGuid, true);
+            ignoreWindow.ShowDialog();
 
             // A dialog closed without setting a result leaves DialogResult null, which is not true.
-            if (fixWindow.DialogResult == true)
+            if (ignoreWindow.DialogResult == true)
             {
                 ActiveSupportLibrary AsuLib = new ActiveSupportLibrary();
                 AsuLib.removeIgnoredIssue(sGuid);
@@ -284,8 +284,7 @@ namespace GalroMex.Pages
         {
             DateTime myDateTime;
 
-            myDateTime = Convert.ToDateTime(DateTime.Today.AddYears(100),
-                                          new CultureInfo("en-US"));
+            myDateTime = DateTime.Today.AddYears(100);
 
             // Runs backward so a row deleted mid-loop does not shift the rows still to be checked.
             for (int i = dtResults.Rows.Count - 1; i >= 0; i--)
@@ -303,8 +302,7 @@ namespace GalroMex.Pages
                 }
             }
 
-            myDateTime = Convert.ToDateTime(DateTime.Today.AddYears(10),
-                                          new CultureInfo("en-US"));
+            myDateTime = DateTime.Today.AddYears(10);
 
             for (int i = 0; i < dtResults.Rows.Count; i++)
             {

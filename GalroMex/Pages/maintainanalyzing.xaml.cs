@@ -180,8 +180,7 @@ namespace GalroMex.Pages
             try
             {
                 HCSettings.loadApplicationResources(false);
-                ConfigHelper h = new ConfigHelper(true);
-                Application.Current.Properties["ConfigHelper"] = h;
+                Application.Current.Properties["ConfigHelper"] = new ConfigHelper(true);
             }
             catch { }
 
@@ -234,14 +233,14 @@ namespace GalroMex.Pages
                 if (!bHasDownloaded && istep > 4)
                 {
                     //icons
-                    bool bagood = true;
+                    bool bDownloadOk = true;
 
                     // Download is shown as failed when there was no internet, even though the scan
                     // moved past it.
                     if (!bInternetOk)
-                        bagood = false;
+                        bDownloadOk = false;
 
-                    this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new SetTextCallback(updateStepsUI), 2, bagood);
+                    this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new SetTextCallback(updateStepsUI), 2, bDownloadOk);
                     bHasDownloaded = true;
 
                     TimeSpan ts = DateTime.Now - dateStart;
@@ -283,9 +282,7 @@ namespace GalroMex.Pages
         private void bgScan_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Completion work touches page controls, so it is marshalled to the dispatcher.
-            UpdateUIComplete UpdateUIComplete = new UpdateUIComplete(updateUIComp);
-
-            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, UpdateUIComplete);
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new UpdateUIComplete(updateUIComp));
         }
 
         private void btnActions_Click(object sender, RoutedEventArgs e)
@@ -509,8 +506,7 @@ namespace GalroMex.Pages
             // Go to Actions Screen
             try
             {
-                SetCompleteCallBack d = new SetCompleteCallBack(completeGoActions);
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, d);
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new SetCompleteCallBack(completeGoActions));
             }
             catch { }
         }
