@@ -12,7 +12,7 @@ namespace GalroMex
         /// Disk space check before the updates: true when the system drive has no less than
         /// 15 percent of its space free.
         /// </summary>
-        public Boolean hasless15DiskSpace()
+        public Boolean has15PercentFreeDiskSpace()
         {
             DriveInfo drive = new DriveInfo(Path.GetPathRoot(Environment.SystemDirectory));
             return drive.AvailableFreeSpace * 100 >= drive.TotalSize * 15;

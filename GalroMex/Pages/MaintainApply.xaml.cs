@@ -135,7 +135,7 @@ namespace GalroMex.Pages
                 ///////////////////////////////////
                 //Verify disk space
                 ///////////////////////////////////
-                Boolean diskSpaceOk = cTasks.hasless15DiskSpace();
+                Boolean diskSpaceOk = cTasks.has15PercentFreeDiskSpace();
                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new MaintainApply.SetTextCallback(updateStepsUI), 2, diskSpaceOk);
 
 
